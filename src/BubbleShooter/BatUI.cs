@@ -1,0 +1,104 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BubbleShooter
+{
+    public class BatUI : BallBaseUI
+    {
+        public SpriteRenderer SizeRefSprite;
+        public AnimationClip[] clips;
+
+        private Animation mation;
+        private Transform trackHack;
+
+        public override void OnCreate()
+        {
+            transform.localScale = GraphicHelper.GetScaleToBallSize(SizeRefSprite.sprite);
+
+            mation = GetComponentInChildren<Animation>();
+            foreach (AnimationClip clip in clips)
+            {
+                clip.legacy = true;
+                mation.AddClip(clip, clip.name);
+            }
+
+            base.OnCreate();
+        }
+
+        /// <summary>
+        /// The logic tile changes at once through action, while the visual flight is staggered by
+        /// 0.2 s per index.
+        /// </summary>
+        public IEnumerator SwitchTiles(Tile otherTile, Action action, CounterByReferance counter, int indexInArray, bool isLast, AudioSource audio)
+        {
+            mation.Play("fly");
+            counter.counter++;
+
+            // Positions are read before action runs, because action changes CurrentTile.
+            Vector3 myTilePos = logicBase.CurrentTile.GetWorldPosition();
+            Vector3 otherTilePos = otherTile.GetWorldPosition();
+
+            action.Invoke();
+
+            yield return new WaitForSeconds(indexInArray * 0.2f);
+            CounterByReferance phaseCounter = new CounterByReferance();
+
+            Transform origionalParent = transform.parent;
+            SpriteRenderer[] myChilds = GetComponentsInChildren<SpriteRenderer>(true);
+            foreach (SpriteRenderer sp in myChilds)
+            {
+                // Drawn above other pieces during the flight, then restored by the same amount.
+                sp.sortingOrder += 8;
+            }
+            Vector3 myGlobalScale = transform.lossyScale;
+            Vector3 myLocalScale = transform.localScale;
+            GameObject effect = GameObject.Instantiate(ReferanceHandler.instance.CurveSprite);
+            trackHack = effect.transform;
+            effect.transform.position = transform.position;
+            effect.transform.localScale = Vector3.one;
+            Vector3 curveSpinTo = otherTilePos;
+            CurveLerp curveLerp = effect.GetComponent<CurveLerp>();
+            curveLerp.duration = 0.7f;
+            curveLerp.bendMultiplyP = 0.3f;
+            curveLerp.bendMultiplyN = 0.3f;
+            curveLerp.rotationSpeed = 0;
+            curveLerp.Show(curveSpinTo, true, new Action( () =>
+            {
+                phaseCounter.counter++;
+            }));
+            // Waits for the CurveLerp finish callback.
+            while (phaseCounter.counter == 0)
+            {
+                yield return null;
+            }
+
+            transform.position = otherTilePos;
+            counter.counter--;
+
+            foreach (SpriteRenderer sp in myChilds)
+            {
+                sp.sortingOrder -= 8;
+            }
+
+            mation.Play("idle");
+            if(isLast && audio != null)
+            {
+                audio.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Follows the curve effect. trackHack is never cleared, so the bat keeps tracking the
+        /// effect object while it exists.
+        /// </summary>
+        private void LateUpdate()
+        {
+            if(trackHack != null)
+            {
+                transform.position = trackHack.position;
+            }
+        }
+    }
+}

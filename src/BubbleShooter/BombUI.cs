@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace BubbleShooter
+{
+    public class BombUI : BallBaseUI
+    {
+        public SpriteRenderer MainSprite;
+
+        public override void OnCreate()
+        {
+            transform.localScale = GraphicHelper.GetScaleToBallSize(MainSprite.sprite);
+
+            base.OnCreate();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class SpinAnimation : MapObjectDataInjection
+{
+    public float speed;
+
+    public override string GetData()
+    {
+        return speed.ToString();
+    }
+
+    public override void SetData(string dataString)
+    {
+        // Parses with the current culture, matching GetData's ToString; non-numeric text throws.
+        speed = float.Parse(dataString);
+    }
+
+    void Update()
+    {
+        // Rotates about the local z axis by speed degrees per second.
+        transform.localEulerAngles += Vector3.forward * (speed * Time.deltaTime);
+    }
+}

@@ -1,0 +1,88 @@
+public class UIAnimation : UnityEngine.MonoBehaviour
+{
+    public System.Collections.Generic.List<UnityEngine.Transform> ScaleObjects;
+    public System.Collections.Generic.List<UnityEngine.Transform> RepeatObjects;
+    private System.Collections.Generic.List<UnityEngine.Transform> copy;
+    public float delay = 0.2f;
+    public bool forceOneScale;
+    private void OnEnable () => this.StartEffect ();
+    
+    public void StartEffect ()
+    {
+        // Snapshot of ScaleObjects; each finished pop removes its transform, and Repeat waits for
+        // that, so pulsing starts only after the pop.
+        this.copy = new System.Collections.Generic.List<UnityEngine.Transform> (this.ScaleObjects);
+        int num = 0;
+        for (int index = 0; index < this.copy.Count; ++index)
+        {
+            if (this.copy[index].gameObject.activeSelf)
+            {
+                // Only active objects take a stagger slot, so the third active one starts 0.2 s
+                // after the first.
+                this.StartCoroutine (this.ScaleC (this.copy[index], (float) num * 0.1f));
+                ++num;
+            }
+        }
+        for (int index = 0; index < this.RepeatObjects.Count; ++index)
+        {
+            this.StartCoroutine (this.Repeat (this.RepeatObjects[index]));
+        }
+    }
+
+    private System.Collections.IEnumerator ScaleC (
+      UnityEngine.Transform tran,
+      float sdelay)
+    {
+        UIAnimation uiAnimation = this;
+        yield return (object) null;
+        yield return (object) new UnityEngine.WaitForSeconds (sdelay);
+        // Otherwise the current scale is the base, so a scale left mid-animation becomes the new
+        // base.
+        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : tran.localScale;
+        UnityEngine.Vector3 scaleEnd = scaleStart * 1.1f;
+        float startTime = UnityEngine.Time.time;
+        float normalize = 0.0f;
+        while (normalize < 1.0f)
+        {
+            // One pop lasts delay * 2: at 0.2, it grows to 1.1x in 0.2 s and returns in 0.2 s.
+            normalize = (UnityEngine.Time.time - startTime) / (uiAnimation.delay * 2.0f);
+            // Clamp so the final frame lands exactly on scaleStart.
+            normalize = normalize <= 1.0f ? normalize : 1f;
+            if (normalize < 0.5f)
+                tran.localScale = UnityEngine.Vector3.Lerp (scaleStart, scaleEnd, normalize * 2f);
+            else
+                tran.localScale = UnityEngine.Vector3.Lerp (scaleEnd, scaleStart, normalize * 2f - 1f);
+            yield return (object) null;
+        }
+        uiAnimation.copy.Remove (tran);
+    }
+
+    private System.Collections.IEnumerator Repeat (UnityEngine.Transform tran)
+    {
+        UIAnimation uiAnimation = this;
+        while (uiAnimation.copy.Contains (tran))
+            yield return (object) null;
+        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : tran.localScale;
+        UnityEngine.Vector3 scaleEnd = scaleStart * 1.05f;
+        ++uiAnimation.repeatCount;
+        while (true)
+        {
+            float startTime = UnityEngine.Time.time;
+            float normalize = 0.0f;
+            while (normalize < 1.0f)
+            {
+                // Each cycle lasts delay * 6 (1.2 s at 0.2), up to 1.05x and back, looping until
+                // stopped.
+                normalize = (UnityEngine.Time.time - startTime) / (uiAnimation.delay * 6.0f);
+                normalize = normalize <= 1.0f ? normalize : 1f;
+                if (normalize < 0.5f)
+                    tran.localScale = UnityEngine.Vector3.Lerp (scaleStart, scaleEnd, normalize * 2f);
+                else
+                    tran.localScale = UnityEngine.Vector3.Lerp (scaleEnd, scaleStart, normalize * 2f - 1f);
+                yield return (object) null;
+            }
+        }
+    }
+
+    private int repeatCount;
+}
