@@ -462,6 +462,7 @@ namespace BubbleShooter
         }
     }
 
+}
     /// <summary>
     /// A shared reference count of running animations. Every increment needs a matching decrement,
     /// or IsFinish stays false.
@@ -475,4 +476,3 @@ namespace BubbleShooter
             return counter <= 0;
         }
     }
-}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+    /// The scene registry: each builder does what the engine's scene file would, creating the
+    /// objects inactive, wiring their fields, then activating them.
+    public static partial class Scenes
+    {
+        /// The LEVEL argument of the start, for a game scene loaded directly.
+        public static int? Level;
+
+        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
+        {
+            ["Empty"] = () => Camera(),
+        };
+
+        public static IEnumerable<string> Names => builders.Keys;
+
+        public static void RegisterAll()
+        {
+            foreach (var pair in builders) Engine.RegisterScene(pair.Key, pair.Value);
+        }
+
+        /// The main camera, orthographic, looking at the origin.
+        static Camera Camera()
+        {
+            var go = new GameObject("Main Camera") { tag = "MainCamera" };
+            go.transform.position = new Vector3(0, 0, -10);
+            return go.AddComponent<Camera>();
+        }
+    }
+}
