@@ -13,7 +13,7 @@ namespace Player
 
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
         {
-            ["Empty"] = () => Camera(),
+            ["Empty"] = () => { SceneKit.Camera(); SceneKit.Activate(); },
         };
 
         public static IEnumerable<string> Names => builders.Keys;
@@ -21,14 +21,6 @@ namespace Player
         public static void RegisterAll()
         {
             foreach (var pair in builders) Engine.RegisterScene(pair.Key, pair.Value);
-        }
-
-        /// The main camera, orthographic, looking at the origin.
-        static Camera Camera()
-        {
-            var go = new GameObject("Main Camera") { tag = "MainCamera" };
-            go.transform.position = new Vector3(0, 0, -10);
-            return go.AddComponent<Camera>();
         }
     }
 }
