@@ -14,6 +14,9 @@ namespace Player
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
         {
             ["Empty"] = () => { SceneKit.Camera(); SceneKit.Activate(); },
+// left out: ["GameObviNorTwo"] = BuildBlocks,
+            ["Map"] = BuildMap,
+            ["BloackBlastLevelBuilder"] = BuildBlockLevelBuilder,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

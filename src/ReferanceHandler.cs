@@ -43,6 +43,20 @@ public class ReferanceHandler : MonoBehaviour
 	public Sprite BallSpike;
 	public Sprite BallFireball;
 	public Sprite BallBomb;
+
+	// The block game's tile colours and effects.
+	public Color[] TileColors;
+	public Color BoarderColor;
+	public GameObject Lightning;
+	public GameObject LightningItemHitIdleParticle;
+	public GameObject LightningItemHitParticle;
+	public GameObject ItemExplodePartical;
+	public GameObject TwoBombsEffect;
+	public GameObject HorizontalRocketEffect;
+	public GameObject VerticalRocketEffect;
+	public GameObject BoostsNearEffect;
+	public GameObject EndGameBoostCreationEffect;
+	public GameObject EndGameBoostTrailEffect;
 	
 	void Awake()
 	{

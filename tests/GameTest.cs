@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -19,10 +20,14 @@ namespace Tests
             Engine.Reset();
             Engine.LogHandler = line => Output.WriteLine(line);
             PlayerPrefs.Folder = prefs;
+            Application.dataPath = Path.Combine(Root(), "Assets");
+            Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
             Player.Scenes.Level = null;
             Player.Scenes.RegisterAll();
             Commands = new Player.Commands(Output);
         }
+
+        static string Root([CallerFilePath] string file = "") => Path.GetDirectoryName(Path.GetDirectoryName(file));
 
         /// Runs typed commands as the player reads them.
         protected void Play(params string[] lines) { foreach (var l in lines) Commands.Run(l); }

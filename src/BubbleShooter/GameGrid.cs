@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using TileData = ObviNorTwo.TileData;
 
 namespace BubbleShooter
 {
@@ -60,7 +61,7 @@ namespace BubbleShooter
                     Tile newBallCell = new Tile();
 
                     newBallCell.X = x;
-                    newBallCell.X = y;
+                    newBallCell.Y = y;
 
                     newBallCell.LocalPositionInParent = BallsParent.InverseTransformPoint(GetBallFirstPosition(x, y));
 

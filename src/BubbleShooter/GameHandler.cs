@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using SimpleJSON;
 using UnityEngine;
+using TileData = ObviNorTwo.TileData;
 
 
 namespace BubbleShooter
@@ -79,12 +80,14 @@ namespace BubbleShooter
 
 
             ReadLevelJson();
+            UpdateMovesUI();
 
             // Grid, player, movement and GUI are created after the level is read, since the grid
-            // uses the TileDatas set there.
+            // uses the TileDatas set there. The player's first balls take colours from the tiles
+            // below the screen top, which GridMovement caches.
             GameGrid.instance.Create();
-            PlayerHandler.instance.Create();
             GridMovement.instance.Create();
+            PlayerHandler.instance.Create();
             GameGui.instance.Create();
            
 
@@ -105,8 +108,6 @@ namespace BubbleShooter
 
         public void ReadLevelJson(string leveljson = "null")
         {
-            FileLevel = 10;
-
             leveljson = SaveAndReadFromFile.ReadFile(FileLevel, Application.dataPath + "/JsonBubbles/", string.Empty);
 
             // When the read result is the text "null", LevelJson is not replaced and the earlier
@@ -262,7 +263,7 @@ namespace BubbleShooter
                         if (tile.BallsInTile[j].GetIsPassThrough())
                             continue;
 
-                        if (tile.BallsInTile[j].GetChangeDirection() != BallMotionSpiral.MotionSpiralType.NONE)
+                        if (tile.BallsInTile[j].GetChangeDirection() != BallBaseLogic.ChangeDirectionType.NON)
                             continue;
 
 
@@ -449,7 +450,7 @@ namespace BubbleShooter
 
 
 
-            GameOverPanel.instnace.SetUp(true, didReachTopLevel, 0, 0);
+            GameOverPanel.instnace.SetUp(true, didReachTopLevel, ScoreMade, MovesUsed);
         }
 
         public void OnMoreMoves(int amount)
@@ -462,7 +463,7 @@ namespace BubbleShooter
 
         public void OnDidntGetMoreMoves()
         {
-            GameOverPanel.instnace.SetUp(false, false, 0, 0);
+            GameOverPanel.instnace.SetUp(false, false, ScoreMade, MovesUsed);
         }
 
         /// <summary>

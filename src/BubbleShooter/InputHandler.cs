@@ -249,7 +249,7 @@ namespace BubbleShooter
                         CalcRay(hit.point, direction, null, setActiveAtEnd, data);
                     }
                     //if not empty and can switch
-                    else if (hittedBall.logicBase.GetChangeDirection() != BallBaseLogic.ChangeDirection.NONE)
+                    else if (hittedBall.logicBase.GetChangeDirection() != BallBaseLogic.ChangeDirectionType.NON)
                     {
                         setActive = hit.collider.gameObject;
                         setActive.SetActive(false);

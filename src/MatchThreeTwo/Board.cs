@@ -1129,7 +1129,7 @@ namespace MatchThreeTwo
         /// Matches by color only for cube-like types, so front obstacles are excluded. Objects
         /// marked for this hitter are included whatever their color.
         /// </summary>
-        public List<Tile> GetTilesOfColor(PlayObjectBaseLogic.PlayObjectColor color, PlayObjectBaseLogic hitter)
+        public List<Tile> GetTilesOfColor(PlayObjectBaseLogic.PlayObjectColor color, PlayObjectBaseLogic hitter = null)
         {
             List<Tile> tilesOfColor = new List<Tile>();
             for (int x = 0; x < BoardTiles.Count; x++)

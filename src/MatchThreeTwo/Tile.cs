@@ -356,7 +356,7 @@ namespace MatchThreeTwo
         /// When the user clicks, any object that blocks touch makes the whole cell untouchable.
         /// Walls are never touchable, and otherwise the first touchable object in list order wins.
         /// </summary>
-        public PlayObjectBaseLogic GetTouchableObject(bool userClicked)
+        public PlayObjectBaseLogic GetTouchableObject(bool userClicked = false)
         {
             for (int i = 0; i < ObjectsInTile.Count; i++)
             {

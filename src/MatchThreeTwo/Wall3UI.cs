@@ -17,7 +17,7 @@ namespace MatchThreeTwo{
 		public override void Init(){
 			// SubType is 1-based, so SubType 1 takes DynamiteSprites[0]; a SubType of 0 or above
 			// the array length throws.
-			var itemSprite = this.DynamiteSprites[this.objectLogic.SubType-1];
+			var itemSprite = this.DynamiteSprites[(int)this.objectLogic.SubType-1];
 			this.DynamiteSprite.sprite = itemSprite;
 			// One above the dynamite sprite so the counter is never hidden behind it.
 			this.Text.GetComponent<Renderer>().sortingOrder = DynamiteSprite.sortingOrder + 1;
@@ -57,7 +57,7 @@ namespace MatchThreeTwo{
 
 			//create dummy copy
 			var copy = new GameObject();
-			var sprite = ReferanceHandler.instance.Items[incomingObjectLogic.SubType-1];
+			var sprite = ReferanceHandler.instance.Items[(int)incomingObjectLogic.SubType-1];
 			copy.transform.SetParent(effect.transform);
 			// Multiplied by the canvas scale so the copy matches the on-board piece size in world
 			// space.

@@ -942,7 +942,7 @@ namespace ObviNorTwo
 		/// <summary>
 		/// Returns every cell of columns x-offset..x+offset, skipping columns off the board.
 		/// </summary>
-		public List<Tile> GetRowX(int x, int offset)
+		public List<Tile> GetRowX(int x, int offset = 0)
 		{
 			List<Tile> tiles = new List<Tile>();
 			for (int i = -offset; i <= offset; i++)
@@ -965,7 +965,7 @@ namespace ObviNorTwo
 		/// Bounds are checked against column 0's length, which assumes every column has the same
 		/// height.
 		/// </summary>
-		public List<Tile> GetRowY(int y, int offset)
+		public List<Tile> GetRowY(int y, int offset = 0)
 		{
 			List<Tile> tiles = new List<Tile>();
 			for (int i = 0; i < this.BoardTiles.Count; i++)
@@ -1003,7 +1003,7 @@ namespace ObviNorTwo
 			return tiles;
 		}
 
-		public List<Tile> GetTilesOfColor(PlayObjectBaseLogic.PlayObjectColor color, PlayObjectBaseLogic hitter)
+		public List<Tile> GetTilesOfColor(PlayObjectBaseLogic.PlayObjectColor color, PlayObjectBaseLogic hitter = null)
 		{
 			List<Tile> tiles = new List<Tile>();
 			for (int i = 0; i < this.BoardTiles.Count; i++)

@@ -85,6 +85,12 @@ namespace UnityEngine
         }
     }
 
+    public static class SystemInfo
+    {
+        /// A stable id of this machine (the engine's device id).
+        public static string deviceUniqueIdentifier => Environment.MachineName;
+    }
+
     public static class Debug
     {
         public static void Log(object message) => Engine.LogHandler(message?.ToString());

@@ -1,0 +1,47 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace BubbleShooter
+{
+    /// <summary>
+    /// The end of a level in any of the three games: won or lost, the score, and the way back to
+    /// the running game's map.
+    /// </summary>
+    public class GameOverPanel : MenuPanel, IManageStart
+    {
+        public static GameOverPanel instnace;
+        public Text TitleText;
+        public Text ScoreText;
+        public GameObject Reward;
+
+        public int Priority()
+        {
+            return 0;
+        }
+
+        public void ManageStart()
+        {
+            instnace = this;
+        }
+
+        public void SetUp(GameOverData data)
+        {
+            SetUp(data.win, data.reward, data.score, data.movesUsed);
+        }
+
+        public void SetUp(bool win, bool reward, int score, int movesUsed)
+        {
+            TitleText.text = win ? "Level complete" : "Level failed";
+            ScoreText.text = score.ToString();
+            Reward.SetActive(reward);
+            Show();
+        }
+
+        public void ContinueOnClick()
+        {
+            LevelsMapData.BeforeSceneChange();
+            SceneManager.LoadScene(OverRideEvents.instance.GetMapSceneName());
+        }
+    }
+}
