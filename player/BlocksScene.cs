@@ -148,6 +148,8 @@ namespace Player
             noMoves.PriceText = SceneKit.Text("PriceText", noMoves.transform);
             SceneKit.Button("BuyMovesButton", noMoves.transform, noMoves.BuyMovesOnClick);
             SceneKit.Button("GiveUpButton", noMoves.transform, noMoves.GiveUpOnClick);
+            noMoves.MoreMoves.AddListener(handler.OnMoreMoves);
+            noMoves.Lost.AddListener(handler.OnGameLose);
 
             var objectives = SceneKit.Obj("UIStartObjectivesPanel", canvas, false).AddComponent<ObviNor.UIStartObjectivesPanel>();
             SceneKit.Button("CloseObjectivesButton", objectives.transform, objectives.Close);

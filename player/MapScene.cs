@@ -34,7 +34,8 @@ namespace Player
             managers.AddComponent<CrossPromotion>();
             managers.AddComponent<CrossPromotionAd>();
             managers.AddComponent<ContactUsHandler>();
-            SceneKit.Obj("AdsManager").AddComponent<AdsManager>();
+            // AdsManager outlives the scene (DontDestroyOnLoad), so it is made once, as by a scene loaded once.
+            if (UnityEngine.Object.FindObjectOfType<AdsManager>() == null) SceneKit.Obj("AdsManager").AddComponent<AdsManager>();
 
             var canvasGo = SceneKit.Obj("Canvas", rect: true);
             canvasGo.AddComponent<Canvas>();
@@ -170,12 +171,15 @@ namespace Player
             map.DailyPrizeButton = Corner("DailyPrizeButton", canvas, daily.DailyRewardButtonOnClick);
             map.SpecialOffer = Corner("SpecialOffer", canvas, null);
             map.MapRateUsButton = Corner("MapRateUsButton", canvas, null);
-            map.BottomLeftSideRects = new[] { (RectTransform)map.DailyPrizeButton.transform, (RectTransform)map.SpecialOffer.transform, (RectTransform)map.MapRateUsButton.transform };
+            map.BonusLevelsEventButton = Corner("BonusLevelsEventButton", canvas, BonusEventHandler.OnClickedEventButton);
+            map.BottomLeftSideRects = new[] { (RectTransform)map.DailyPrizeButton.transform, (RectTransform)map.SpecialOffer.transform, (RectTransform)map.MapRateUsButton.transform, (RectTransform)map.BonusLevelsEventButton.transform };
 
             map.BottomRightSideRects = new[]
             {
-                (RectTransform)Corner("LevelsChestButton", canvas, EventChestLevels.OnClickedEventButton).transform,
-                (RectTransform)Corner("StarsChestButton", canvas, EventChestStars.OnClickedEventButton).transform,
+                Chest("LevelsChestButton", canvas, "Levels Chest", EventChestLevels.GetProgressButtonString,
+                    () => PlayerPrefs.GetInt("mlc") / (30f * (EventChestLevels.GetCollectedProgress() + 1)), EventChestLevels.OnClickedEventButton),
+                Chest("StarsChestButton", canvas, "Stars Chest", EventChestStars.GetProgressButtonString,
+                    () => EventChestStars.GetProgress() / (float)EventChestStars.needToCollect, EventChestStars.OnClickedEventButton),
             };
 
             SceneKit.Activate();
@@ -199,6 +203,20 @@ namespace Player
             var b = SceneKit.Button(name, canvas, onClick);
             ((RectTransform)b.transform).sizeDelta = new Vector2(100, 100);
             return b.gameObject;
+        }
+
+        // A chest button labelled with its progress text; it opens CountEventPanel on the chest's
+        // progress, whose collect button opens the chest once its threshold is reached.
+        static RectTransform Chest(string name, Transform canvas, string title, Func<string> progress, Func<float> fill, Action open)
+        {
+            Text label = null;
+            var button = Corner(name, canvas, () => CountEventPanel.instance.SetUp(new CountEventPanelData
+            {
+                title = title, description = progress(), barFillPrecent = fill(), canCollect = fill() >= 1,
+                icons = new Sprite[3], iconsTexts = new string[3], OnCollect = () => { open(); label.text = progress(); },
+            }));
+            label = SceneKit.Text(name + "Text", button.transform, progress());
+            return (RectTransform)button.transform;
         }
 
         static void Wire(object target, string field, object value) =>

@@ -16,6 +16,7 @@ namespace Player
             ["Empty"] = () => { SceneKit.Camera(); SceneKit.Activate(); },
 // left out: ["GameObviNorTwo"] = BuildBlocks,
             ["Map"] = BuildMap,
+            ["TreeEvent"] = BuildTreeEvent,
             ["BloackBlastLevelBuilder"] = BuildBlockLevelBuilder,
         };
 

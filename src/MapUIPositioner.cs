@@ -32,6 +32,9 @@ public class MapUIPositioner : MonoBehaviour
     void Awake()
     {
         instance = this;
+        // The map starts here: count the map shows ("msc") and check the map ad cadence.
+        PlayerPrefs.SetInt("msc", PlayerPrefs.GetInt("msc") + 1);
+        AdsManager.CheckShowAdMap();
     }
 
     public void Start()

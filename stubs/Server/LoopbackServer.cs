@@ -54,16 +54,20 @@ namespace Server
             {
                 HttpListenerContext context;
                 try { context = listener.GetContext(); } catch (Exception) { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                var form = body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2))
-                    .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : "");
-                string reply;
-                lock (this) reply = Answer(context.Request.Url.AbsolutePath, form);
-                if (reply == null) context.Response.StatusCode = 404;
-                var bytes = Encoding.UTF8.GetBytes(reply ?? "");
-                context.Response.ContentType = "text/plain; charset=utf-8";
-                context.Response.OutputStream.Write(bytes);
-                context.Response.Close();
+                try
+                {
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    var form = body.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2))
+                        .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : "");
+                    string reply;
+                    lock (this) reply = Answer(context.Request.Url.AbsolutePath, form);
+                    if (reply == null) context.Response.StatusCode = 404;
+                    var bytes = Encoding.UTF8.GetBytes(reply ?? "");
+                    context.Response.ContentType = "text/plain; charset=utf-8";
+                    context.Response.OutputStream.Write(bytes);
+                    context.Response.Close();
+                }
+                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { }    // stopped while answering
             }
         }
 
