@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using ChartboostSDK;
@@ -13,15 +15,15 @@ namespace Tests
     // The map's contact us (against an in-process loopback server), ads, purchases and event chests.
     public class MapJobsTests : GameTest, IDisposable
     {
-        const int Port = 18097;
+        readonly int port = FreePort();
         readonly string serverData = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N") + ".json");
         readonly Server.LoopbackServer server = new Server.LoopbackServer();
 
         public MapJobsTests()
         {
-            Environment.SetEnvironmentVariable("GAME_HOSTS", "api.example=127.0.0.1:" + Port);
-            server.Start(Port, serverData);
-            // A fresh app has a fresh ad SDK, without the handlers of earlier tests' AdsManagers.
+            Environment.SetEnvironmentVariable("GAME_HOSTS", "api.example=127.0.0.1:" + port);
+            server.Start(port, serverData);
+            // A fresh app: an ad SDK without earlier tests' AdsManagers as handlers, no cached lives stamp.
             typeof(Chartboost).GetField("didCompleteRewardedVideo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(LivesManager).GetField("dirty", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
         }
@@ -31,6 +33,15 @@ namespace Tests
             server.Stop();
             File.Delete(serverData);
             Dispose();
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return free;
         }
 
         static string TextOf(string name) => GameObject.Find(name).GetComponent<Text>().text;
@@ -94,7 +105,7 @@ namespace Tests
             PlayerPrefs.SetInt("contussnd", 1);
             Play("scene Map");
             WaitFor(() => ContactUsHandler.instance.IsInvoking("GetData"));
-            server.Start(Port, serverData);
+            server.Start(port, serverData);
             Server.LoopbackServer.WriteReply(serverData, Aid, "We are on it", "");
             Play("wait 30");
             WaitFor(() => ContactUsHandler.instance.msg != "");

@@ -6,7 +6,8 @@ namespace ObviNorTwo
 {
     /// <summary>
     /// The look of one piece: a sprite under the board, named after its logic's type and colour,
-    /// and the moves it plays. An animation that holds a counter releases it when it ends.
+    /// and the moves it plays. An animation that holds a counter releases it when it ends, or when
+    /// the piece is destroyed before that.
     /// </summary>
     public class PlayObjectBaseUI : MonoBehaviour
     {
@@ -15,6 +16,7 @@ namespace ObviNorTwo
         public int MoveDownIndexCounter;
         public SpriteRenderer Renderer;
         Vector3 baseScale = Vector3.one;
+        List<CounterByReferance> held = new List<CounterByReferance>();
 
         public void OnCreate(PlayObjectBaseLogic logic)
         {
@@ -88,7 +90,7 @@ namespace ObviNorTwo
                 if (normalize < 1)
                     yield return null;
             }
-            counter.counter--;
+            Release(counter);
         }
 
         public void PopIn(CounterByReferance counter)
@@ -111,7 +113,7 @@ namespace ObviNorTwo
                 yield return null;
             }
             transform.localPosition = start;
-            counter.counter--;
+            Release(counter);
         }
 
         /// <summary>
@@ -139,7 +141,7 @@ namespace ObviNorTwo
                 transform.localScale = Vector3.Lerp(from, to, normalize);
                 yield return null;
             }
-            counter.counter--;
+            Release(counter);
         }
 
         void Play(IEnumerator animation, CounterByReferance counter)
@@ -147,7 +149,20 @@ namespace ObviNorTwo
             if (!gameObject.activeInHierarchy)
                 return;
             counter.counter++;
+            held.Add(counter);
             StartCoroutine(animation);
+        }
+
+        void Release(CounterByReferance counter)
+        {
+            held.Remove(counter);
+            counter.counter--;
+        }
+
+        void OnDestroy()
+        {
+            foreach (CounterByReferance counter in held)
+                counter.counter--;
         }
     }
 

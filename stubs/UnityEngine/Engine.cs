@@ -32,7 +32,7 @@ namespace UnityEngine
         /// Forgets every object, coroutine and timer and sets the clock to zero; scene builders stay.
         public static void Reset()
         {
-            foreach (var g in objects) g.destroyed = true;
+            foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             pendingScene = null; QuitRequested = false; CurrentScene = "";
             Time.Reset(); Input.Reset();
@@ -57,6 +57,7 @@ namespace UnityEngine
             var behaviours = ActiveBehaviours().ToList();
             foreach (var b in behaviours) if (!b.started && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
             foreach (var b in behaviours) if (b.isActiveAndEnabled) Call(b, "Update");
+            AwaitRequests();
             RunCoroutines(c => c.waitingOn == NextFrame && Time.frameCount >= c.resumeAt
                 || c.waitingOn is WaitForSeconds && Time.time >= c.resumeAt
                 || c.waitingOn is AsyncOperation op && op.isDone
@@ -221,6 +222,15 @@ namespace UnityEngine
             }
             catch (Exception ex) { Debug.LogException(ex); }
             co.done = true;
+        }
+
+        // The simulated clock does not run ahead of a web request: a frame waits (up to 20 s) for the
+        // requests that coroutines wait on, as if the network answered within the frame.
+        static void AwaitRequests()
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (coroutines.Any(c => !c.done && !c.stopped && c.waitingOn is AsyncOperation op && !op.isDone) && DateTime.UtcNow < until)
+                System.Threading.Thread.Sleep(1);
         }
 
         static void RunCoroutines(Func<Coroutine, bool> ready)
