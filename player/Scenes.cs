@@ -14,7 +14,8 @@ namespace Player
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
         {
             ["Empty"] = () => { SceneKit.Camera(); SceneKit.Activate(); },
-// left out: ["GameObviNorTwo"] = BuildBlocks,
+            ["GameObviNorTwo"] = BuildBlocks,
+            ["Match"] = BuildMatch,
             ["Map"] = BuildMap,
             ["TreeEvent"] = BuildTreeEvent,
             ["BloackBlastLevelBuilder"] = BuildBlockLevelBuilder,

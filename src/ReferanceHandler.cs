@@ -57,6 +57,10 @@ public class ReferanceHandler : MonoBehaviour
 	public GameObject BoostsNearEffect;
 	public GameObject EndGameBoostCreationEffect;
 	public GameObject EndGameBoostTrailEffect;
+
+	// The match-3's wall: its blast and the items that fly into its counter, by colour.
+	public GameObject BombExplodeParticle;
+	public Sprite[] Items;
 	
 	void Awake()
 	{

@@ -1,11 +1,13 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace ObviNorTwo
 {
     /// <summary>
-    /// What the shell asks of the block game: the moves and file level of the level in play. Its
-    /// levels are the files Assets/JsonObviNorTwo/FILELEVEL.json.
+    /// What the shell asks of the block game: the moves and file level of the level in play, and
+    /// StartGamePanel's play button when this game is selected. Its levels are the files
+    /// Assets/JsonObviNorTwo/FILELEVEL.json.
     /// </summary>
     public class ObviNorTwoOverRideEvents : OverRideEvents
     {
@@ -17,6 +19,25 @@ namespace ObviNorTwo
         public override int GetHandlerFileLevel()
         {
             return GameHandler.FileLevel;
+        }
+
+        /// <summary>
+        /// Plays the panel's level with the start boosts chosen on it (each used once).
+        /// </summary>
+        public void PlayOnClick()
+        {
+            StartGamePanel panel = StartGamePanel.instance;
+            SetLevel(panel.LevelNumber, panel.FileLevel, new StartGameBoostData { A = Use(panel.Boosts[0]), B = Use(panel.Boosts[1]), C = Use(panel.Boosts[2]) });
+            LevelsMapData.BeforeSceneChange();
+            SceneManager.LoadScene(GetGameSceneName());
+        }
+
+        static int Use(StartGameBoostParent boost)
+        {
+            if (!boost.IsActive())
+                return 0;
+            boost.OnUse();
+            return 1;
         }
 
         /// <summary>
