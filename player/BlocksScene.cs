@@ -111,13 +111,15 @@ namespace Player
             }
             SceneKit.Image("Finger", top.transform, active: false).gameObject.AddComponent<FingerScript>();
 
-            // The boosters' bar, and the button that speeds up the end of a won level.
+            // The boosters' bar, the button that speeds up the end of a won level, and the way back to
+            // the level builder.
             for (int i = 1; i <= 3; i++)
             {
                 int id = i;
                 SceneKit.Button(game.BoostNames[i - 1] + "Button", canvas, () => boosts.OnClickBoost(id)).transform.localPosition = new Vector3(i * 1.5f - 3, -6.5f, 0);
             }
             handler.TapToSkipEndGameBoostButton = SceneKit.Button("TapToSkipButton", canvas, handler.TapToSkipEndGameBoostOnClick, false).gameObject;
+            SceneKit.Button("BackToEditorButton", canvas, handler.BackToEditor).transform.localPosition = new Vector3(-3.5f, 7.5f, 0);
             var message = SceneKit.Obj("BeforeBoostsMessage", canvas, false);
             handler.BeforeBoostsMessagePanel = message.AddComponent<ObviNor.BeforeBoostsMessage>();
             SceneKit.Text("BonusText", message.transform, "Bonus!");

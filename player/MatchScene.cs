@@ -49,7 +49,6 @@ namespace Player
             SceneKit.Obj("Objectives").AddComponent<LevelObjectives>();
 
             // The top panel that TopPanel.Activate finds by name under "Canvas".
-
             var top = SceneKit.Obj("TopPanel_1", canvas.transform, new Vector3(0, 6.5f, 0), false).AddComponent<TopPanel>();
             for (int i = 1; i <= 3; i++)
                 SceneKit.Image("Star" + i, top.transform, "star").transform.localPosition = new Vector3(-2 + i, 1, 0);
@@ -104,10 +103,11 @@ namespace Player
             game.TapToSkipEndGameBoostButton = SceneKit.Button("TapToSkip", canvas.transform, game.TapToSkipEndGameBoostOnClick, false).gameObject;
             SceneKit.Obj("TouchListener").AddComponent<TouchListener>();
             var boosts = SceneKit.Obj("Boosts").AddComponent<BoostsHandler>();
+            string[] boostButtons = { "BrushButton", "HammerButton", "WandButton" };
             for (int i = 1; i <= 3; i++)
             {
                 int id = i;
-                SceneKit.Button("Boost" + "ABC"[i - 1], canvas.transform, () => boosts.OnClickBoost(id)).transform.localPosition = new Vector3(-3 + 2 * i, -6.5f, 0);
+                SceneKit.Button(boostButtons[i - 1], canvas.transform, () => boosts.OnClickBoost(id)).transform.localPosition = new Vector3(-4 + 2 * i, -6.5f, 0);
             }
 
             // Panels, switched off until shown; the managers come last so the panels they start

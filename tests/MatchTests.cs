@@ -141,8 +141,18 @@ namespace Tests
         [Fact]
         public void StartBoostsAppearAndAnInGameBoostStrikesTheChosenTile()
         {
-            MatchThreeTwoOverRideEvents.SetLevel(5, 5, new StartGameBoostData() { A = 1, B = 1, C = 1 });
-            Play("scene Match", "wait 2.5");
+            // The map with this game selected: its StartGamePanel, the three start boosts owned and picked.
+            for (int i = 1; i <= 3; i++) PlayerPrefs.SetInt(Keys.StartGameBoost + i, 1);
+            Play("scene Map");
+            var game = GameObject.Find("Managers").AddComponent<MatchThreeTwoOverRideEvents>();
+            game.GameSceneName = "Match";
+            game.BoostPNames = new[] { "Missile", "Bomb", "Switch" };
+            ProjectSelector.instance.CurrentGameType = ProjectSelector.GameType.MatchThreeTwo;
+            StartGamePanel.instance.SetUp(5, 5);
+            Play("wait 0.5", "click StartBoost1", "click StartBoost2", "click StartBoost3");
+            game.PlayOnClick();
+            Play("wait 2.5");
+            Assert.Equal(0, PlayerPrefs.GetInt(Keys.StartGameBoost + 3));
             var types = Board.instance.BoardTiles.SelectMany(c => c).Select(t => t.GetMainObject().MainType).ToList();
             Assert.Contains(types, t => t == Type.MISSLE_HORIZONTAL || t == Type.MISSLE_VERTICAL);
             Assert.Contains(Type.BOMB, types);
@@ -150,7 +160,7 @@ namespace Tests
             Assert.True(Game.gameOverData.startedWithBooster);
             PlayerPrefs.SetInt("boost2", 1);
             var piece = Piece(0, 4);
-            Play("click BoostB", "tap -4 0", "wait 0.5");
+            Play("click HammerButton", "tap -4 0", "wait 0.5");
             Assert.NotSame(piece, Piece(0, 4));
             Assert.Equal(0, PlayerPrefs.GetInt("boost2"));
             Assert.Equal(0, Game.MovesUsed);

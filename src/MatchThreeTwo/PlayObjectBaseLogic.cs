@@ -68,7 +68,7 @@ namespace MatchThreeTwo
         public virtual bool CanBeUsedForShapesMatch() { return false; }
         public virtual bool GetIsFallDown() { return false; }
         public virtual bool GetIsBlockFallDown() { return false; }
-        public virtual bool GetIsFallDownVerticalOnly() { return false; }
+        public bool GetIsFallDownVerticalOnly() { return false; }
         public virtual bool GetIsBlockTileTouch() { return false; }
         public virtual bool GetCanBeTouched() { return false; }
         public virtual bool GetCanBeHitByNeighbor() { return true; }
@@ -78,12 +78,12 @@ namespace MatchThreeTwo
         public virtual float GetUIHitDelay(Tile tile, List<Tile> hitableTiles) { return 0; }
         public virtual List<Tile> GetHitableTiles() { return new List<Tile>(); }
         public virtual void PreOnHit(HitTreeData data, CounterByReferance counter) { }
-        public virtual void OnCantClick(CounterByReferance counter) { }
-        public virtual void OnChangeCubeSign(int nearMatchColorsCount) { }
+        public void OnCantClick(CounterByReferance counter) { }
+        public void OnChangeCubeSign(int nearMatchColorsCount) { }
         public virtual void OnMoveDownFinish() { }
 
         /// <summary>SAME_COLOR pieces take only hits that come from a piece of their colour.</summary>
-        public virtual bool GetCanBeHit(HitTreeData data)
+        public bool GetCanBeHit(HitTreeData data)
         {
             if (GetCanBeHitType() == CanBeHitTypes.NON)
                 return false;

@@ -72,7 +72,7 @@ namespace ObviNorTwo
             SubType = subType;
         }
 
-        public virtual void SetTile(Tile tile)
+        public void SetTile(Tile tile)
         {
             if (CurrentTile != null)
                 CurrentTile.OnPlayObjectExit(this);
@@ -97,7 +97,7 @@ namespace ObviNorTwo
         {
         }
 
-        public virtual PlayObjectBaseUI CreatePlayObjectUI()
+        public PlayObjectBaseUI CreatePlayObjectUI()
         {
             ui = UnityEngine.Object.Instantiate(GraphicHelper.instance.PlayObjectPrefab, Board.instance.BoardParent).GetComponent<PlayObjectBaseUI>();
             return ui;
@@ -127,7 +127,7 @@ namespace ObviNorTwo
         public virtual CanBeHitTypes GetCanBeHitType() { return CanBeHitTypes.ALL; }
         // Of the pieces on a cell, those with the highest priority take a hit first.
         public virtual int GetDestroyPriority() { return 1; }
-        public virtual int GetSpreadPriority() { return 1; }
+        public int GetSpreadPriority() { return 1; }
 
         public virtual bool GetCanBeHit(HitTreeData data)
         {
@@ -169,7 +169,7 @@ namespace ObviNorTwo
             hitTiles.Add(tile);
         }
 
-        public virtual void PreOnHit(HitTreeData data, CounterByReferance counter)
+        public void PreOnHit(HitTreeData data, CounterByReferance counter)
         {
         }
 
@@ -226,7 +226,7 @@ namespace ObviNorTwo
                 CurrentTile.OnPlayObjectExit(this);
         }
 
-        public virtual void OnCantClick(CounterByReferance counter)
+        public void OnCantClick(CounterByReferance counter)
         {
             if (ui != null)
                 ui.Shake(counter);
@@ -243,7 +243,7 @@ namespace ObviNorTwo
         public void OnBoostCombineEffect(bool isClickedTile)
         {
             if (ui != null)
-                ui.CombineTo(BoostCombineEffect.instance.TileClicked.GetPosition(), isClickedTile);
+                ui.CombineTo(BoostCombineEffect.instance.TileClicked.GetPosition());
         }
 
         public void OnShowCreationEffect(CounterByReferance counter)

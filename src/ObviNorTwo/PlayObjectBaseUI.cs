@@ -119,7 +119,7 @@ namespace ObviNorTwo
         /// <summary>
         /// A boost of a combo flies to the tapped cell, grows and fades there.
         /// </summary>
-        public void CombineTo(Vector3 worldPosition, bool isClickedTile)
+        public void CombineTo(Vector3 worldPosition)
         {
             CounterByReferance counter = new CounterByReferance();
             MoveTo(worldPosition, counter);
