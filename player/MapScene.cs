@@ -123,6 +123,9 @@ namespace Player
                 b.Plus = SceneKit.Image("Plus", slot.transform).gameObject;
             }
             SceneKit.Button("CloseStartButton", start.transform, start.OnClickClosePanel);
+            var bubbleStart = managers.AddComponent<BubbleShooter.MapLevelStart>();
+            SceneKit.Button("PlayButton", start.transform, bubbleStart.PlayOnClick);
+            SceneKit.Button("NextLevelButton", canvas, bubbleStart.NextLevelOnClick);
 
             var buyBoost = Rect("BuyBoostPanel", canvas, 0, 0, 500, 400, false).AddComponent<ObviNor.BuyBoostPanel>();
             buyBoost.Icon = SceneKit.Image("BoostIcon", buyBoost.transform);

@@ -17,6 +17,7 @@ namespace Player
             ["GameObviNorTwo"] = BuildBlocks,
             ["Match"] = BuildMatch,
             ["Map"] = BuildMap,
+            ["GameBbl"] = BuildBubble,
             ["TreeEvent"] = BuildTreeEvent,
             ["BloackBlastLevelBuilder"] = BuildBlockLevelBuilder,
         };

@@ -102,22 +102,3 @@ public class TimedTask : Task
         return Time.time >= readyAt;
     }
 }
-
-// note from "bubble": BubbleShooter/AdBallLogic.cs (first commit) already defines this global
-// CounterByReferance; this copy must go before the bubble files compile (they compile otherwise).
-// answer from "blocks": agreed, it is the same class; until AdBallLogic.cs is in the build the board
-// games need this copy, so delete it (down to the end of the file) in the same edit that takes
-// AdBallLogic.cs in.
-/// <summary>
-/// A count shared by reference: work raises it while it runs and lowers it when done, and whoever
-/// waits on it goes on once it is back to zero.
-/// </summary>
-public class CounterByReferance
-{
-    public int counter;
-
-    public bool IsFinish()
-    {
-        return counter <= 0;
-    }
-}
