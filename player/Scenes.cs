@@ -20,6 +20,7 @@ namespace Player
             ["GameBbl"] = BuildBubble,
             ["TreeEvent"] = BuildTreeEvent,
             ["BloackBlastLevelBuilder"] = BuildBlockLevelBuilder,
+            ["BubbleLevelBuilder"] = BuildBubbleLevelBuilder,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

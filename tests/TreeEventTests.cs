@@ -41,6 +41,14 @@ namespace Tests
             File.WriteAllText(file, settings.ToJsonString());
         }
 
+        // The event's levels become copies of shipped level 1, which one shot up the middle wins.
+        void ShipEventLevelsAsLevelOne()
+        {
+            var levels = Path.Combine(assets, "JsonBubbles");
+            foreach (int file in Enumerable.Range(1, 5).Select(i => Level(i).FileLevel).Where(f => f != 1))
+                File.Copy(Path.Combine(levels, "1.json"), Path.Combine(levels, file + ".json"), true);
+        }
+
         static bool Shown(string name) => GameObject.Find(name) != null;
         static string TextOf(string name) => GameObject.Find(name).GetComponent<Text>().text;
         static EventLevelButton Level(int slot) => GameObject.Find("EventLevel" + slot).GetComponent<EventLevelButton>();
@@ -66,38 +74,28 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSameEventKeepsItsProgressPrizesAndLevels()
-        {
-            EventAt(100);
-            PlayerPrefs.SetInt("TreeEventPiL", 1);
-            PlayerPrefs.SetInt("TreeEventPi", 1);
-            PlayerPrefs.SetInt("TreeEventPiC", 2);
-            PlayerPrefs.SetInt("mlcTREE_EVENT", 2);
-            PlayerPrefs.SetInt("lstaTREE_EVENT1", 3);
-            Play("scene Map", "click BonusLevelsEventButton", "wait 0.1");
-
-            Assert.Equal(2, PlayerPrefs.GetInt("TreeEventPiC"));
-            Assert.True(Level(1).GetComponent<Button>().interactable && Level(2).GetComponent<Button>().interactable);
-            Assert.Equal("EventLevelActive", Level(3).Background.sprite.name);
-            Assert.False(Level(4).GetComponent<Button>().interactable);
-            Assert.Equal(3, Level(1).Stars.Count(s => s.activeSelf));
-            var levels = Enumerable.Range(1, 5).Select(i => Level(i).FileLevel).ToArray();
-            Play("click ExitEventButton", "wait 0.1", "click BonusLevelsEventButton", "wait 0.1");
-            Assert.Equal(levels, Enumerable.Range(1, 5).Select(i => Level(i).FileLevel));
-        }
-
-        [Fact]
-        public void AfterTheFifthWinThePrizesAreGrantedOnceAndTheWinPanelShows()
+        public void AnEventLevelPlaysInTreeModeAndAfterTheFifthWinThePrizesAreGrantedOnce()
         {
             EventAt(100);
             PlayerPrefs.SetInt("TreeEventNSHOW", 1);
             PlayerPrefs.SetInt("cur", 20);
             Play("scene Map", "click BonusLevelsEventButton", "wait 0.1");
+            ShipEventLevelsAsLevelOne();
+            int file = Level(1).FileLevel;
+            Play("click EventLevel1", "wait 0.5", "click PlayButton", "wait 4");
+            Assert.Equal("GameBbl", UnityEngine.Engine.CurrentScene);
+            Assert.Equal(Common.EGAME_MODE.TREE_EVENT, Common.GAME_MODE);
+            Assert.Equal(file, BubbleShooter.GameHandler.FileLevel);
+            Assert.Equal(7, BubbleShooter.GameHandler.instance.MaxMoves);
+            Play("drag 0 0 0 2", "wait 3");
+            Assert.Equal("Level complete", TextOf("GameOverTitle"));
+
+            // The five wins as the board games record them (GameBbl's win keeps the bare keys).
+            PlayerPrefs.SetInt("mlcTREE_EVENT", 5);
             PlayerPrefs.SetInt("TreeEventPiA", 1);
             PlayerPrefs.SetInt("TreeEventPiB", 2);
             PlayerPrefs.SetInt("TreeEventPiC", 0);
-            PlayerPrefs.SetInt("mlcTREE_EVENT", 5);
-            Play("click ExitEventButton", "wait 0.1", "click BonusLevelsEventButton", "wait 0.1");
+            Play("click Continue", "wait 0.1", "click BonusLevelsEventButton", "wait 0.1");
 
             Assert.True(Shown("WinEventPanel"));
             Assert.Equal(new[] { "Hammer", "Disco", "5 Coins" }, new[] { 1, 2, 3 }.Select(i => TextOf("WinEventText" + i)));
@@ -133,6 +131,48 @@ namespace Tests
             Assert.Equal("Map", UnityEngine.Engine.CurrentScene);
             Assert.Equal(Common.EGAME_MODE.NORMAL, Common.GAME_MODE);
             Assert.False(Shown("BonusLevelsEventButton"));
+        }
+
+        [Fact]
+        public void ThePauseMenuOfAnEventLevelHidesRestartAndItsExitResetsTheEvent()
+        {
+            EventAt(100);
+            PlayerPrefs.SetInt("TreeEventNSHOW", 1);
+            PlayerPrefs.SetInt("TreeEventPiL", 1);
+            PlayerPrefs.SetInt("mlcTREE_EVENT", 2);
+            PlayerPrefs.SetInt("lstaTREE_EVENT1", 3);
+            Play("scene Map", "click BonusLevelsEventButton", "wait 0.1");
+            ShipEventLevelsAsLevelOne();
+            Play("click EventLevel3", "wait 0.5", "click PlayButton", "wait 4", "click Menu", "wait 0.5");
+
+            Assert.True(Shown("Exit"));
+            Assert.False(Shown("Restart"));
+            Play("click Exit", "wait 0.5", "click LoseHeart", "wait 0.1");
+            Assert.Equal("Map", UnityEngine.Engine.CurrentScene);
+            Assert.Equal(0, PlayerPrefs.GetInt("mlcTREE_EVENT") + PlayerPrefs.GetInt("lstaTREE_EVENT1"));
+            Play("click BonusLevelsEventButton", "wait 0.1");
+            Assert.Equal("EventLevelActive", Level(1).Background.sprite.name);
+        }
+
+        [Fact]
+        public void TheSameEventKeepsItsProgressPrizesAndLevels()
+        {
+            EventAt(100);
+            PlayerPrefs.SetInt("TreeEventPiL", 1);
+            PlayerPrefs.SetInt("TreeEventPi", 1);
+            PlayerPrefs.SetInt("TreeEventPiC", 2);
+            PlayerPrefs.SetInt("mlcTREE_EVENT", 2);
+            PlayerPrefs.SetInt("lstaTREE_EVENT1", 3);
+            Play("scene Map", "click BonusLevelsEventButton", "wait 0.1");
+
+            Assert.Equal(2, PlayerPrefs.GetInt("TreeEventPiC"));
+            Assert.True(Level(1).GetComponent<Button>().interactable && Level(2).GetComponent<Button>().interactable);
+            Assert.Equal("EventLevelActive", Level(3).Background.sprite.name);
+            Assert.False(Level(4).GetComponent<Button>().interactable);
+            Assert.Equal(3, Level(1).Stars.Count(s => s.activeSelf));
+            var levels = Enumerable.Range(1, 5).Select(i => Level(i).FileLevel).ToArray();
+            Play("click ExitEventButton", "wait 0.1", "click BonusLevelsEventButton", "wait 0.1");
+            Assert.Equal(levels, Enumerable.Range(1, 5).Select(i => Level(i).FileLevel));
         }
 
         [Fact]
