@@ -90,7 +90,8 @@ namespace Tests
             Play("drag 0 0 0 2", "wait 3");
             Assert.Equal("Level complete", TextOf("GameOverTitle"));
 
-            // The five wins as the board games record them (GameBbl's win keeps the bare keys).
+            // The win moves the event on, not the normal progress; the other four wins are written as the game records them.
+            Assert.Equal((1, 0), (PlayerPrefs.GetInt("mlcTREE_EVENT"), PlayerPrefs.GetInt("mlc")));
             PlayerPrefs.SetInt("mlcTREE_EVENT", 5);
             PlayerPrefs.SetInt("TreeEventPiA", 1);
             PlayerPrefs.SetInt("TreeEventPiB", 2);

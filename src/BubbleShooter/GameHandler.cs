@@ -428,25 +428,25 @@ namespace BubbleShooter
         {
             // The top-level key is raised only upward; reaching a new top on a level that is a
             // multiple of 3 is passed on to the game over panel.
-            int topLevel = PlayerPrefs.GetInt("mlc");
+            int topLevel = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
             bool didReachTopLevel = (LevelNumber % 3 == 0) && LevelNumber > topLevel;
             if (topLevel < LevelNumber)
-                PlayerPrefs.SetInt("mlc", LevelNumber);
+                PlayerPrefs.SetInt("mlc" + Common.GetCurrentGameModePrefix(), LevelNumber);
 
 
 
             //saves
-            int lastSavedStar = PlayerPrefs.GetInt("lsta" + LevelNumber);
-            int lastSavedScore = PlayerPrefs.GetInt("lsco" + LevelNumber);
+            int lastSavedStar = PlayerPrefs.GetInt("lsta" + Common.GetCurrentGameModePrefix() + LevelNumber);
+            int lastSavedScore = PlayerPrefs.GetInt("lsco" + Common.GetCurrentGameModePrefix() + LevelNumber);
 
 
             // Stars and score are saved per level and only when they beat the saved value.
             if (lastSavedStar < GetStarsCount())
-                PlayerPrefs.SetInt("lsta" + LevelNumber, GetStarsCount());
+                PlayerPrefs.SetInt("lsta" + Common.GetCurrentGameModePrefix() + LevelNumber, GetStarsCount());
 
 
             if (lastSavedScore < ScoreMade)
-                PlayerPrefs.SetInt("lsco" + LevelNumber, ScoreMade);
+                PlayerPrefs.SetInt("lsco" + Common.GetCurrentGameModePrefix() + LevelNumber, ScoreMade);
 
 
 
