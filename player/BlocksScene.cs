@@ -26,11 +26,7 @@ namespace Player
             var panels = managers.AddComponent<PanelController>();
             managers.AddComponent<Audio>().Sounds = new AudioClip[0];
             managers.AddComponent<AnalyticsHandler>();
-            managers.AddComponent<ProjectSelector>().CurrentGameType = ProjectSelector.GameType.ObviNorTwo;
-            var game = managers.AddComponent<ObviNorTwoOverRideEvents>();
-            game.GameSceneName = "GameObviNorTwo";
-            game.BoostNames = new[] { "Brush", "Hammer", "Wand" };
-            game.BoostPNames = new[] { "Missile", "Bomb", "Disco" };
+            var game = AddGame(managers, ProjectSelector.GameType.ObviNorTwo);
             managers.AddComponent<TasksManager>();
             managers.AddComponent<LevelObjectives>();
             var boosts = managers.AddComponent<BoostsHandler>();

@@ -108,9 +108,7 @@ namespace Player
         {
             Obj("Audio").AddComponent<Audio>();
             Obj("AdsManager").AddComponent<AdsManager>();
-            Obj("ProjectSelector").AddComponent<ProjectSelector>().CurrentGameType = ProjectSelector.GameType.BubbleShooter;
-            var events = Obj("OverRideEvents").AddComponent<OverRideEvents>();
-            events.GameSceneName = "GameBbl";
+            AddGame(Obj("OverRideEvents"), ProjectSelector.GameType.BubbleShooter);
 
             var pause = Panel<PauseGamePanel>("PausePanel", canvas);
             pause.DisableHintButtonText = Text("HintText", pause.transform);

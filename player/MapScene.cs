@@ -19,11 +19,7 @@ namespace Player
             var audio = managers.AddComponent<Audio>();
             audio.Sounds = new[] { Clip("Click"), Clip("GameWin"), Clip("Firework") };
             managers.AddComponent<AnalyticsHandler>();
-            managers.AddComponent<ProjectSelector>().CurrentGameType = ProjectSelector.GameType.BubbleShooter;
-            var game = managers.AddComponent<OverRideEvents>();
-            game.GameSceneName = "GameBbl";
-            game.BoostNames = new[] { "Brush", "Hammer", "Wand" };
-            game.BoostPNames = new[] { "Missile", "Bomb", "Disco" };
+            var game = AddGame(managers, Game);
             var refs = managers.AddComponent<ReferanceHandler>();
             refs.BottonBarBoostSprits = new[] { SceneKit.Sprite("Brush"), SceneKit.Sprite("Hammer"), SceneKit.Sprite("Wand") };
             refs.InGameBoostSprits = new[] { SceneKit.Sprite("Missile"), SceneKit.Sprite("Bomb"), SceneKit.Sprite("Disco") };
@@ -123,9 +119,8 @@ namespace Player
                 b.Plus = SceneKit.Image("Plus", slot.transform).gameObject;
             }
             SceneKit.Button("CloseStartButton", start.transform, start.OnClickClosePanel);
-            var bubbleStart = managers.AddComponent<BubbleShooter.MapLevelStart>();
-            SceneKit.Button("PlayButton", start.transform, bubbleStart.PlayOnClick);
-            SceneKit.Button("NextLevelButton", canvas, bubbleStart.NextLevelOnClick);
+            SceneKit.Button("PlayButton", start.transform, game.PlayOnClick);
+            SceneKit.Button("NextLevelButton", canvas, game.NextLevelOnClick);
 
             var buyBoost = Rect("BuyBoostPanel", canvas, 0, 0, 500, 400, false).AddComponent<ObviNor.BuyBoostPanel>();
             buyBoost.Icon = SceneKit.Image("BoostIcon", buyBoost.transform);

@@ -131,11 +131,7 @@ namespace Player
             var managers = SceneKit.Obj("Managers");
             managers.AddComponent<TasksManager>();
             managers.AddComponent<Audio>();
-            managers.AddComponent<ProjectSelector>().CurrentGameType = ProjectSelector.GameType.MatchThreeTwo;
-            var over = managers.AddComponent<MatchThreeTwoOverRideEvents>();
-            over.GameSceneName = "Match";
-            over.BoostNames = new[] { "Brush", "Hammer", "Wand" };
-            over.BoostPNames = new[] { "Missile", "Bomb", "Switch" };
+            var over = AddGame(managers, ProjectSelector.GameType.MatchThreeTwo);
             managers.AddComponent<PanelController>().PauseGame = pause;
             SceneKit.Activate();
         }

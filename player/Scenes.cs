@@ -23,7 +23,24 @@ namespace Player
             ["BubbleLevelBuilder"] = BuildBubbleLevelBuilder,
         };
 
+        /// Which game the app shell serves (ProjectSelector's choice): the game scene loaded last.
+        public static ProjectSelector.GameType Game = ProjectSelector.GameType.BubbleShooter;
+
         public static IEnumerable<string> Names => builders.Keys;
+
+        /// ProjectSelector and the game's OverRideEvents, on the given object; the game becomes the selected one.
+        static OverRideEvents AddGame(GameObject host, ProjectSelector.GameType game)
+        {
+            Game = game;
+            host.AddComponent<ProjectSelector>().CurrentGameType = game;
+            OverRideEvents events = game == ProjectSelector.GameType.ObviNorTwo ? host.AddComponent<ObviNorTwo.ObviNorTwoOverRideEvents>()
+                : game == ProjectSelector.GameType.MatchThreeTwo ? host.AddComponent<MatchThreeTwo.MatchThreeTwoOverRideEvents>()
+                : (OverRideEvents)host.AddComponent<BubbleShooter.BubbleOverRideEvents>();
+            events.GameSceneName = game == ProjectSelector.GameType.ObviNorTwo ? "GameObviNorTwo" : game == ProjectSelector.GameType.MatchThreeTwo ? "Match" : "GameBbl";
+            events.BoostNames = new[] { "Brush", "Hammer", "Wand" };
+            events.BoostPNames = new[] { "Missile", "Bomb", game == ProjectSelector.GameType.MatchThreeTwo ? "Switch" : "Disco" };
+            return events;
+        }
 
         public static void RegisterAll()
         {

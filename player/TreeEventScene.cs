@@ -14,11 +14,7 @@ namespace Player
             var managers = SceneKit.Obj("Managers");
             managers.AddComponent<PanelController>();
             managers.AddComponent<Audio>().Sounds = new[] { Clip("Click") };
-            managers.AddComponent<ProjectSelector>().CurrentGameType = ProjectSelector.GameType.BubbleShooter;
-            var game = managers.AddComponent<OverRideEvents>();
-            game.GameSceneName = "GameBbl";
-            game.BoostNames = new[] { "Brush", "Hammer", "Wand" };
-            game.BoostPNames = new[] { "Missile", "Bomb", "Disco" };
+            var game = AddGame(managers, Game);
             var refs = managers.AddComponent<ReferanceHandler>();
             refs.BottonBarBoostSprits = new[] { SceneKit.Sprite("Brush"), SceneKit.Sprite("Hammer"), SceneKit.Sprite("Wand") };
             refs.InGameBoostSprits = new[] { SceneKit.Sprite("Missile"), SceneKit.Sprite("Bomb"), SceneKit.Sprite("Disco") };
@@ -85,7 +81,7 @@ namespace Player
                 b.Plus = SceneKit.Image("Plus", slot.transform).gameObject;
             }
             SceneKit.Button("CloseStartButton", start.transform, start.OnClickClosePanel);
-            SceneKit.Button("PlayButton", start.transform, managers.AddComponent<BubbleShooter.MapLevelStart>().PlayOnClick);
+            SceneKit.Button("PlayButton", start.transform, game.PlayOnClick);
 
             var buyBoost = Rect("BuyBoostPanel", canvas, 0, 0, 500, 400, false).AddComponent<ObviNor.BuyBoostPanel>();
             buyBoost.Icon = SceneKit.Image("BoostIcon", buyBoost.transform);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// What the shell asks of the game it serves: its scene names, the level in play and its boosts
@@ -62,5 +63,40 @@ public class OverRideEvents : MonoBehaviour
     public string GetBoostPKey(int id)
     {
         return Keys.StartGameBoost + id;
+    }
+
+    /// <summary>
+    /// The map's next-level button: StartGamePanel for the level after the top one done.
+    /// </summary>
+    public void NextLevelOnClick()
+    {
+        int level = PlayerPrefs.GetInt("mlc") + 1;
+        Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
+        StartGamePanel.instance.SetUp(level, level);
+    }
+
+    /// <summary>
+    /// StartGamePanel's play button: the game's level fields from the panel, with the start
+    /// boosts chosen on it (each used once), then the game scene.
+    /// </summary>
+    public void PlayOnClick()
+    {
+        StartGamePanel panel = StartGamePanel.instance;
+        SetLevelFields(panel.LevelNumber, panel.FileLevel, new StartGameBoostData { A = Use(panel.Boosts[0]), B = Use(panel.Boosts[1]), C = Use(panel.Boosts[2]) });
+        LevelsMapData.BeforeSceneChange();
+        SceneManager.LoadScene(GetGameSceneName());
+    }
+
+    static int Use(StartGameBoostParent boost)
+    {
+        if (!boost.IsActive())
+            return 0;
+        boost.OnUse();
+        return 1;
+    }
+
+    /// <summary>Sets the game's level fields for the level its scene plays next.</summary>
+    protected virtual void SetLevelFields(int levelNumber, int fileLevel, StartGameBoostData boosts)
+    {
     }
 }

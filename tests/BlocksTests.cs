@@ -171,17 +171,12 @@ namespace Tests
         [Fact]
         public void StartBoostsLandOnTheBoardAndAnInGameBoosterHitsTheTappedCell()
         {
-            // The map with this game selected: its StartGamePanel, the three start boosts owned and picked.
+            // The map with this game selected (its scene played last): the next level's StartGamePanel, the three start boosts owned and picked.
             for (int i = 1; i <= 3; i++) PlayerPrefs.SetInt(Keys.StartGameBoost + i, 1);
-            Play("scene Map");
-            var game = GameObject.Find("Managers").AddComponent<ObviNorTwoOverRideEvents>();
-            game.GameSceneName = "GameObviNorTwo";
-            game.BoostPNames = new[] { "Missile", "Bomb", "Disco" };
-            ProjectSelector.instance.CurrentGameType = ProjectSelector.GameType.ObviNorTwo;
-            StartGamePanel.instance.SetUp(6, 6);
-            Play("wait 0.5", "click StartBoost1", "click StartBoost2", "click StartBoost3");
-            game.PlayOnClick();
+            PlayerPrefs.SetInt("mlc", 5);
+            Play("scene GameObviNorTwo", "scene Map", "click NextLevelButton", "wait 0.5", "click StartBoost1", "click StartBoost2", "click StartBoost3", "click PlayButton");
             Play("wait 0.1", "click CloseObjectivesButton");
+            Assert.Equal(("GameObviNorTwo", 6), (UnityEngine.Engine.CurrentScene, GameHandler.FileLevel));
             Assert.Equal(0, PlayerPrefs.GetInt(Keys.StartGameBoost + 3));
             Assert.Equal(1, Count(Type.MISSLE_HORIZONTAL) + Count(Type.MISSLE_VERTICAL));
             Assert.Equal(1, Count(Type.BOMB));

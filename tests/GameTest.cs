@@ -23,6 +23,7 @@ namespace Tests
             Application.dataPath = Path.Combine(Root(), "Assets");
             Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
             Player.Scenes.Level = null;
+            Player.Scenes.Game = ProjectSelector.GameType.BubbleShooter;
             Player.Scenes.RegisterAll();
             Commands = new Player.Commands(Output);
         }

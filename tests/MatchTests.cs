@@ -141,17 +141,12 @@ namespace Tests
         [Fact]
         public void StartBoostsAppearAndAnInGameBoostStrikesTheChosenTile()
         {
-            // The map with this game selected: its StartGamePanel, the three start boosts owned and picked.
+            // The map with this game selected (its scene played last): the next level's StartGamePanel, the three start boosts owned and picked.
             for (int i = 1; i <= 3; i++) PlayerPrefs.SetInt(Keys.StartGameBoost + i, 1);
-            Play("scene Map");
-            var game = GameObject.Find("Managers").AddComponent<MatchThreeTwoOverRideEvents>();
-            game.GameSceneName = "Match";
-            game.BoostPNames = new[] { "Missile", "Bomb", "Switch" };
-            ProjectSelector.instance.CurrentGameType = ProjectSelector.GameType.MatchThreeTwo;
-            StartGamePanel.instance.SetUp(5, 5);
-            Play("wait 0.5", "click StartBoost1", "click StartBoost2", "click StartBoost3");
-            game.PlayOnClick();
+            PlayerPrefs.SetInt("mlc", 4);
+            Play("scene Match", "scene Map", "click NextLevelButton", "wait 0.5", "click StartBoost1", "click StartBoost2", "click StartBoost3", "click PlayButton");
             Play("wait 2.5");
+            Assert.Equal(("Match", 5), (UnityEngine.Engine.CurrentScene, GameHandler.FileLevel));
             Assert.Equal(0, PlayerPrefs.GetInt(Keys.StartGameBoost + 3));
             var types = Board.instance.BoardTiles.SelectMany(c => c).Select(t => t.GetMainObject().MainType).ToList();
             Assert.Contains(types, t => t == Type.MISSLE_HORIZONTAL || t == Type.MISSLE_VERTICAL);

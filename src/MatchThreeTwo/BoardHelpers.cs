@@ -46,21 +46,9 @@ namespace MatchThreeTwo
             GameHandler.LevelJson = JSON.Parse(File.ReadAllText(Application.dataPath + "/JsonMatchThree/" + fileLevel + ".json")).AsObject;
         }
 
-        /// <summary>StartGamePanel's play button while the map serves this game: its level, with the start boosts chosen.</summary>
-        public void PlayOnClick()
+        protected override void SetLevelFields(int levelNumber, int fileLevel, StartGameBoostData boosts)
         {
-            StartGamePanel panel = StartGamePanel.instance;
-            SetLevel(panel.LevelNumber, panel.FileLevel, new StartGameBoostData() { A = Use(panel.Boosts[0]), B = Use(panel.Boosts[1]), C = Use(panel.Boosts[2]) });
-            LevelsMapData.BeforeSceneChange();
-            SceneManager.LoadScene(GetGameSceneName());
-        }
-
-        static int Use(StartGameBoostParent boost)
-        {
-            if (!boost.IsActive())
-                return 0;
-            boost.OnUse();
-            return 1;
+            SetLevel(levelNumber, fileLevel, boosts);
         }
     }
 

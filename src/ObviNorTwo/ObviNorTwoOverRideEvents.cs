@@ -21,23 +21,9 @@ namespace ObviNorTwo
             return GameHandler.FileLevel;
         }
 
-        /// <summary>
-        /// Plays the panel's level with the start boosts chosen on it (each used once).
-        /// </summary>
-        public void PlayOnClick()
+        protected override void SetLevelFields(int levelNumber, int fileLevel, StartGameBoostData boosts)
         {
-            StartGamePanel panel = StartGamePanel.instance;
-            SetLevel(panel.LevelNumber, panel.FileLevel, new StartGameBoostData { A = Use(panel.Boosts[0]), B = Use(panel.Boosts[1]), C = Use(panel.Boosts[2]) });
-            LevelsMapData.BeforeSceneChange();
-            SceneManager.LoadScene(GetGameSceneName());
-        }
-
-        static int Use(StartGameBoostParent boost)
-        {
-            if (!boost.IsActive())
-                return 0;
-            boost.OnUse();
-            return 1;
+            SetLevel(levelNumber, fileLevel, boosts);
         }
 
         /// <summary>
