@@ -101,6 +101,7 @@ namespace Player
             var shuffle = SceneKit.Text("ShuffleMessage", canvas.transform, "Shuffle", false).gameObject;
             typeof(GameHandler).GetField("ShuffleMessage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, shuffle);
             game.TapToSkipEndGameBoostButton = SceneKit.Button("TapToSkip", canvas.transform, game.TapToSkipEndGameBoostOnClick, false).gameObject;
+            SceneKit.Button("BackToEditorButton", canvas.transform, game.BackToEditor).transform.localPosition = new Vector3(-3.5f, 7.5f, 0);
             SceneKit.Obj("TouchListener").AddComponent<TouchListener>();
             var boosts = SceneKit.Obj("Boosts").AddComponent<BoostsHandler>();
             string[] boostButtons = { "BrushButton", "HammerButton", "WandButton" };

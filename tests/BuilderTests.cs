@@ -24,5 +24,15 @@ namespace Tests
             Assert.Equal(new[] { (Id("BOMB"), Id("JAIL"), Id("JELLY")), (Id("NORMAL_CUBE"), Id("JAIL"), Id("JELLY")) },
                 cells.Where(c => c.MainType + c.SubType + c.BackType != 0).Select(c => (c.MainType, c.SubType, c.BackType)));
         }
+
+        [Theory]
+        [InlineData("GameObviNorTwo")]
+        [InlineData("Match")]
+        public void ABoardGameGoesBackToTheEditor(string game)
+        {
+            Play("scene " + game, "wait 1", "click BackToEditorButton", "wait 0.1");
+            Assert.Equal("BloackBlastLevelBuilder", UnityEngine.Engine.CurrentScene);
+            Assert.Equal(81, Object.FindObjectsOfType<LevelBuilderGridCell>().Length);
+        }
     }
 }
