@@ -3,17 +3,14 @@ using UnityEngine;
 
 namespace ObviNor.Builder
 {
-    // Selects the builder's cells: a tap on a cell selects it, a second tap unselects it.
-    public class LevelBuilderInput : MonoBehaviour
+    // Selects a builder's cells: a tap on a cell selects it, a second tap unselects it. The bubble
+    // builder's LevelBuilderMouseInput selects its own cells the same way.
+    public abstract class CellSelection<TCell> : MonoBehaviour where TCell : Component
     {
-        public static LevelBuilderInput instance;
+        public List<TCell> SelectedCells = new List<TCell>();
 
-        public List<LevelBuilderGridCell> SelectedCells = new List<LevelBuilderGridCell>();
-
-        void Awake()
-        {
-            instance = this;
-        }
+        // The marker shown while the cell is selected.
+        protected abstract GameObject Marker(TCell cell);
 
         void Update()
         {
@@ -27,7 +24,7 @@ namespace ObviNor.Builder
             {
                 return;
             }
-            LevelBuilderGridCell cell = hit.collider.GetComponent<LevelBuilderGridCell>();
+            TCell cell = hit.collider.GetComponent<TCell>();
             if (cell == null)
             {
                 return;
@@ -36,7 +33,22 @@ namespace ObviNor.Builder
             {
                 SelectedCells.Add(cell);
             }
-            cell.selection.SetActive(SelectedCells.Contains(cell));
+            Marker(cell).SetActive(SelectedCells.Contains(cell));
+        }
+    }
+
+    public class LevelBuilderInput : CellSelection<LevelBuilderGridCell>
+    {
+        public static LevelBuilderInput instance;
+
+        void Awake()
+        {
+            instance = this;
+        }
+
+        protected override GameObject Marker(LevelBuilderGridCell cell)
+        {
+            return cell.selection;
         }
     }
 }
