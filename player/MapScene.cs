@@ -7,6 +7,34 @@ namespace Player
 {
     public static partial class Scenes
     {
+        // StartGamePanel with its three start-boost slots and play button, and the boost shop it opens.
+        static void StartPanels(Transform canvas, OverRideEvents game)
+        {
+            var start = Rect("StartGamePanel", canvas, 0, 0, 600, 600, false).AddComponent<StartGamePanel>();
+            start.LevelText = SceneKit.Text("LevelText", start.transform);
+            start.Boosts = new StartGameBoostParent[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var slot = SceneKit.Obj("StartBoost" + (i + 1), start.transform, rect: true);
+                var b = start.Boosts[i] = slot.AddComponent<StartGameBoostParent>();
+                slot.AddComponent<Button>().onClick.AddListener(b.OnClick);
+                slot.transform.localPosition = new Vector3(-200 + 200 * i, 0, 0);
+                b.Boost = SceneKit.Image("Boost", slot.transform);
+                b.CountText = SceneKit.Text("CountText", slot.transform);
+                b.GreenV = SceneKit.Image("GreenV", slot.transform).gameObject;
+                b.Plus = SceneKit.Image("Plus", slot.transform).gameObject;
+            }
+            SceneKit.Button("CloseStartButton", start.transform, start.OnClickClosePanel);
+            SceneKit.Button("PlayButton", start.transform, game.PlayOnClick);
+
+            var buyBoost = Rect("BuyBoostPanel", canvas, 0, 0, 500, 400, false).AddComponent<ObviNor.BuyBoostPanel>();
+            buyBoost.Icon = SceneKit.Image("BoostIcon", buyBoost.transform);
+            buyBoost.NameText = SceneKit.Text("BoostName", buyBoost.transform);
+            buyBoost.PriceText = SceneKit.Text("BoostPrice", buyBoost.transform);
+            SceneKit.Button("BuyBoostButton", buyBoost.transform, buyBoost.OnClickBuy);
+            SceneKit.Button("CloseBuyBoostButton", buyBoost.transform, buyBoost.OnClickClosePanel);
+        }
+
         // The map of the app shell: the corner buttons that MapUIPositioner stacks (lives, daily
         // prize, contact us, exit, event chests), the panels they open and the shell's services.
         // The canvas is 720 x 1280 units at scale 0.01, so the screen spans -3.6..3.6 x -6.4..6.4.
@@ -104,30 +132,8 @@ namespace Player
             SceneKit.Button("ExitGameButton", exit.transform, exit.ExitGame);
             SceneKit.Button("CloseExitButton", exit.transform, exit.OnClickClosePanel);
 
-            var start = Rect("StartGamePanel", canvas, 0, 0, 600, 600, false).AddComponent<StartGamePanel>();
-            start.LevelText = SceneKit.Text("LevelText", start.transform);
-            start.Boosts = new StartGameBoostParent[3];
-            for (int i = 0; i < 3; i++)
-            {
-                var slot = SceneKit.Obj("StartBoost" + (i + 1), start.transform, rect: true);
-                var b = start.Boosts[i] = slot.AddComponent<StartGameBoostParent>();
-                slot.AddComponent<Button>().onClick.AddListener(b.OnClick);
-                slot.transform.localPosition = new Vector3(-200 + 200 * i, 0, 0);
-                b.Boost = SceneKit.Image("Boost", slot.transform);
-                b.CountText = SceneKit.Text("CountText", slot.transform);
-                b.GreenV = SceneKit.Image("GreenV", slot.transform).gameObject;
-                b.Plus = SceneKit.Image("Plus", slot.transform).gameObject;
-            }
-            SceneKit.Button("CloseStartButton", start.transform, start.OnClickClosePanel);
-            SceneKit.Button("PlayButton", start.transform, game.PlayOnClick);
+            StartPanels(canvas, game);
             SceneKit.Button("NextLevelButton", canvas, game.NextLevelOnClick);
-
-            var buyBoost = Rect("BuyBoostPanel", canvas, 0, 0, 500, 400, false).AddComponent<ObviNor.BuyBoostPanel>();
-            buyBoost.Icon = SceneKit.Image("BoostIcon", buyBoost.transform);
-            buyBoost.NameText = SceneKit.Text("BoostName", buyBoost.transform);
-            buyBoost.PriceText = SceneKit.Text("BoostPrice", buyBoost.transform);
-            SceneKit.Button("BuyBoostButton", buyBoost.transform, buyBoost.OnClickBuy);
-            SceneKit.Button("CloseBuyBoostButton", buyBoost.transform, buyBoost.OnClickClosePanel);
 
             // CountEventPanel's fields are private and serialized, as the inspector sets them.
             var count = Rect("CountEventPanel", canvas, 0, 0, 600, 600, false).AddComponent<CountEventPanel>();

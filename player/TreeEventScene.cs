@@ -66,29 +66,7 @@ namespace Player
             SceneKit.Button("ForceExitButton", tree.ForceExitPanel.transform, tree.ExitEventOnClick);
 
             // The start panel as on the map: its boost slots, the boost shop and the play button.
-            var start = Rect("StartGamePanel", canvas, 0, 0, 600, 600, false).AddComponent<StartGamePanel>();
-            start.LevelText = SceneKit.Text("LevelText", start.transform);
-            start.Boosts = new StartGameBoostParent[3];
-            for (int i = 0; i < 3; i++)
-            {
-                var slot = SceneKit.Button("StartBoost" + (i + 1), start.transform, null);
-                var b = start.Boosts[i] = slot.gameObject.AddComponent<StartGameBoostParent>();
-                slot.transform.localPosition = new Vector3(-200 + 200 * i, 0, 0);
-                slot.onClick.AddListener(b.OnClick);
-                b.Boost = SceneKit.Image("Boost", slot.transform);
-                b.CountText = SceneKit.Text("CountText", slot.transform);
-                b.GreenV = SceneKit.Image("GreenV", slot.transform).gameObject;
-                b.Plus = SceneKit.Image("Plus", slot.transform).gameObject;
-            }
-            SceneKit.Button("CloseStartButton", start.transform, start.OnClickClosePanel);
-            SceneKit.Button("PlayButton", start.transform, game.PlayOnClick);
-
-            var buyBoost = Rect("BuyBoostPanel", canvas, 0, 0, 500, 400, false).AddComponent<ObviNor.BuyBoostPanel>();
-            buyBoost.Icon = SceneKit.Image("BoostIcon", buyBoost.transform);
-            buyBoost.NameText = SceneKit.Text("BoostName", buyBoost.transform);
-            buyBoost.PriceText = SceneKit.Text("BoostPrice", buyBoost.transform);
-            SceneKit.Button("BuyBoostButton", buyBoost.transform, buyBoost.OnClickBuy);
-            SceneKit.Button("CloseBuyBoostButton", buyBoost.transform, buyBoost.OnClickClosePanel);
+            StartPanels(canvas, game);
 
             SceneKit.Activate();
         }
