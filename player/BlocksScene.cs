@@ -27,6 +27,7 @@ namespace Player
             managers.AddComponent<Audio>().Sounds = new AudioClip[0];
             managers.AddComponent<AnalyticsHandler>();
             var game = AddGame(managers, ProjectSelector.GameType.ObviNorTwo);
+            Ads();
             managers.AddComponent<TasksManager>();
             managers.AddComponent<LevelObjectives>();
             var boosts = managers.AddComponent<BoostsHandler>();

@@ -107,7 +107,7 @@ namespace Player
         static void BubblePanels(Transform canvas, GameHandler handler)
         {
             Obj("Audio").AddComponent<Audio>();
-            Obj("AdsManager").AddComponent<AdsManager>();
+            Ads();
             AddGame(Obj("OverRideEvents"), ProjectSelector.GameType.BubbleShooter);
 
             var pause = Panel<PauseGamePanel>("PausePanel", canvas);

@@ -55,11 +55,8 @@ namespace Player
             refs.EditorEmpty = SceneKit.Sprite("Empty");
             managers.AddComponent<IAPController>();
             managers.AddComponent<IAPMobile>();
-            managers.AddComponent<CrossPromotion>();
-            managers.AddComponent<CrossPromotionAd>();
             managers.AddComponent<ContactUsHandler>();
-            // AdsManager outlives the scene (DontDestroyOnLoad), so it is made once, as by a scene loaded once.
-            if (UnityEngine.Object.FindObjectOfType<AdsManager>() == null) SceneKit.Obj("AdsManager").AddComponent<AdsManager>();
+            Ads();
 
             var canvasGo = SceneKit.Obj("Canvas", rect: true);
             canvasGo.AddComponent<Canvas>();

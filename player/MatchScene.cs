@@ -133,6 +133,7 @@ namespace Player
             managers.AddComponent<TasksManager>();
             managers.AddComponent<Audio>();
             var over = AddGame(managers, ProjectSelector.GameType.MatchThreeTwo);
+            Ads();
             managers.AddComponent<PanelController>().PauseGame = pause;
             SceneKit.Activate();
         }

@@ -28,6 +28,16 @@ namespace Player
 
         public static IEnumerable<string> Names => builders.Keys;
 
+        /// The ads manager with the house ads; it outlives its scene (DontDestroyOnLoad), so it is made once, as by the first scene loaded.
+        static void Ads()
+        {
+            if (UnityEngine.Object.FindObjectOfType<AdsManager>() != null) return;
+            var ads = SceneKit.Obj("AdsManager");
+            ads.AddComponent<CrossPromotion>();
+            ads.AddComponent<CrossPromotionAd>();
+            ads.AddComponent<AdsManager>();
+        }
+
         /// ProjectSelector and the game's OverRideEvents, on the given object; the game becomes the selected one.
         static OverRideEvents AddGame(GameObject host, ProjectSelector.GameType game)
         {

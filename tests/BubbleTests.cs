@@ -174,6 +174,17 @@ namespace Tests
             Assert.Equal("Map", Engine.CurrentScene);
         }
 
+        [Fact]
+        public void EverySecondGameOverShowsAnAd()
+        {
+            Level(1);
+            Shoot(0f, 2f);
+            Assert.DoesNotContain("shown", Output.ToString());
+            Level(1);
+            Shoot(0f, 2f);
+            Assert.Contains("House ad shown", Output.ToString());
+        }
+
         void RunOutOfMoves()
         {
             Level(2);

@@ -36,6 +36,7 @@ namespace BubbleShooter
             ScoreText.text = score.ToString();
             Reward.SetActive(reward);
             Show();
+            AdsManager.CheckShowGameOverAd();
         }
 
         public void ContinueOnClick()
