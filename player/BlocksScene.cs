@@ -136,11 +136,13 @@ namespace Player
             loseHeart.ButtonText = SceneKit.Text("ActText", loseHeart.transform);
             SceneKit.Button("ActButton", loseHeart.transform, loseHeart.ActOnClick);
             SceneKit.Button("CloseLoseHeartButton", loseHeart.transform, loseHeart.OnClickClosePanel);
+            ShopPanels(managers, canvas);
 
             var over = SceneKit.Obj("GameOverPanel", canvas, false).AddComponent<BubbleShooter.GameOverPanel>();
             over.TitleText = SceneKit.Text("TitleText", over.transform);
             over.ScoreText = SceneKit.Text("ScoreText", over.transform);
             over.Reward = SceneKit.Image("Reward", over.transform).gameObject;
+            over.RewardText = SceneKit.Text("RewardText", over.Reward.transform);
             SceneKit.Button("ContinueButton", over.transform, over.ContinueOnClick);
 
             var noMoves = SceneKit.Obj("NoMovesPanel", canvas, false).AddComponent<BubbleShooter.NoMovesPanel>();

@@ -85,7 +85,9 @@ namespace Player
             var messagePanel = Obj("MessagePanel", canvas.transform, false, rect: true);
             Obj("SaveAndReadFromFile").AddComponent<SaveAndReadFromFile>().MessegeDisplayText = Text("MessageText", messagePanel.transform);
             Button("CloseMessageButton", messagePanel.transform, () => messagePanel.SetActive(false));
-            handler.ErrorText = Text("ErrorText", Obj("ErrorPanel", canvas.transform, false, rect: true).transform);
+            var errorPanel = Obj("ErrorPanel", canvas.transform, false, rect: true);
+            handler.ErrorText = Text("ErrorText", errorPanel.transform);
+            Button("CloseErrorButton", errorPanel.transform, () => errorPanel.SetActive(false));
             handler.BlockMessageText = Text("BlockMessageText", Obj("BlockPanel", canvas.transform, false, rect: true).transform);
             Activate();
         }

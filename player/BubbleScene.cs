@@ -20,6 +20,8 @@ namespace Player
                 GameHandler.LevelNumber = GameHandler.FileLevel = Level.Value;
                 Level = null;
             }
+            else if (GameHandler.FileLevel == 0)
+                GameHandler.LevelNumber = GameHandler.FileLevel = 1;
             var camera = Camera();
             camera.orthographicSize = 5;
             var canvas = Obj("Canvas", rect: true);
@@ -122,15 +124,13 @@ namespace Player
             loseHeart.ButtonText = Text("LoseHeartText", loseHeart.transform);
             Button("LoseHeart", loseHeart.transform, loseHeart.ActOnClick);
             Button("CloseLoseHeart", loseHeart.transform, loseHeart.OnClickClosePanel);
-            var fillHearts = Panel<FillHeartsPanel>("FillHeartsPanel", canvas);
-            fillHearts.PriceText = Text("FillHeartsPrice", fillHearts.transform);
-            Button("FillHearts", fillHearts.transform, fillHearts.OnClickBuy);
-            Button("CloseFillHearts", fillHearts.transform, fillHearts.OnClickClosePanel);
+            ShopPanels(Obj("Shop"), canvas);
 
             var over = Panel<GameOverPanel>("GameOverPanel", canvas);
             over.TitleText = Text("GameOverTitle", over.transform);
             over.ScoreText = Text("GameOverScore", over.transform);
             over.Reward = Image("Reward", over.transform, "Coins").gameObject;
+            over.RewardText = Text("RewardText", over.Reward.transform);
             Button("Continue", over.transform, over.ContinueOnClick);
             var noMoves = Panel<NoMovesPanel>("NoMovesPanel", canvas);
             noMoves.PriceText = Text("NoMovesPrice", noMoves.transform);

@@ -35,6 +35,25 @@ namespace Player
             SceneKit.Button("CloseBuyBoostButton", buyBoost.transform, buyBoost.OnClickClosePanel);
         }
 
+        // The lives refill panel and the coin shop (IAPPanel) that it and the boost panels open, with the store they buy through.
+        static void ShopPanels(GameObject managers, Transform canvas)
+        {
+            managers.AddComponent<IAPController>();
+            managers.AddComponent<IAPMobile>();
+            var fill = Rect("FillHeartsPanel", canvas, 0, 0, 500, 400, false).AddComponent<FillHeartsPanel>();
+            fill.PriceText = SceneKit.Text("PriceText", fill.transform);
+            SceneKit.Button("BuyLivesButton", fill.transform, fill.OnClickBuy).transform.localPosition = new Vector3(0, -100, 0);
+            SceneKit.Button("CloseLivesButton", fill.transform, fill.OnClickClosePanel).transform.localPosition = new Vector3(200, 150, 0);
+
+            var shop = Rect("IAPPanel", canvas, 0, 0, 600, 800, false).AddComponent<IAPPanel>();
+            for (int i = 0; i < IAPPanel.iapAmounts.Length; i++)
+            {
+                int pack = i;
+                SceneKit.Button("BuyCoins" + (i + 1), shop.transform, () => shop.OnClickBuy(pack)).transform.localPosition = new Vector3(0, 250 - 150 * i, 0);
+            }
+            SceneKit.Button("CloseShopButton", shop.transform, shop.OnClickClosePanel).transform.localPosition = new Vector3(250, 350, 0);
+        }
+
         // The map of the app shell: the corner buttons that MapUIPositioner stacks (lives, daily
         // prize, contact us, exit, event chests), the panels they open and the shell's services.
         // The canvas is 720 x 1280 units at scale 0.01, so the screen spans -3.6..3.6 x -6.4..6.4.
@@ -53,8 +72,6 @@ namespace Player
             refs.InGameBoostSprits = new[] { SceneKit.Sprite("Missile"), SceneKit.Sprite("Bomb"), SceneKit.Sprite("Disco") };
             refs.Coin = SceneKit.Sprite("Coin");
             refs.EditorEmpty = SceneKit.Sprite("Empty");
-            managers.AddComponent<IAPController>();
-            managers.AddComponent<IAPMobile>();
             managers.AddComponent<ContactUsHandler>();
             Ads();
 
@@ -90,18 +107,7 @@ namespace Player
                 SceneKit.Image("prizeImage", card, "Prize");
             }
 
-            var fill = Rect("FillHeartsPanel", canvas, 0, 0, 500, 400, false).AddComponent<FillHeartsPanel>();
-            fill.PriceText = SceneKit.Text("PriceText", fill.transform);
-            SceneKit.Button("BuyLivesButton", fill.transform, fill.OnClickBuy).transform.localPosition = new Vector3(0, -100, 0);
-            SceneKit.Button("CloseLivesButton", fill.transform, fill.OnClickClosePanel).transform.localPosition = new Vector3(200, 150, 0);
-
-            var shop = Rect("IAPPanel", canvas, 0, 0, 600, 800, false).AddComponent<IAPPanel>();
-            for (int i = 0; i < IAPPanel.iapAmounts.Length; i++)
-            {
-                int pack = i;
-                SceneKit.Button("BuyCoins" + (i + 1), shop.transform, () => shop.OnClickBuy(pack)).transform.localPosition = new Vector3(0, 250 - 150 * i, 0);
-            }
-            SceneKit.Button("CloseShopButton", shop.transform, shop.OnClickClosePanel).transform.localPosition = new Vector3(250, 350, 0);
+            ShopPanels(managers, canvas);
 
             var contactPanel = Rect("ContactUsPanel", canvas, 0, 0, 600, 800, false).AddComponent<ContactUsPanel>();
             contactPanel.NormalPanel = SceneKit.Obj("NormalPanel", contactPanel.transform);

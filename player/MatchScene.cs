@@ -121,6 +121,7 @@ namespace Player
             gameOver.TitleText = SceneKit.Text("GameOverTitle", gameOver.transform);
             gameOver.ScoreText = SceneKit.Text("GameOverScore", gameOver.transform);
             gameOver.Reward = SceneKit.Obj("GameOverReward", gameOver.transform, false);
+            gameOver.RewardText = SceneKit.Text("RewardText", gameOver.Reward.transform);
             SceneKit.Button("ContinueButton", gameOver.transform, gameOver.ContinueOnClick);
             var noMoves = SceneKit.Obj("NoMovesPanel", canvas.transform, false).AddComponent<BubbleShooter.NoMovesPanel>();
             noMoves.PriceText = SceneKit.Text("NoMovesPrice", noMoves.transform);
@@ -130,6 +131,7 @@ namespace Player
             SceneKit.Button("GiveUpButton", noMoves.transform, noMoves.GiveUpOnClick);
 
             var managers = SceneKit.Obj("Managers");
+            ShopPanels(managers, canvas.transform);
             managers.AddComponent<TasksManager>();
             managers.AddComponent<Audio>();
             var over = AddGame(managers, ProjectSelector.GameType.MatchThreeTwo);
@@ -174,9 +176,11 @@ namespace Player
             pause.RestartButton = SceneKit.Button("RestartButton", pause.transform, pause.RestartOnClick).gameObject;
             SceneKit.Button("ExitButton", pause.transform, pause.ExitOnClick);
             SceneKit.Button("HintButton", pause.transform, pause.OnClickDisableHint);
+            SceneKit.Button("ClosePauseButton", pause.transform, pause.OnClickClosePanel);
             var lose = SceneKit.Obj("LoseHeartPanel", canvas, false).AddComponent<LoseHeartPanel>();
             lose.ButtonText = SceneKit.Text("LoseHeartText", lose.transform);
             SceneKit.Button("LoseHeartButton", lose.transform, lose.ActOnClick);
+            SceneKit.Button("CloseLoseHeartButton", lose.transform, lose.OnClickClosePanel);
             return pause;
         }
     }

@@ -67,6 +67,7 @@ namespace Player
 
             // The start panel as on the map: its boost slots, the boost shop and the play button.
             StartPanels(canvas, game);
+            ShopPanels(managers, canvas);
 
             SceneKit.Activate();
         }

@@ -27,6 +27,18 @@ public class IAPPanel : MenuPanel, IManageStart
         return instance != null;
     }
 
+    /// <summary>
+    /// Opens the shop over panel, which comes back when the shop closes.
+    /// </summary>
+    public static void ShowFrom(MenuPanel panel)
+    {
+        if (!CanShow())
+            return;
+        instance.ShowAfterClose = panel;
+        panel.PanelShowMeAfterClose = instance;
+        instance.Show();
+    }
+
     public void OnClickBuy(int pack)
     {
         Audio.instance.playSound("Click", 0.05f);

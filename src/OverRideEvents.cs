@@ -14,6 +14,8 @@ public class OverRideEvents : MonoBehaviour
     public string MapSceneName = "Map";
     public string[] BoostNames;
     public string[] BoostPNames;
+    /// <summary>Level files 1 to LevelFiles ship with each game; later levels play them again.</summary>
+    public const int LevelFiles = 15;
 
     void Awake()
     {
@@ -82,7 +84,13 @@ public class OverRideEvents : MonoBehaviour
     public void PlayOnClick()
     {
         StartGamePanel panel = StartGamePanel.instance;
-        SetLevelFields(panel.LevelNumber, panel.FileLevel, new StartGameBoostData { A = Use(panel.Boosts[0]), B = Use(panel.Boosts[1]), C = Use(panel.Boosts[2]) });
+        // With no lives left, the refill panel comes first and starts the level once lives are bought.
+        if (LivesManager.GetLivesLeft() == 0)
+        {
+            FillHeartsPanel.instance.ShowWithAction(PlayOnClick, panel);
+            return;
+        }
+        SetLevelFields(panel.LevelNumber, (panel.FileLevel - 1) % LevelFiles + 1, new StartGameBoostData { A = Use(panel.Boosts[0]), B = Use(panel.Boosts[1]), C = Use(panel.Boosts[2]) });
         LevelsMapData.BeforeSceneChange();
         SceneManager.LoadScene(GetGameSceneName());
     }

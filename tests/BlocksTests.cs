@@ -112,11 +112,15 @@ namespace Tests
         [Fact]
         public void WinningFiresTheBoostsTurnsMovesIntoMissilesSavesAndShowsGameOver()
         {
+            // The tutorial's group of nine makes a colour destroy; the objective needs it too.
             Start(4);
             Tap(4, 4);
+            Assert.Null(GameObject.Find("Image - V"));
+            Tap(4, 2);
             Assert.NotNull(GameObject.Find("Image - V"));
             Assert.Equal("Bonus!", TextOf("BonusText"));
-            Play("wait 1", "click TapToSkipButton");
+            WaitFor(() => Game.TapToSkipEndGameBoostButton.activeSelf);
+            Play("click TapToSkipButton");
             Assert.Equal(5f, Time.timeScale);
             WaitFor(() => Count(Type.MISSLE_HORIZONTAL) + Count(Type.MISSLE_VERTICAL) > 0);
             Assert.True(Count(Type.MISSLE_HORIZONTAL) + Count(Type.MISSLE_VERTICAL) > 0);
@@ -231,6 +235,23 @@ namespace Tests
             Assert.NotEmpty(Game.GetAllHints());
             Assert.Equal(41, Board.instance.GetTilesAllColors(true).Count(t => t.GetMainObject().SubType == PlayObjectBaseLogic.PlayObjectColor.A));
             Assert.True(Game.CanClick);
+        }
+
+        [Fact]
+        public void AToyThatFallsToTheBottomRowIsCollected()
+        {
+            Start(1);
+            var tile = Board.GetTile(4, 1);
+            tile.GetMainObject().DestroySelfDisableEffect(true, true);
+            Board.instance.CommonCreateNewPlayObject(tile, Type.TOY, PlayObjectBaseLogic.PlayObjectColor.NON, false, true);
+            var toys = new ObjectiveCalculater { MainType = Type.TOY, Count = 1 };
+            LevelObjectives.instance.AnalizedObjectives.Add(toys);
+
+            PlayerPrefs.SetInt("boost2", 1);
+            Play("click HammerButton");
+            Tap(4, 0);
+            Assert.Equal(0, Count(Type.TOY));
+            Assert.Equal(1, toys.Collected);
         }
     }
 }

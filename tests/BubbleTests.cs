@@ -129,6 +129,8 @@ namespace Tests
             Play("click Bomb", "wait 0.5");
             Assert.Equal("9", Text("BuyBoostPrice"));
             Play("click BuyBoost", "wait 0.5");
+            Assert.True(Shown("IAPPanel"));
+            Play("click CloseShopButton", "wait 0.5");
             Assert.True(Shown("BuyBoostPanel"));
             PlayerPrefs.SetInt("cur", 20);
             Play("click BuyBoost", "wait 0.5");
@@ -202,8 +204,11 @@ namespace Tests
             Play("click GiveUp", "wait 0.5");
             Assert.Equal("Level failed", Text("GameOverTitle"));
 
+            // Too few coins open the shop, and closing it brings the panel back.
             RunOutOfMoves();
             Play("click BuyMoves", "wait 0.5");
+            Assert.True(Shown("IAPPanel"));
+            Play("click CloseShopButton", "wait 0.5");
             Assert.True(Shown("NoMovesPanel"));
             PlayerPrefs.SetInt("cur", 10);
             Play("click BuyMoves", "wait 0.5");
@@ -243,6 +248,40 @@ namespace Tests
         }
 
         [Fact]
+        public void PastTheLastLevelFileTheMapPlaysTheFilesAgain()
+        {
+            PlayerPrefs.SetInt("mlc", 15);
+            Play("scene Map", "click NextLevelButton", "wait 0.5", "click PlayButton", "wait 4");
+            Assert.Equal((16, 1), (GameHandler.LevelNumber, GameHandler.FileLevel));
+            Shoot(0f, 2f);
+            Assert.Equal(16, PlayerPrefs.GetInt("mlc"));
+        }
+
+        [Fact]
+        public void TheFirstWinOfEveryThirdLevelGivesCoinsOnce()
+        {
+            // Level 9 plays as level 1: one shot wins.
+            PlayerPrefs.SetInt("mlc", 8);
+            Play("scene Map", "click NextLevelButton", "wait 0.5", "click PlayButton", "wait 4");
+            Shoot(0f, 2f);
+            Assert.Equal("+" + GameOverPanel.RewardCoins, Text("RewardText"));
+            Assert.Equal(GameOverPanel.RewardCoins, PlayerPrefs.GetInt("cur"));
+            Play("scene GameBbl", "wait 4");
+            Shoot(0f, 2f);
+            Assert.False(Shown("Reward"));
+            Assert.Equal(GameOverPanel.RewardCoins, PlayerPrefs.GetInt("cur"));
+        }
+
+        [Fact]
+        public void WithoutALevelGameBblPlaysTheFirst()
+        {
+            GameHandler.FileLevel = 0;
+            Play("scene GameBbl", "wait 4");
+            Assert.Equal((1, 1), (GameHandler.LevelNumber, GameHandler.FileLevel));
+            Assert.True(Count("Ball_A") > 0);
+        }
+
+        [Fact]
         public void SpikeBurstsTheShotIceBreaksBesideAPopAndTheShotFliesThroughACloud()
         {
             Level(4);
@@ -267,7 +306,10 @@ namespace Tests
             Play("click StartBoost1", "wait 0.5", "click BuyBoostButton", "wait 0.5", "click PlayButton", "wait 2");
             Assert.Equal("GameBbl", Engine.CurrentScene);
             Assert.Equal(2, GameHandler.FileLevel);
-            Assert.Equal(1, GameHandler.BoostData.A);
+            // The first start boost readied the rockets, once.
+            Assert.False(Shown("RocketsPlus"));
+            Assert.True(Shown("BombPlus"));
+            Assert.Equal(0, GameHandler.BoostData.A);
             Assert.Equal(2, PlayerPrefs.GetInt("sgboost1"));
             Assert.Equal(4, LivesManager.GetLivesLeft());
             Assert.True(Shown("ObjectivesPanel"));

@@ -85,6 +85,19 @@ namespace Tests
         }
 
         [Fact]
+        public void WithNoLivesPlayOpensTheRefillAndTheLevelStartsOnceLivesAreBought()
+        {
+            PlayerPrefs.SetInt("cur", 100);
+            for (int i = 0; i < 5; i++) LivesManager.TakeLive();
+            Play("scene Map", "click NextLevelButton", "wait 0.5", "click PlayButton", "wait 0.5");
+            Assert.Equal("Map", Engine.CurrentScene);
+            Assert.True(Shown("FillHeartsPanel"));
+            Play("click BuyLivesButton", "wait 0.5");
+            Assert.Equal("GameBbl", Engine.CurrentScene);
+            Assert.Equal(60, PlayerPrefs.GetInt("cur"));
+        }
+
+        [Fact]
         public void CoinsPopInWithTheSavedBalanceAndOut()
         {
             PlayerPrefs.SetInt("cur", 123);

@@ -143,10 +143,9 @@ namespace Tests
         {
             // The map with this game selected (its scene played last): the next level's StartGamePanel, the three start boosts owned and picked.
             for (int i = 1; i <= 3; i++) PlayerPrefs.SetInt(Keys.StartGameBoost + i, 1);
-            PlayerPrefs.SetInt("mlc", 4);
             Play("scene Match", "scene Map", "click NextLevelButton", "wait 0.5", "click StartBoost1", "click StartBoost2", "click StartBoost3", "click PlayButton");
             Play("wait 2.5");
-            Assert.Equal(("Match", 5), (UnityEngine.Engine.CurrentScene, GameHandler.FileLevel));
+            Assert.Equal(("Match", 1), (UnityEngine.Engine.CurrentScene, GameHandler.FileLevel));
             Assert.Equal(0, PlayerPrefs.GetInt(Keys.StartGameBoost + 3));
             var types = Board.instance.BoardTiles.SelectMany(c => c).Select(t => t.GetMainObject().MainType).ToList();
             Assert.Contains(types, t => t == Type.MISSLE_HORIZONTAL || t == Type.MISSLE_VERTICAL);
@@ -215,6 +214,23 @@ namespace Tests
             Play("click TutorialClose", Drag(5, 4, 5, 5), "wait 1");
             Assert.Same(missile, Piece(5, 4));
             Assert.Equal(0, Game.MovesUsed);
+        }
+
+        [Fact]
+        public void AColourSwitchWithAMissileSetsOffAMissileOnEveryCubeOfItsColour()
+        {
+            // Level 2's D cube beside the colour switch at (8, 0) made a D missile.
+            Start(2);
+            Piece(7, 0).DestroySelfDisableEffect(true, true);
+            Board.instance.CommonCreateNewPlayObject(Board.GetTile(7, 0), Type.MISSLE_VERTICAL, Color.D, false, true);
+            int ds = Board.instance.GetTilesOfColor(Color.D).Count;
+            var made = new List<PlayObjectBaseLogic>();
+            LevelObjectives.instance.OnPlayobjectCreatedEvent += made.Add;
+            Play("click TutorialClose", Drag(8, 0, 7, 0), "wait 2.5");
+            // Each D piece became a missile, and each one went off on the switch's hit.
+            var missiles = made.Take(ds).ToList();
+            Assert.All(missiles, m => Assert.True(m.GetIsBoost()));
+            Assert.All(missiles, m => Assert.Equal(0, m.objectLives));
         }
     }
 }

@@ -54,6 +54,11 @@ namespace BubbleShooter
             GameHandler.instance.OnMatchedBallsNonBoosts += OnMatchedBallsNonBoosts;
             GameHandler.instance.ResetBoostsEvent += ResetBoostProgress;
             RefreshFill(0);
+            // The start boosts chosen before the level ready their booster once: A the rockets, B the bomb, C the colour bomb.
+            StartGameBoostData start = GameHandler.BoostData;
+            if (start != null && boostType == BallBaseLogic.BallObjectType.ROCKETS && start.A > 0) { start.A = 0; OnReady(); }
+            if (start != null && boostType == BallBaseLogic.BallObjectType.BOMB && start.B > 0) { start.B = 0; OnReady(); }
+            if (start != null && boostType == BallBaseLogic.BallObjectType.MULTI_COLOR_BOMB && start.C > 0) { start.C = 0; OnReady(); }
         }
 
         private void ResetBoostProgress()

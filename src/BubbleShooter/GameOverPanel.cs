@@ -14,6 +14,9 @@ namespace BubbleShooter
         public Text TitleText;
         public Text ScoreText;
         public GameObject Reward;
+        public Text RewardText;
+        /// <summary>Coins given with the reward of a first win of every third level.</summary>
+        public const int RewardCoins = 10;
 
         public int Priority()
         {
@@ -35,6 +38,11 @@ namespace BubbleShooter
             TitleText.text = win ? "Level complete" : "Level failed";
             ScoreText.text = score.ToString();
             Reward.SetActive(reward);
+            if (reward)
+            {
+                PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + RewardCoins);
+                RewardText.text = "+" + RewardCoins;
+            }
             Show();
             AdsManager.CheckShowGameOverAd();
         }

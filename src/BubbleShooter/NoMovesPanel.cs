@@ -32,13 +32,16 @@ namespace BubbleShooter
         }
 
         /// <summary>
-        /// With too few coins nothing is sold and the panel stays open.
+        /// With too few coins nothing is sold and the coin shop opens, this panel coming back after it.
         /// </summary>
         public void BuyMovesOnClick()
         {
             int coins = PlayerPrefs.GetInt("cur");
             if (coins < Price)
+            {
+                IAPPanel.ShowFrom(this);
                 return;
+            }
             PlayerPrefs.SetInt("cur", coins - Price);
             Hide();
             MoreMoves.Invoke(MovesAmount);

@@ -58,6 +58,7 @@ namespace MatchThreeTwo
         protected PlayObjectBaseUI ui;
         /// <summary>Set once the piece is gone; a hidden combo piece keeps its tile until a hit reaches it.</summary>
         protected bool destroyed;
+        bool reported;
         int logicHitCount = -1;
         List<Tile> tiles = new List<Tile>();
 
@@ -160,13 +161,17 @@ namespace MatchThreeTwo
         /// <summary>
         /// Destroys the piece without its break effect. leaveTile false keeps it on its tile, still
         /// known there but spent (a combo's pieces, which fly together first), until a hit reaches
-        /// it; silent skips the destroy report (objectives, destroy listeners, item events).
+        /// it; silent skips the destroy report (objectives, destroy listeners, item events), now and
+        /// later. Silent with leaveTile false only does that: the piece stays live (a colour switch
+        /// combo's new boosts, which go off when its hit chain reaches them).
         /// </summary>
         public void DestroySelfDisableEffect(bool leaveTile = false, bool silent = false)
         {
-            if (!destroyed && !silent)
+            if (!reported && !silent)
                 GameHandler.instance.OnPlayobjectDestroyed(this);
-            destroyed = true;
+            reported = true;
+            if (leaveTile || !silent)
+                destroyed = true;
             if (leaveTile)
                 Leave();
         }

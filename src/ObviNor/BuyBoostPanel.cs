@@ -41,12 +41,7 @@ namespace ObviNor
             int coins = PlayerPrefs.GetInt("cur");
             if (coins < price)
             {
-                if (IAPPanel.CanShow())
-                {
-                    IAPPanel.instance.ShowAfterClose = this;
-                    PanelShowMeAfterClose = IAPPanel.instance;
-                    IAPPanel.instance.Show();
-                }
+                IAPPanel.ShowFrom(this);
                 return;
             }
             PlayerPrefs.SetInt("cur", coins - price);

@@ -35,13 +35,13 @@ namespace ObviNorTwo
         public void UseBoost(Tile tile)
         {
             BoostsType boost = BoostActive;
-            BoostActive = BoostsType.non;
             // A tap beside the board or on an empty cell keeps the booster.
             if (tile == null || tile.GetMainObject() == null || tile.IsWall())
             {
                 GameHandler.instance.CanClick = true;
                 return;
             }
+            BoostActive = BoostsType.non;
             string key = OverRideEvents.instance.GetBoostKey((int)boost);
             PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) - 1);
             List<Tile> tiles = new List<Tile> { tile };

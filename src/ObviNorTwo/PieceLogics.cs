@@ -37,12 +37,22 @@ namespace ObviNorTwo
     }
 
     /// <summary>
-    /// A piece that falls with the cubes and is broken only by a boost.
+    /// A piece that falls with the cubes and is broken only by a boost; it is collected at the end
+    /// of a move that leaves it on a bottom spot.
     /// </summary>
     public class FallingLogic : PlayObjectBaseLogic
     {
         public override bool GetIsFallDown() { return true; }
         public override CanBeHitTypes GetCanBeHitType() { return CanBeHitTypes.BOOST; }
+
+        public override void OnCreate()
+        {
+            GameHandler.instance.OnMoveFinishEvent += delegate
+            {
+                if (!destroyed && CurrentTile.IsBottomSpot)
+                    DestroySelfDisableEffect();
+            };
+        }
     }
 
     // Covers. A jail or chains holds a cube in a group without letting the group spread past it
