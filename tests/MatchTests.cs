@@ -36,7 +36,7 @@ namespace Tests
             WaitFor(() => Game.CanClick);
             // The columns that fall line up again, so the score passes the first three cubes'.
             Assert.True(Game.ScoreMade > 60);
-            Assert.True(int.Parse(Text("Count1")) <= 37);
+            Assert.True(LevelObjectives.instance.AnalizedObjectives[0].collected >= 3);
             Assert.All(Board.instance.BoardTiles.SelectMany(c => c), t => Assert.NotNull(t.GetMainObject()));
         }
 
