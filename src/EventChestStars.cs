@@ -118,5 +118,6 @@ public class EventChestStars : MonoBehaviour
         });
         // Reset to zero, not reduced by 40, so stars above the threshold are lost.
         ResetProgress();
+        SetLastWonID();
     }
 }

@@ -49,9 +49,8 @@ public class FillHeartsPanel : MenuPanel, IManageStart
 
         Audio.instance.playSound("Click", 0.05f);
         int curMoney = PlayerPrefs.GetInt("cur");
-        // A balance equal to the price counts as too little, so the player never drops to exactly
-        // zero coins here.
-        if (price >= curMoney)
+        // A balance below the price opens the coin shop; one equal to it pays.
+        if (price > curMoney)
         {
             if (IAPPanel.CanShow())
             {

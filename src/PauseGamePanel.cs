@@ -74,9 +74,6 @@ public class PauseGamePanel : MenuPanel
         eventOpen = EventsManager.GetEventsTimes()[eventGM].GetIsEventOpen();
         progrs = EventStartLevelWithBoost.GetProgress();
         EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progrs > 0));
-
-        // Hides the warning unconditionally, so the checks above never leave it visible.
-        EventsLoseProgresWarning.SetActive(false);
     }
 
     /// <summary>
@@ -119,7 +116,7 @@ public class PauseGamePanel : MenuPanel
 
             AdsManager.CheckShowGameOverAd();
 
-            // Null-checks ProjectSelector, unlike exit, which reads it directly.
+            // Null-checks ProjectSelector, as exit does.
             if (ProjectSelector.instance != null && ProjectSelector.instance.CurrentGameType ==
                 ProjectSelector.GameType.BubbleShooter)
             {
@@ -166,7 +163,7 @@ public class PauseGamePanel : MenuPanel
         {
             ResetEventsProgress();
 
-            if (ProjectSelector.instance.CurrentGameType ==
+            if (ProjectSelector.instance != null && ProjectSelector.instance.CurrentGameType ==
                 ProjectSelector.GameType.BubbleShooter)
             {
                 LevelsMapData.BeforeSceneChange();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class SpinAnimation : MapObjectDataInjection
@@ -6,13 +7,13 @@ public class SpinAnimation : MapObjectDataInjection
 
     public override string GetData()
     {
-        return speed.ToString();
+        return speed.ToString(CultureInfo.InvariantCulture);
     }
 
     public override void SetData(string dataString)
     {
-        // Parses with the current culture, matching GetData's ToString; non-numeric text throws.
-        speed = float.Parse(dataString);
+        // Parses with the invariant culture, matching GetData's ToString; non-numeric text throws.
+        speed = float.Parse(dataString, CultureInfo.InvariantCulture);
     }
 
     void Update()

@@ -211,7 +211,8 @@ public class TutorialAnimItem:MonoBehaviour
 
         float multiply = Vector3.Distance(fromPos, toPos) / TutorialAnimManager.OneDistance;
 
-        while (normalize < 1)
+        // A tile that stays in place (distance 0) does not animate.
+        while (normalize < 1 && multiply > 0)
         {
 
             // Duration scales with distance: 0.2 seconds per grid step, so two steps take 0.4

@@ -3,6 +3,8 @@ public class UIAnimation : UnityEngine.MonoBehaviour
     public System.Collections.Generic.List<UnityEngine.Transform> ScaleObjects;
     public System.Collections.Generic.List<UnityEngine.Transform> RepeatObjects;
     private System.Collections.Generic.List<UnityEngine.Transform> copy;
+    // Each object's scale when first animated, so a run cut off by a disable does not become the base.
+    private System.Collections.Generic.Dictionary<UnityEngine.Transform, UnityEngine.Vector3> baseScales = new System.Collections.Generic.Dictionary<UnityEngine.Transform, UnityEngine.Vector3> ();
     public float delay = 0.2f;
     public bool forceOneScale;
     private void OnEnable () => this.StartEffect ();
@@ -36,9 +38,8 @@ public class UIAnimation : UnityEngine.MonoBehaviour
         UIAnimation uiAnimation = this;
         yield return (object) null;
         yield return (object) new UnityEngine.WaitForSeconds (sdelay);
-        // Otherwise the current scale is the base, so a scale left mid-animation becomes the new
-        // base.
-        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : tran.localScale;
+        // Otherwise the scale the object had when first animated is the base.
+        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : uiAnimation.BaseScale (tran);
         UnityEngine.Vector3 scaleEnd = scaleStart * 1.1f;
         float startTime = UnityEngine.Time.time;
         float normalize = 0.0f;
@@ -62,7 +63,7 @@ public class UIAnimation : UnityEngine.MonoBehaviour
         UIAnimation uiAnimation = this;
         while (uiAnimation.copy.Contains (tran))
             yield return (object) null;
-        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : tran.localScale;
+        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : uiAnimation.BaseScale (tran);
         UnityEngine.Vector3 scaleEnd = scaleStart * 1.05f;
         ++uiAnimation.repeatCount;
         while (true)
@@ -82,6 +83,13 @@ public class UIAnimation : UnityEngine.MonoBehaviour
                 yield return (object) null;
             }
         }
+    }
+
+    private UnityEngine.Vector3 BaseScale (UnityEngine.Transform tran)
+    {
+        if (!this.baseScales.ContainsKey (tran))
+            this.baseScales[tran] = tran.localScale;
+        return this.baseScales[tran];
     }
 
     private int repeatCount;

@@ -238,6 +238,16 @@ namespace Tests
         }
 
         [Fact]
+        public void APieceTheGameDoesNotMakeIsLeftOutOfTheBoard()
+        {
+            ObviNorTwoOverRideEvents.SetLevel(1, 1, null);
+            ObviNorTwo.GameHandler.LevelJson["board"]["0"]["S"] = "7";
+            Play("scene GameObviNorTwo");
+            Assert.Equal(new[] { Type.NORMAL_CUBE }, Board.GetTile(0, 0).ObjectsInTile.Select(o => o.MainType));
+            Assert.All(Board.instance.BoardTiles.SelectMany(c => c), t => Assert.NotNull(t.GetMainObject()));
+        }
+
+        [Fact]
         public void AToyThatFallsToTheBottomRowIsCollected()
         {
             Start(1);

@@ -166,6 +166,12 @@ namespace Tests
             Play("type Level 3", "click LoadNextButton");
             Assert.Equal(3, Cell(4, 1).MainType);
             Assert.True(File.Exists(Path.Combine(assets, "JsonBubbles", "4.json")));
+
+            // A board that fails the check is not saved, and stays for the edits to go on.
+            Set("NORMAL_BUBBLE_A", 5, 5);
+            Play("type Level 8", "click SaveNextButton", "wait 0.2");
+            Assert.Equal(("8", 2), (GameObject.Find("Level").GetComponent<InputField>().text, Cell(5, 5).MainType));
+            Assert.False(File.Exists(Path.Combine(assets, "JsonBubbles", "8.json")));
         }
 
         [Fact]

@@ -183,6 +183,7 @@ namespace Tests
             Play("click OkButton", "click StarsChestButton", "wait 0.5", "click CollectPrizeButton", "wait 0.1");
             Assert.True(Shown("PrizePanel") && Prizes() > first);
             Assert.Equal("Collect 0/40 Stars", TextOf("StarsChestButtonText"));
+            Assert.True(EventChestStars.GetDidWinAndCollectReward());
         }
 
         [Fact]

@@ -87,14 +87,14 @@ namespace Tests
         [Fact]
         public void WithNoLivesPlayOpensTheRefillAndTheLevelStartsOnceLivesAreBought()
         {
-            PlayerPrefs.SetInt("cur", 100);
+            PlayerPrefs.SetInt("cur", 40);
             for (int i = 0; i < 5; i++) LivesManager.TakeLive();
             Play("scene Map", "click NextLevelButton", "wait 0.5", "click PlayButton", "wait 0.5");
             Assert.Equal("Map", Engine.CurrentScene);
             Assert.True(Shown("FillHeartsPanel"));
             Play("click BuyLivesButton", "wait 0.5");
             Assert.Equal("GameBbl", Engine.CurrentScene);
-            Assert.Equal(60, PlayerPrefs.GetInt("cur"));
+            Assert.Equal(0, PlayerPrefs.GetInt("cur"));
         }
 
         [Fact]
@@ -156,15 +156,15 @@ namespace Tests
         }
 
         [Fact]
-        public void FullLivesOpenNoPanelAndAnExactBalanceIsNotEnough()
+        public void FullLivesOpenNoPanelAndABalanceBelowThePriceIsNotEnough()
         {
-            PlayerPrefs.SetInt("cur", 40);
+            PlayerPrefs.SetInt("cur", 39);
             Play("scene Map", "click HeartsBar", "wait 0.5");
             Assert.False(Shown("FillHeartsPanel"));
 
             LivesManager.TakeLive();
             Play("click HeartsBar", "wait 0.5", "click BuyLivesButton", "wait 0.5");
-            Assert.Equal(40, PlayerPrefs.GetInt("cur"));
+            Assert.Equal(39, PlayerPrefs.GetInt("cur"));
             Assert.True(Shown("IAPPanel"));
         }
 

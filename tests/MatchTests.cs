@@ -161,6 +161,16 @@ namespace Tests
         }
 
         [Fact]
+        public void APieceTheGameDoesNotMakeIsLeftOutOfTheBoard()
+        {
+            MatchThreeTwoOverRideEvents.SetLevel(1, 1, null);
+            GameHandler.LevelJson["board"]["0"]["S"] = "7";
+            Play("scene Match", "wait 2.5");
+            Assert.Equal(new[] { Type.NORMAL_CUBE }, Board.GetTile(0, 0).ObjectsInTile.Select(o => o.MainType));
+            Assert.All(Board.instance.BoardTiles.SelectMany(c => c), t => Assert.NotNull(t.GetMainObject()));
+        }
+
+        [Fact]
         public void PauseRestartsTheLevelOrExitsToTheMap()
         {
             Start(1);

@@ -142,11 +142,13 @@ namespace Tests
             PlayerPrefs.SetInt("TreeEventPiL", 1);
             PlayerPrefs.SetInt("mlcTREE_EVENT", 2);
             PlayerPrefs.SetInt("lstaTREE_EVENT1", 3);
+            PlayerPrefs.SetInt("mlc", 10);
             Play("scene Map", "click BonusLevelsEventButton", "wait 0.1");
             ShipEventLevelsAsLevelOne();
             Play("click EventLevel3", "wait 0.5", "click PlayButton", "wait 4", "click Menu", "wait 0.5");
 
-            Assert.True(Shown("Exit"));
+            // Past level 10 the open event's progress is warned of.
+            Assert.True(Shown("EventsWarning") && Shown("Exit"));
             Assert.False(Shown("Restart"));
             Play("click Exit", "wait 0.5", "click LoseHeart", "wait 0.1");
             Assert.Equal("Map", UnityEngine.Engine.CurrentScene);

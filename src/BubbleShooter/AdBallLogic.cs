@@ -134,8 +134,8 @@ namespace BubbleShooter
             if (disableEvents == false)
             {
                 NotefyObjectiveDestroy();
-                // Needs a linked UI, because the score popup uses the UI position.
-                GameHandler.instance.AddScore(GetScore(), GetUI().transform.position, true);
+                // The score popup shows at the linked UI, or at the origin when there is none.
+                GameHandler.instance.AddScore(GetScore(), GetUI() != null ? GetUI().transform.position : Vector3.zero, true);
             }
 
             if (OnDestroyedEvent != null)

@@ -60,9 +60,10 @@ namespace BubbleShooter
 
             int first = -1;
             int last = -1;
-            for (int d = 0; d < movableBats.Count; d++)
+            for (int d = 0; d < movableBats.Count && d < possibleTiles.Count; d++)
             {
                 BatLogic current = movableBats[d];
+                if (current.uiObject == null) { continue; }
                 first = first == -1 ? d : first;
                 last = d;
             }

@@ -108,10 +108,11 @@ namespace BubbleShooter
 
         public void ReadLevelJson(string leveljson = "null")
         {
-            leveljson = SaveAndReadFromFile.ReadFile(FileLevel, Application.dataPath + "/JsonBubbles/", string.Empty);
+            if (leveljson == "null")
+                leveljson = SaveAndReadFromFile.ReadFile(FileLevel, Application.dataPath + "/JsonBubbles/", string.Empty);
 
-            // When the read result is the text "null", LevelJson is not replaced and the earlier
-            // parse is used.
+            // When no text is passed and no file is found, LevelJson is not replaced and the
+            // earlier parse is used.
             if (leveljson != "null")
                 LevelJson = JSON.Parse(leveljson);
 

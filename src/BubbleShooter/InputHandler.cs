@@ -242,14 +242,14 @@ namespace BubbleShooter
                     }
 
                     //if fireball then penetrate off the balls
-                    if (PlayerHandler.instance.ShootingBall.MainType == BallBaseLogic.BallObjectType.FIREBALL || hittedBall.logicBase.GetIsPassThrough())
+                    if (PlayerHandler.instance.ShootingBall.MainType == BallBaseLogic.BallObjectType.FIREBALL || (hittedBall != null && hittedBall.logicBase.GetIsPassThrough()))
                     {
                         setActiveAtEnd.Add(hit.collider.gameObject);
                         hit.collider.gameObject.SetActive(false);
                         CalcRay(hit.point, direction, null, setActiveAtEnd, data);
                     }
                     //if not empty and can switch
-                    else if (hittedBall.logicBase.GetChangeDirection() != BallBaseLogic.ChangeDirectionType.NON)
+                    else if (hittedBall != null && hittedBall.logicBase.GetChangeDirection() != BallBaseLogic.ChangeDirectionType.NON)
                     {
                         setActive = hit.collider.gameObject;
                         setActive.SetActive(false);

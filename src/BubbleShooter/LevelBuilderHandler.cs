@@ -171,9 +171,15 @@ namespace BubbleShooter
             MovesInputField.text = json["moves"];
         }
 
+        /// <summary>Whether the last SaveLevel wrote the file.</summary>
+        bool levelSaved;
+
         public void SaveAndLoadNext()
         {
             SaveLevel();
+            // Nothing was saved: the board stays for the edits to be mended.
+            if (!levelSaved)
+                return;
             // The load is delayed by 0.1 s so it runs after this call returns; it reads the level
             // field after SaveLevel has used it.
             Invoke("LoadLevelNext", 0.1f);
@@ -183,6 +189,7 @@ namespace BubbleShooter
         /// </summary>
         public void SaveLevel(int templateIndex = 0)
         {
+            levelSaved = false;
             // The returned list is discarded; the call still throws if a count field is not an
             // integer, which stops the save before anything is written.
             SyncFromUi();
@@ -228,6 +235,7 @@ namespace BubbleShooter
 
             string fileName = level.ToString();
             SaveAndReadFromFile.instance.WritingToFile(fileName, dataString, directoryPath, string.Empty);
+            levelSaved = true;
         }
         /// <summary>
         /// Advances the level field by one before loading, so Next after level 12 loads level 13;

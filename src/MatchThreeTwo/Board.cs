@@ -971,10 +971,10 @@ namespace MatchThreeTwo
         public PlayObjectBaseLogic CommonCreateNewPlayObject(Tile tile, PlayObjectBaseLogic.PlayObjectType mainType, PlayObjectBaseLogic.PlayObjectColor subType, bool disableEvents, bool createUI, int customID = 0, bool createdFromSaveState = false)
         {
             PlayObjectBaseLogic newPlayObject = CreatePlayObject<PlayObjectBaseLogic>(mainType, customID);
-            newPlayObject.customID = customID;
-            newPlayObject.createdFromSaveState = createdFromSaveState;
             if (newPlayObject != null)
             {
+                newPlayObject.customID = customID;
+                newPlayObject.createdFromSaveState = createdFromSaveState;
                 newPlayObject.SetTile(tile);
 
                 newPlayObject.SetTypes(mainType, subType);
@@ -988,7 +988,7 @@ namespace MatchThreeTwo
                         ui.Position(GraphicHelper.GetPositionInBoardLocal(tile.GetX(), tile.GetY()));
                 }
             }
-            if (!disableEvents)
+            if (!disableEvents && newPlayObject != null)
             {
                 newPlayObject.OnCreate();
             }

@@ -181,15 +181,17 @@ namespace MatchThreeTwo
             AudioSource soundEffect = Audio.instance.playSound("ObviNor2-Beam", 0.25f);
 
             // If the target tile was cleared or taken over by another hit during the delay, the
-            // beam ends early and is hidden.
+            // beam ends early and is hidden, its sound stopped.
             if (targetTile.GetMainObject() == null)
             {
+                if (soundEffect != null) soundEffect.Stop();
                 gameObject.SetActive(false);
                 yield break;
             }
 
             if (targetTile.pendingHitData == null || targetTile.pendingHitData.parent.hitData == null || targetTile.pendingHitData.parent.hitData.tile != sourceTile)
             {
+                if (soundEffect != null) soundEffect.Stop();
                 gameObject.SetActive(false);
                 yield break;
             }
@@ -211,15 +213,11 @@ namespace MatchThreeTwo
             }
 
 
-            // This reads the size of the first part before any scaling, so all parts are stretched
-            // by the same ratio until together they span the distance.
-            float partSize = parts[0].bounds.size.y;
-
             for (int i = 0; i < currentMaxParts; i++)
             {
-                // The multiplication adds to any scale left from an earlier run, since the scale
-                // is not reset to a base value first.
-                parts[i].transform.localScale *= (localDistance / currentMaxParts) / partSize;
+                // Each part is stretched by its own size, so a scale left from an earlier run still
+                // ends at an equal share of the distance.
+                parts[i].transform.localScale *= (localDistance / currentMaxParts) / parts[i].bounds.size.y;
             }
 
             float refScaleX = parts[0].transform.localScale.x;
@@ -372,7 +370,7 @@ namespace MatchThreeTwo
 
                     trans2.localEulerAngles = offSet + (new Vector3(0, 0, AngleBetweenVector2(p1, p2)));
 
-                    if (transform.localScale.x > refScaleX)
+                    if (trans2.localScale.x > refScaleX)
                     {
                         var refScale = trans2.localScale;
                         refScale.x = refScaleX;

@@ -538,7 +538,7 @@ namespace MatchThreeTwo
             int priority = 0;
 
             // Priority starts at 0, so when every eligible object has a negative priority none of
-            // them is struck, although their logic hit counts are still spent.
+            // them is struck; only a struck object spends its logic hit count.
             for (int i = ObjectsInTile.Count - 1; i >= 0; i--)
             {
                 if (ObjectsInTile[i].GetCanBeHitByNeighbor())
@@ -555,9 +555,9 @@ namespace MatchThreeTwo
                 {
                     if (ObjectsInTile[i].GetCanBeHit(data) && ObjectsInTile[i].GetLogicHitCountOnTile(this))
                     {
-                        ObjectsInTile[i].SetLogicHitCountOnTile(this);
                         if (ObjectsInTile[i].GetDestroyPriority() == priority)
                         {
+                            ObjectsInTile[i].SetLogicHitCountOnTile(this);
                             TileHittedByNeighbor = true;
                             ObjectsInTile[i].OnHit(data, counter, true);
                         }

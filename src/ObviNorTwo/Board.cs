@@ -861,13 +861,13 @@ namespace ObviNorTwo
 
 		public PlayObjectBaseLogic CommonCreateNewPlayObject(Tile tile, PlayObjectBaseLogic.PlayObjectType mainType, PlayObjectBaseLogic.PlayObjectColor subType, bool disableEvents, bool createUI, int customID = 0, bool createdFromSaveState = false)
 		{
-			// The object comes from the type switch, which returns null for unlisted types. Its
-			// fields are written before the null check.
+			// The object comes from the type switch, which returns null for unlisted types; then
+			// nothing is created.
 			PlayObjectBaseLogic playObjectBaseLogic = Board.CreatePlayObject<PlayObjectBaseLogic>(mainType, customID);
-			playObjectBaseLogic.customID = customID;
-			playObjectBaseLogic.createdFromSaveState = createdFromSaveState;
 			if (playObjectBaseLogic != null)
 			{
+				playObjectBaseLogic.customID = customID;
+				playObjectBaseLogic.createdFromSaveState = createdFromSaveState;
 				playObjectBaseLogic.SetTile(tile);
 				playObjectBaseLogic.SetTypes(mainType, subType);
 				if (!GameHandler.instance.OnlyLogic && createUI)
@@ -882,7 +882,7 @@ namespace ObviNorTwo
 				}
 			}
 			// OnCreate is skipped when disableEvents is set.
-			if (!disableEvents)
+			if (!disableEvents && playObjectBaseLogic != null)
 			{
 				playObjectBaseLogic.OnCreate();
 			}

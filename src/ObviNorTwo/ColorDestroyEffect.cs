@@ -91,15 +91,17 @@ public class ColorDestroyEffect : MonoBehaviour
             yield return new WaitForSeconds(delay);
         var soundEffect = Audio.instance.playSound("ObviNor2-Beam", 0.25f);
         // The target may have been cleared while this beam waited out its delay. In that case the
-        // beam is dropped before drawing, though the beam sound has already started.
+        // beam is dropped before drawing and the beam sound stopped.
         if (targetTile.GetMainObject() == null)
         {
+            if (soundEffect != null) soundEffect.Stop();
             this.gameObject.SetActive(false);
             yield break;
         }
         // Only draws if the target's pending hit still points back at this source tile.
-        if (targetTile.pendingHitData.parent.hitData == null || targetTile.pendingHitData.parent.hitData.tile != sourceTile)
+        if (targetTile.pendingHitData == null || targetTile.pendingHitData.parent.hitData == null || targetTile.pendingHitData.parent.hitData.tile != sourceTile)
         {
+            if (soundEffect != null) soundEffect.Stop();
             this.gameObject.SetActive(false);
             yield break;
         }
@@ -119,9 +121,10 @@ public class ColorDestroyEffect : MonoBehaviour
             newNoise.speed = noiseSpeed;
             noises.Add(newNoise);
         }
-        float partSize = parts[0].bounds.size.y;
+        // Each part is stretched by its own size, so a scale left from an earlier run still ends
+        // at an equal share of the distance.
         for (int i = 0; i < currentMaxParts; i++)
-            parts[i].transform.localScale *= (localDistance / currentMaxParts) / partSize;
+            parts[i].transform.localScale *= (localDistance / currentMaxParts) / parts[i].bounds.size.y;
         // Reference width used further down to cap the segments' x scale.
         float refScaleX = parts[0].transform.localScale.x;
         
@@ -228,7 +231,7 @@ public class ColorDestroyEffect : MonoBehaviour
                 partA.localPosition = middlePoint;
                 partA.localScale *= Vector3.Distance(a, b) / parts[i].bounds.size.y;
                 partA.localEulerAngles = offSet + new Vector3(0, 0,AngleBetweenVector2(new Vector2(a.x, a.y), new Vector2(b.x, b.y)));
-                if (transform.localScale.x > refScaleX) {
+                if (partA.localScale.x > refScaleX) {
                     Vector3 newScale = partA.localScale;
                     newScale.x = refScaleX;
                     partA.localScale = newScale;

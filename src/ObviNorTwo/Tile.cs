@@ -621,10 +621,10 @@ namespace ObviNorTwo
 
                     if (!ObjectsInTile[i].GetLogicHitCountOnTile(this))
                         continue;
-                    ObjectsInTile[i].SetLogicHitCountOnTile(this);
 
                     if (ObjectsInTile[i].GetDestroyPriority() == priority)
                     {
+                        ObjectsInTile[i].SetLogicHitCountOnTile(this);
                         TileHittedByNeighbor = true;
 
                         ObjectsInTile[i].OnHit(data, counter);
