@@ -178,23 +178,21 @@ namespace MatchThreeTwo
             // also heard later.
             if (delay > 0) yield return new WaitForSeconds(delay);
 
-            AudioSource soundEffect = Audio.instance.playSound("ObviNor2-Beam", 0.25f);
-
             // If the target tile was cleared or taken over by another hit during the delay, the
-            // beam ends early and is hidden, its sound stopped.
+            // beam ends early and is hidden, before its sound starts.
             if (targetTile.GetMainObject() == null)
             {
-                if (soundEffect != null) soundEffect.Stop();
                 gameObject.SetActive(false);
                 yield break;
             }
 
             if (targetTile.pendingHitData == null || targetTile.pendingHitData.parent.hitData == null || targetTile.pendingHitData.parent.hitData.tile != sourceTile)
             {
-                if (soundEffect != null) soundEffect.Stop();
                 gameObject.SetActive(false);
                 yield break;
             }
+
+            AudioSource soundEffect = Audio.instance.playSound("ObviNor2-Beam", 0.25f);
 
             float startTime = Time.time;
             float normalize = 0;

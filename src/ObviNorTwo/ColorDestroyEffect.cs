@@ -89,22 +89,20 @@ public class ColorDestroyEffect : MonoBehaviour
         float growPrecent = duration * fillRate;
         if(delay>0)
             yield return new WaitForSeconds(delay);
-        var soundEffect = Audio.instance.playSound("ObviNor2-Beam", 0.25f);
         // The target may have been cleared while this beam waited out its delay. In that case the
-        // beam is dropped before drawing and the beam sound stopped.
+        // beam is dropped before drawing, before the beam sound starts.
         if (targetTile.GetMainObject() == null)
         {
-            if (soundEffect != null) soundEffect.Stop();
             this.gameObject.SetActive(false);
             yield break;
         }
         // Only draws if the target's pending hit still points back at this source tile.
         if (targetTile.pendingHitData == null || targetTile.pendingHitData.parent.hitData == null || targetTile.pendingHitData.parent.hitData.tile != sourceTile)
         {
-            if (soundEffect != null) soundEffect.Stop();
             this.gameObject.SetActive(false);
             yield break;
         }
+        var soundEffect = Audio.instance.playSound("ObviNor2-Beam", 0.25f);
         float startTime = Time.time;
         float normalize = 0;
         float noiseSpeed = duration * noiseSpeeds;
