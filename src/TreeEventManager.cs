@@ -47,7 +47,7 @@ public class TreeEventManager : MonoBehaviour
 
     public static int GetMaxLevelCompleted()
     {
-        return PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
+        return PlayerPrefs.GetInt("mlc" + Common.GetSpecificGameModePrefix(Common.EGAME_MODE.TREE_EVENT));
     }
 
     // Start is called before the first frame update

@@ -155,6 +155,11 @@ namespace Tests
             Assert.Equal(0, PlayerPrefs.GetInt("mlcTREE_EVENT") + PlayerPrefs.GetInt("lstaTREE_EVENT1"));
             Play("click BonusLevelsEventButton", "wait 0.1");
             Assert.Equal("EventLevelActive", Level(1).Background.sprite.name);
+
+            // A normal level while the event is open, with no event progress: nothing to warn of.
+            Play("click ExitEventButton", "wait 0.1", "click NextLevelButton", "wait 0.5", "click PlayButton", "wait 4", "click Menu", "wait 0.5");
+            Assert.True(Shown("Restart"));
+            Assert.False(Shown("EventsWarning"));
         }
 
         [Fact]
