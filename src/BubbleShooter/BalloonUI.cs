@@ -9,7 +9,7 @@ namespace BubbleShooter
 
         public Sprite[] BubblesSprites;
 
-        private Animation mation;
+        private Animation anim;
         public AnimationClip[] clips;
 
         public override void OnCreate()
@@ -18,13 +18,13 @@ namespace BubbleShooter
             MainSprite.sprite = BubblesSprites[((int)logicBase.ColorType) - 1];
             transform.localScale = GraphicHelper.GetScaleToBallSize(MainSprite.sprite);
 
-            mation = GetComponentInChildren<Animation>();
+            anim = GetComponentInChildren<Animation>();
             foreach (AnimationClip clip in clips)
             {
                 clip.legacy = true;
-                mation.AddClip(clip, clip.name);
+                anim.AddClip(clip, clip.name);
             }
-            mation.wrapMode = WrapMode.Loop;
+            anim.wrapMode = WrapMode.Loop;
             // A random start offset of up to one second keeps balloons out of sync.
             Invoke("Delay", UnityEngine.Random.Range(0f, 1f));
 
@@ -32,7 +32,7 @@ namespace BubbleShooter
         }
         private void Delay()
         {
-            mation.Play("idle");
+            anim.Play("idle");
         }
     }
 }

@@ -11,18 +11,18 @@ namespace BubbleShooter
         public SpriteRenderer SizeRefSprite;
         public AnimationClip[] clips;
 
-        private Animation mation;
+        private Animation anim;
         private Transform trackHack;
 
         public override void OnCreate()
         {
             transform.localScale = GraphicHelper.GetScaleToBallSize(SizeRefSprite.sprite);
 
-            mation = GetComponentInChildren<Animation>();
+            anim = GetComponentInChildren<Animation>();
             foreach (AnimationClip clip in clips)
             {
                 clip.legacy = true;
-                mation.AddClip(clip, clip.name);
+                anim.AddClip(clip, clip.name);
             }
 
             base.OnCreate();
@@ -34,7 +34,7 @@ namespace BubbleShooter
         /// </summary>
         public IEnumerator SwitchTiles(Tile otherTile, Action action, CounterByReferance counter, int indexInArray, bool isLast, AudioSource audio)
         {
-            mation.Play("fly");
+            anim.Play("fly");
             counter.counter++;
 
             // Positions are read before action runs, because action changes CurrentTile.
@@ -83,7 +83,7 @@ namespace BubbleShooter
                 sp.sortingOrder -= 8;
             }
 
-            mation.Play("idle");
+            anim.Play("idle");
             if(isLast && audio != null)
             {
                 audio.Stop();

@@ -7,7 +7,7 @@ namespace BubbleShooter
         public SpriteRenderer MainSprite;
         public AnimationClip[] clips;
 
-        private Animation mation;
+        private Animation anim;
 
         public override void OnCreate()
         {
@@ -15,11 +15,11 @@ namespace BubbleShooter
             // Diagonal bouncers rotate ±60° to line up with the hex axes.
             if(logicBase.GetChangeDirection() == BallBaseLogic.ChangeDirectionType.DOWNLEFTUPRIGHT) { transform.localEulerAngles = new Vector3(0, 0, -60); }
             if(logicBase.GetChangeDirection() == BallBaseLogic.ChangeDirectionType.DOWNRIGHTTUPLEFT) { transform.localEulerAngles = new Vector3(0, 0, 60); }
-            mation = GetComponentInChildren<Animation>();
+            anim = GetComponentInChildren<Animation>();
             foreach(AnimationClip clip in clips)
             {
                 clip.legacy = true;
-                mation.AddClip(clip, clip.name);
+                anim.AddClip(clip, clip.name);
             }
 
             base.OnCreate();
@@ -27,7 +27,7 @@ namespace BubbleShooter
 
         public void Bounce()
         {
-            mation.Play("hit");
+            anim.Play("hit");
 
             GameObject effect = ReferanceHandler.Get(ReferanceHandler.instance.CreationEffect);
             // The effect takes the bouncer's parent so it moves with the board.
