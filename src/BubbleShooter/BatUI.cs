@@ -46,26 +46,22 @@ namespace BubbleShooter
             yield return new WaitForSeconds(indexInArray * 0.2f);
             CounterByReferance phaseCounter = new CounterByReferance();
 
-            Transform origionalParent = transform.parent;
             SpriteRenderer[] myChilds = GetComponentsInChildren<SpriteRenderer>(true);
             foreach (SpriteRenderer sp in myChilds)
             {
                 // Drawn above other pieces during the flight, then restored by the same amount.
                 sp.sortingOrder += 8;
             }
-            Vector3 myGlobalScale = transform.lossyScale;
-            Vector3 myLocalScale = transform.localScale;
             GameObject effect = GameObject.Instantiate(ReferanceHandler.instance.CurveSprite);
             trackHack = effect.transform;
             effect.transform.position = transform.position;
             effect.transform.localScale = Vector3.one;
-            Vector3 curveSpinTo = otherTilePos;
             CurveLerp curveLerp = effect.GetComponent<CurveLerp>();
             curveLerp.duration = 0.7f;
             curveLerp.bendMultiplyP = 0.3f;
             curveLerp.bendMultiplyN = 0.3f;
             curveLerp.rotationSpeed = 0;
-            curveLerp.Show(curveSpinTo, true, new Action( () =>
+            curveLerp.Show(otherTilePos, true, new Action( () =>
             {
                 phaseCounter.counter++;
             }));
