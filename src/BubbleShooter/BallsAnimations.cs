@@ -60,13 +60,12 @@ namespace BubbleShooter
         /// Camera follows the ball vertically only once it has risen above 5 world units, never
         /// below its start height, and returns to the start when the shot counter finishes.
         /// </summary>
-        IEnumerator FollowBall(BallBaseLogic ball, CounterByReferance ballMoveCounter, CounterByReferance counter)
+        IEnumerator FollowBall(BallBaseLogic ball, CounterByReferance ballMoveCounter, CounterByReferance trackBallCounter)
         {
             // Counts this follower on the tracking counter so callers can wait until the camera is
             // back.
-            counter.counter += 1;
+            trackBallCounter.counter += 1;
             Vector3 cameraStartPos = Camera.main.transform.position;
-            var distanceGap = 1f;
             bool track = false;
             while (!ballMoveCounter.IsFinish())
             {
@@ -99,7 +98,7 @@ namespace BubbleShooter
             }
             Camera.main.transform.position = cameraStartPos;
 
-            counter.counter -= 1;
+            trackBallCounter.counter -= 1;
         }
 
         /// <summary>
@@ -118,14 +117,13 @@ namespace BubbleShooter
                 data.HitPoints.Add(GameGrid.instance.BallsParent.InverseTransformPoint(closestCell.GetWorldPosition()));
             }
 
-            var shootPosition = ball.GetUI().transform.position;
-            List<BallBaseLogic> passThroughTilesToHit = new List<BallBaseLogic>();
+            List<BallBaseLogic> passThroughBallsToHit = new List<BallBaseLogic>();
             for (int i = 0; i < data.BallsHitted.Count; i++)
             {
                 if (data.BallsHitted[i].GetIsPassThrough()
-                    && !passThroughTilesToHit.Contains(data.BallsHitted[i]))
+                    && !passThroughBallsToHit.Contains(data.BallsHitted[i]))
                 {
-                    passThroughTilesToHit.Add(data.BallsHitted[i]);
+                    passThroughBallsToHit.Add(data.BallsHitted[i]);
                 }
             }
 
@@ -167,13 +165,13 @@ namespace BubbleShooter
 
                     // Iterated backwards because hit entries are removed, so each pass-through
                     // ball fires only once.
-                    for (int j = passThroughTilesToHit.Count - 1; j >= 0; j--)
+                    for (int j = passThroughBallsToHit.Count - 1; j >= 0; j--)
                     {
-                        var gap = Vector3.Distance(ball.GetUI().transform.position, passThroughTilesToHit[j].CurrentTile.GetWorldPosition());
+                        var gap = Vector3.Distance(ball.GetUI().transform.position, passThroughBallsToHit[j].CurrentTile.GetWorldPosition());
                         if (gap < GameGrid.instance.BallRadius)
                         {
-                            passThroughTilesToHit[j].OnHit(ball, counter);
-                            passThroughTilesToHit.RemoveAt(j);
+                            passThroughBallsToHit[j].OnHit(ball, counter);
+                            passThroughBallsToHit.RemoveAt(j);
                         }
                     }
 
