@@ -89,7 +89,7 @@ namespace BubbleShooter
                                 if (mainType != BallBaseLogic.BallObjectType.NON)
                                 { 
 
-                                    BallBaseLogic tempLogic = CommonCreateBall(mainType, subType, newBallCell);
+                                    CommonCreateBall(mainType, subType, newBallCell);
                                 }
                              
                            
@@ -107,7 +107,7 @@ namespace BubbleShooter
                                 else
                                 {
 
-                                    BallBaseLogic tempLogic = CommonCreateBall(mainType, subType, newBallCell);
+                                    CommonCreateBall(mainType, subType, newBallCell);
                                 }
                             }
                             if (tempData.BackPlayObject > 0)
@@ -123,7 +123,7 @@ namespace BubbleShooter
                                 else
                                 {
                                    
-                                    BallBaseLogic tempLogic = CommonCreateBall(mainType, subType, newBallCell);
+                                    CommonCreateBall(mainType, subType, newBallCell);
                                 }
                             }
                         }
@@ -160,19 +160,19 @@ namespace BubbleShooter
         }
         public static BallBaseLogic.BallObjectType GetMainTypeFromLevelBuilderData(int levelBuilderType)
         {
-            if ((int)levelBuilderType >= 1 && (int)levelBuilderType <= 7)
+            if (levelBuilderType >= 1 && levelBuilderType <= 7)
             {
                 return BallBaseLogic.BallObjectType.NORMAL_BUBBLE;
             }
-            if ((int)levelBuilderType >= 161 && (int)levelBuilderType <= 164)
+            if (levelBuilderType >= 161 && levelBuilderType <= 164)
             {
                 return BallBaseLogic.BallObjectType.BOUNCER;
             }
-            if ((int)levelBuilderType >= 17 && (int)levelBuilderType <= 18)
+            if (levelBuilderType >= 17 && levelBuilderType <= 18)
             {
                 return BallBaseLogic.BallObjectType.CHAIN_LOCK;
             }
-            if ((int)levelBuilderType >= 231 && (int)levelBuilderType <= 236)
+            if (levelBuilderType >= 231 && levelBuilderType <= 236)
             {
                 return BallBaseLogic.BallObjectType.BALLOON;
             }
@@ -182,25 +182,25 @@ namespace BubbleShooter
 
         public static BallBaseLogic.BallObjectColor GetColorTypeFromLevelBuilderData(int levelBuilderType)
         {
-            if ((int)levelBuilderType == 1)
+            if (levelBuilderType == 1)
             {
                 return (BallBaseLogic.BallObjectColor)RandomManager.GetRandom(0, GameHandler.instance.MaxColor) + 1;
             }
-            if ((int)levelBuilderType >= 2 && (int)levelBuilderType <= 7)
+            if (levelBuilderType >= 2 && levelBuilderType <= 7)
             {
-                return (BallBaseLogic.BallObjectColor)((int)levelBuilderType - 1);
+                return (BallBaseLogic.BallObjectColor)(levelBuilderType - 1);
             }
-            if ((int)levelBuilderType >= 161 && (int)levelBuilderType <= 164)
+            if (levelBuilderType >= 161 && levelBuilderType <= 164)
             {
-                return (BallBaseLogic.BallObjectColor)((int)levelBuilderType - 160);
+                return (BallBaseLogic.BallObjectColor)(levelBuilderType - 160);
             }
-            if ((int)levelBuilderType >= 17 && (int)levelBuilderType <= 18)
+            if (levelBuilderType >= 17 && levelBuilderType <= 18)
             {
-                return (BallBaseLogic.BallObjectColor)((int)levelBuilderType - 17);
+                return (BallBaseLogic.BallObjectColor)(levelBuilderType - 17);
             }
-            if ((int)levelBuilderType >= 231 && (int)levelBuilderType <= 236)
+            if (levelBuilderType >= 231 && levelBuilderType <= 236)
             {
-                return (BallBaseLogic.BallObjectColor)((int)levelBuilderType - 230);
+                return (BallBaseLogic.BallObjectColor)(levelBuilderType - 230);
             }
             return BallBaseLogic.BallObjectColor.NON;
         }
@@ -380,15 +380,15 @@ namespace BubbleShooter
             LeftCollider.position = new Vector3(corners[0].x, LeftCollider.position.y, LeftCollider.position.z);
             RightCollider.position = new Vector3(corners[2].x, RightCollider.position.y, RightCollider.position.z);
 
-            BallRadius = Mathf.Abs((corners[0].x - corners[2].x) / (float)(sizeX));
+            BallRadius = Mathf.Abs((corners[0].x - corners[2].x) / sizeX);
             WorldSize = new Vector2(BallRadius * sizeX,
                  BallRadius * 0.85f * sizeY);
         }
         public Vector3 GetBallFirstPosition(float x, float y)
         {
-            float xx = (y % 2 == 0 ? BallRadius * 0.5f : 0) + BallRadius * (x) - WorldSize.x * 0.5f;
-            float yy = PlayerHandler.instance.ShootingBallPos.position.y + GetDistanceShootingBall() + BallRadius * 0.85f * (y);
-            return new Vector3(xx, yy);
+            float worldX = (y % 2 == 0 ? BallRadius * 0.5f : 0) + BallRadius * (x) - WorldSize.x * 0.5f;
+            float worldY = PlayerHandler.instance.ShootingBallPos.position.y + GetDistanceShootingBall() + BallRadius * 0.85f * (y);
+            return new Vector3(worldX, worldY);
 
         }
         float GetDistanceShootingBall()
