@@ -155,12 +155,12 @@ namespace BubbleShooter
             for (int i = 0; i < json.Count; i++)
             {
                 TileData newTileData = new TileData();
-                newTileData.X = int.Parse((string)json[i]["X"]);
-                newTileData.Y = int.Parse((string)json[i]["Y"]);
+                newTileData.X = int.Parse(json[i]["X"]);
+                newTileData.Y = int.Parse(json[i]["Y"]);
 
-                int mainObject = int.Parse((string)json[i]["M"]);
-                int frontObject = int.Parse((string)json[i]["S"]);
-                int backObject = int.Parse((string)json[i]["B"]);
+                int mainObject = int.Parse(json[i]["M"]);
+                int frontObject = int.Parse(json[i]["S"]);
+                int backObject = int.Parse(json[i]["B"]);
 
                 // A tile counts as existing only if it has a main or front object; a back object
                 // alone doesn't count.
@@ -181,11 +181,11 @@ namespace BubbleShooter
             List<ObjectiveData> objectives = new List<ObjectiveData>();
             for (int i = 0; i < json.Count; i++)
             {
-                ObjectiveData objecitve = new ObjectiveData();
-                objecitve.type = int.Parse((string)json[i]["type"]);
-                objecitve.count = int.Parse((string)json[i]["count"]);
+                ObjectiveData objective = new ObjectiveData();
+                objective.type = int.Parse(json[i]["type"]);
+                objective.count = int.Parse(json[i]["count"]);
 
-                objectives.Add(objecitve);
+                objectives.Add(objective);
             }
             return objectives;
         }
@@ -533,12 +533,10 @@ namespace BubbleShooter
 
 
 
-            BallBaseLogic shootBall = ball;
-
             for (int i = 0; i < specialBalls.Count; i++)
             {
                 if (specialBalls[i] != null)
-                    specialBalls[i].OnHit(shootBall, counter);
+                    specialBalls[i].OnHit(ball, counter);
             }
 
             return specialBalls.Count > 0;
@@ -685,10 +683,9 @@ namespace BubbleShooter
 
             for (int i = 0; i < tiles.Count; i++)
             {
-                Tile cur = tiles[i];
                 ConnectedGroupList newList = new ConnectedGroupList();
 
-                GetConnectedGroupsRecursive(cur, newList);
+                GetConnectedGroupsRecursive(tiles[i], newList);
                 // Tiles already taken by an earlier group yield an empty list, so each tile
                 // belongs to one group.
                 if (newList.tilesList.Count > 0)
@@ -799,7 +796,7 @@ namespace BubbleShooter
 
         public void CreateAddScoreText(Vector3 position, int amount)
         {
-            float scale = 0.100000001f;
+            float scale = 0.1f;
 
             var go = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText);
             go.SetActive(true);
