@@ -126,8 +126,7 @@ namespace BubbleShooter
 
         public void SetCellMainTypeOnClick(int index)
         {
-            var SelectedCells = LevelBuilderMouseInput.instance.SelectedCells;
-            foreach (LevelBuilderGridCell item in SelectedCells)
+            foreach (LevelBuilderGridCell item in LevelBuilderMouseInput.instance.SelectedCells)
             {
                 item.SetMainType(index);
             }
@@ -135,8 +134,7 @@ namespace BubbleShooter
 
         public void SetCellSubTypeOnClick(int index)
         {
-            var SelectedCells = LevelBuilderMouseInput.instance.SelectedCells;
-            foreach (LevelBuilderGridCell item in SelectedCells)
+            foreach (LevelBuilderGridCell item in LevelBuilderMouseInput.instance.SelectedCells)
             {
                 item.SetFrontType(index);
             }
@@ -144,8 +142,7 @@ namespace BubbleShooter
 
         public void SetCellBackTypeOnClick(int index)
         {
-            var SelectedCells = LevelBuilderMouseInput.instance.SelectedCells;
-            foreach (LevelBuilderGridCell item in SelectedCells)
+            foreach (LevelBuilderGridCell item in LevelBuilderMouseInput.instance.SelectedCells)
             {
                 item.SetBackType(index);
             }
@@ -226,11 +223,9 @@ namespace BubbleShooter
             // from the dropdowns.
             data["objs"] = ConvertObjectivesToJson();
             data["rules"] = rulesFromUi();
-            string e = "m";
-            string s = "0";
             // Hmode and Mease are written as fixed values on every save, both local and web.
-            data.Add("Hmode", e);
-            data.Add("Mease", s);
+            data.Add("Hmode", "m");
+            data.Add("Mease", "0");
             string dataString = data.ToString();
 
             string fileName = level.ToString();
@@ -1254,10 +1249,8 @@ namespace BubbleShooter
             data["board"] = ConvertBoardToTileDataJson();
             data["objs"] = ConvertObjectivesToJson();
             data["rules"] = rulesFromUi();
-            string e = "m";
-            string s = "0";
-            data.Add("Hmode", e);
-            data.Add("Mease", s);
+            data.Add("Hmode", "m");
+            data.Add("Mease", "0");
 
             Action<string> callback = (str) =>
             {
@@ -1304,31 +1297,26 @@ namespace BubbleShooter
         private void GetLevelWebR(int level, string userid, Action<string> onSucsses, Action onError)
         {
 
-            string pLevel = level.ToString();
-            string pId = userid;
             string path = "bbls/lvlbldrbbls/lvl_get.php";
             string url = baseUrl + path;
 
             // Sent as a form POST with the fields LVL and UID; the save call also adds JSON
             // holding the full level.
             WWWForm form = new WWWForm();
-            form.AddField("LVL", pLevel);
-            form.AddField("UID", pId);
+            form.AddField("LVL", level.ToString());
+            form.AddField("UID", userid);
 
             StartCoroutine(ServerCallNew(url, form, onSucsses, onError));
         }
         private void SaveLevelWebR(int level, string userid, string json, Action<string> onSucsses, Action onError)
         {
-            string pLevel = level.ToString();
-            string pId = userid;
-            string pJson = json;
             string path = "bbls/lvlbldrbbls/lvl_set.php";
             string url = baseUrl + path;
 
             WWWForm form = new WWWForm();
-            form.AddField("LVL", pLevel);
-            form.AddField("UID", pId);
-            form.AddField("JSON", pJson);
+            form.AddField("LVL", level.ToString());
+            form.AddField("UID", userid);
+            form.AddField("JSON", json);
 
             StartCoroutine(ServerCallNew(url, form, onSucsses, onError));
         }
