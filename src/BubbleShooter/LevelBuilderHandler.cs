@@ -64,12 +64,12 @@ namespace BubbleShooter
                 isSwapped = false;
                 for (int i = dataArray.Length - 1; i >= 1; i--)
                 {
-                    LevelBuilderItemButton so1 = dataArray[i];
-                    LevelBuilderItemButton so2 = dataArray[i - 1];
-                    if (so1.id < so2.id)
+                    LevelBuilderItemButton current = dataArray[i];
+                    LevelBuilderItemButton previous = dataArray[i - 1];
+                    if (current.id < previous.id)
                     {
-                        dataArray[i] = so2;
-                        dataArray[i - 1] = so1;
+                        dataArray[i] = previous;
+                        dataArray[i - 1] = current;
                         isSwapped = true;
                     }
                 }
@@ -83,22 +83,22 @@ namespace BubbleShooter
                 // Option 0 is always the text "0", which stands for no objective; SyncUiFromList
                 // resets every dropdown to this entry before matching types.
                 List<Dropdown.OptionData> optionsList = new List<Dropdown.OptionData>();
-                Dropdown.OptionData d = new Dropdown.OptionData();
-                d.text = "0";
-                d.image = ReferanceHandler.instance.EditorEmpty;
-                optionsList.Add(d);
+                Dropdown.OptionData option = new Dropdown.OptionData();
+                option.text = "0";
+                option.image = ReferanceHandler.instance.EditorEmpty;
+                optionsList.Add(option);
 
                 for (int j = 0; j < dataArray.Length; j++)
                 {
                     if (!dataArray[j].isObjective) continue;
 
-                    d = new Dropdown.OptionData();
+                    option = new Dropdown.OptionData();
                     // The option text is the item id, so SyncFromUi and SyncUiFromList parse it
                     // back with int.Parse; a non-numeric text here would make those throw.
-                    d.text = dataArray[j].id.ToString();
+                    option.text = dataArray[j].id.ToString();
                     // Falls back to the board sprite when no dedicated objective sprite is set.
-                    d.image = dataArray[j].objectiveSprite == null ? dataArray[j].sprite : dataArray[j].objectiveSprite;
-                    optionsList.Add(d);
+                    option.image = dataArray[j].objectiveSprite == null ? dataArray[j].sprite : dataArray[j].objectiveSprite;
+                    optionsList.Add(option);
                 }
 
                 dropdown.ClearOptions();
@@ -803,8 +803,8 @@ namespace BubbleShooter
 
                         for (int l = 0; !isNeighborCenter && l < center.Count; l++)
                         {
-                            var eofc1 = (edgeOfCenter.transform.position - center[l].transform.position).normalized;
-                            float mag = Vector3.Distance(mainDir, eofc1);
+                            var fromCenterDir = (edgeOfCenter.transform.position - center[l].transform.position).normalized;
+                            float mag = Vector3.Distance(mainDir, fromCenterDir);
                             // A distance under 0.01 between unit vectors means the two directions
                             // are the same.
                             if (mag < 0.01f)
@@ -823,8 +823,8 @@ namespace BubbleShooter
                             if (edgeOfCenter.Neighbors.Contains(edge[l]) && edge[l].validationInt != groupCount)
                             {
                                 edge[l].validationInt = groupCount;
-                                var perpGroup = (edgeOfCenter.transform.position - edge[l].transform.position).normalized;
-                                float diff = Vector3.Distance(mainDir, perpGroup);
+                                var fromNextDir = (edgeOfCenter.transform.position - edge[l].transform.position).normalized;
+                                float diff = Vector3.Distance(mainDir, fromNextDir);
 
                                 if (diff < 0.01f)
                                 {
@@ -888,16 +888,16 @@ namespace BubbleShooter
                 while (neighbor != null)
                 {
                     //find how many neighbors this on has
-                    LevelBuilderGridCell nextN = null;
-                    int nc = 0;
+                    LevelBuilderGridCell next = null;
+                    int nextCount = 0;
                     bool isGoingToStart = false;
 
                     for (int k = 0; k < conveyorBelts.Count; k++)
                     {
                         if (neighbor.Neighbors.Contains(conveyorBelts[k]) && conveyorBelts[k].validationInt != groupCount && conveyorBelts[k].BackType == cell.BackType)
                         {
-                            nc++;
-                            nextN = conveyorBelts[k];
+                            nextCount++;
+                            next = conveyorBelts[k];
                             conveyorBelts[k].validationInt = groupCount;
                         }
                         if (neighbor.Neighbors.Contains(conveyorBelts[k]) && conveyorBelts[k] == cell)
@@ -907,9 +907,9 @@ namespace BubbleShooter
                     }
 
                     //if only one its the next so continue
-                    if (nc == 1)
+                    if (nextCount == 1)
                     {
-                        neighbor = nextN;
+                        neighbor = next;
                     }
                     // if it photed itself its valid
                     else
@@ -917,7 +917,7 @@ namespace BubbleShooter
                         // The walk ends successfully only when no unvisited cells remain and the
                         // current cell touches the start. A dead end or a branch into two or more
                         // cells fails.
-                        if (isGoingToStart && nc == 0)
+                        if (isGoingToStart && nextCount == 0)
                         {
                             neighbor = null;
                             break;
@@ -1081,7 +1081,7 @@ namespace BubbleShooter
                 while (windFanRedConnected != null)
                 {
                     int windCount = 0;
-                    var redPool = windFanRedConnected;
+                    var currentWind = windFanRedConnected;
                     var nextWind = windFanRedConnected;
 
                     for (int k = 0; k < windFansWinds.Count; k++)
@@ -1122,9 +1122,9 @@ namespace BubbleShooter
                     // of the branching cell are turned black to show where it is.
                     if (windCount > 1)
                     {
-                        for (int j = 0; j < redPool.Neighbors.Count; j++)
+                        for (int j = 0; j < currentWind.Neighbors.Count; j++)
                         {
-                            redPool.Neighbors[j].main.color = Color.black;
+                            currentWind.Neighbors[j].main.color = Color.black;
                         }
 
                         SaveAndReadFromFile.instance.MessegeDisplayText.transform.parent.gameObject.SetActive(true);
