@@ -519,16 +519,16 @@ namespace BubbleShooter
 
                     // Front id 50 is counted toward the required total of at least three; the same
                     // id is the objective type written by ConvertObjectivesToJson.
-                    if (front != null && front.id == 50)
+                    if (front != null && front.id == (int)BallBaseLogic.BallObjectType.RESCUE)
                     {
                         chickenCount++;
                     }
 
-                    if (main != null && main.id == 29)
+                    if (main != null && main.id == (int)BallBaseLogic.BallObjectType.WIND_FAN)
                     {
                         windRedFan.Add(cell);
                     }
-                    if (front != null && front.id == 30)
+                    if (front != null && front.id == (int)BallBaseLogic.BallObjectType.WIND_FAN_WIND)
                     {
                         windBlueFan.Add(cell);
                     }
@@ -542,19 +542,19 @@ namespace BubbleShooter
                     }
                     // Back ids 60 to 62 are small spinners and 40 to 42 are conveyor belts; the
                     // group checks pair cells only with others of the same back type.
-                    if (back != null && back.id == 60 || back != null && back.id == 61 || back != null && back.id == 62)
+                    if (back != null && back.id == (int)BallBaseLogic.BallObjectType.SPINNER_SMALL_A || back != null && back.id == (int)BallBaseLogic.BallObjectType.SPINNER_SMALL_B || back != null && back.id == (int)BallBaseLogic.BallObjectType.SPINNER_SMALL_C)
                     {
                         spinners.Add(cell);
                     }
-                    if (back != null && back.id == 40 ||back != null && back.id == 41 ||back != null && back.id == 42)
+                    if (back != null && back.id == (int)BallBaseLogic.BallObjectType.CONVEYOR_BELT_A ||back != null && back.id == (int)BallBaseLogic.BallObjectType.CONVEYOR_BELT_B ||back != null && back.id == (int)BallBaseLogic.BallObjectType.CONVEYOR_BELT_C)
                     {
                         conveyorBelts.Add(cell);
                     }
-                    if (main != null && main.id == 37)
+                    if (main != null && main.id == (int)BallBaseLogic.BallObjectType.SPINNER_BIG_CENTER)
                     {
                         spinnerCenter.Add(cell);
                     }
-                    if (front != null && front.id == 38)
+                    if (front != null && front.id == (int)BallBaseLogic.BallObjectType.SPINNER_BIG_EDGE)
                     {
                         spinnerEdge.Add(cell);
                     }
@@ -608,7 +608,7 @@ namespace BubbleShooter
                         SaveAndReadFromFile.instance.MessegeDisplayText.text = "object error - must be on alone in cell";
                         return false;
                     }
-                    if (front != null && front.id == 50)
+                    if (front != null && front.id == (int)BallBaseLogic.BallObjectType.RESCUE)
                     {
                         // Ids 50 and 14 have a stricter rule than OnlyOnNormalOrBalloon: main must
                         // be a normal bubble from 1 to 7, and specials are not accepted.
@@ -619,7 +619,7 @@ namespace BubbleShooter
                             return false;
                         }
                     }
-                    if (front != null && front.id == 14)
+                    if (front != null && front.id == (int)BallBaseLogic.BallObjectType.CHANGE_COLOR)
                     {
                         if (main == null || main.id < 1 || main.id > 7)
                         {
