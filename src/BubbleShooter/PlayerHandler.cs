@@ -116,7 +116,7 @@ namespace BubbleShooter
 			Vector3 shootingScale = ShootingBall.GetUI().transform.localScale;			
 			// Arc height is 30% of the gap between the two slots; balls bend opposite ways so they
 			// pass apart.
-			float _BendingAmount = Vector3.Distance(WaitingBallPos.position, ShootingBallPos.position) * 0.3f;
+			float bendingAmount = Vector3.Distance(WaitingBallPos.position, ShootingBallPos.position) * 0.3f;
 			float startTime = Time.time;
 			float normalizeTime = 0;
 			 			
@@ -126,8 +126,8 @@ namespace BubbleShooter
 				// Not clamped here, so the last frame's Lerp may overshoot slightly; the snap
 				// after the loop fixes it.
 				normalizeTime = (Time.time - startTime) / 0.2f;
-				Vector3 bendingUp = Vector3.up * _BendingAmount;
-				Vector3 bendingDown = Vector3.down * _BendingAmount;
+				Vector3 bendingUp = Vector3.up * bendingAmount;
+				Vector3 bendingDown = Vector3.down * bendingAmount;
 				Vector3 toWaiting = Vector3.Lerp(ShootingBallPos.position, WaitingBallPos.position, normalizeTime);
 				Vector3 toShooting = Vector3.Lerp(WaitingBallPos.position, ShootingBallPos.position, normalizeTime);									
 				toWaiting.x += (bendingDown.x * Mathf.Sin(Mathf.Clamp01(normalizeTime) * Mathf.PI));							
@@ -264,8 +264,7 @@ namespace BubbleShooter
 			Sprite sprite = ShootingBall.GetUI().GetComponentInChildren<SpriteRenderer>(true).sprite;
 			int x = (int)sprite.rect.center.x;
 			int y = (int)sprite.rect.center.y;
-			Color c = sprite.texture.GetPixel(x, y);			
-			CurrentPathColor = c;
+			CurrentPathColor = sprite.texture.GetPixel(x, y);			
 		}
 	}
 }
