@@ -13,7 +13,7 @@ namespace BubbleShooter
     public class InputHandler : MonoBehaviour
     {
         public static InputHandler instance;
-        int mRecrusiveMaxCount;
+        int mRayStepsLeft;
         public bool BallShooted;
 
         Vector3 lastMousePosition;
@@ -152,7 +152,7 @@ namespace BubbleShooter
         /// </summary>
         public void RayStart(Vector3 mousePosition, ShootBallData data)
         {
-            mRecrusiveMaxCount = 100;
+            mRayStepsLeft = 100;
             Vector3 source = PlayerHandler.instance.ShootingBallPos.position;
             Vector3 direction = mousePosition - source;
 
@@ -179,10 +179,10 @@ namespace BubbleShooter
         /// </summary>
         void CalcRay(Vector3 source, Vector3 direction, GameObject setActive, List<GameObject> setActiveAtEnd, ShootBallData data)
         {
-            mRecrusiveMaxCount--;
+            mRayStepsLeft--;
             // Depth limit reached: reshow the pending object and stop, which bounds paths that
             // bounce back and forth forever.
-            if (mRecrusiveMaxCount == 0)
+            if (mRayStepsLeft == 0)
             {
                 if(setActive != null)
                     setActive.SetActive(true);
@@ -192,7 +192,7 @@ namespace BubbleShooter
             RaycastHit2D hit = Physics2D.Raycast(source, direction);
             if (hit.collider != null)
             {
-                Vector3 r = Vector3.Reflect(direction, hit.normal);
+                Vector3 nextDirection = Vector3.Reflect(direction, hit.normal);
 
                 // Objects queued for the end stay hidden, otherwise a later ray would hit a
                 // passed-through ball again.
@@ -219,7 +219,7 @@ namespace BubbleShooter
                     setActive.SetActive(false);
 
                     if (PlayerHandler.instance.ShootingBall.MainType != BallBaseLogic.BallObjectType.FIREBALL)
-                        CalcRay(hit.point, r, setActive, setActiveAtEnd, data);
+                        CalcRay(hit.point, nextDirection, setActive, setActiveAtEnd, data);
                 }
                 //top wall hit
                 else if (hit.collider.gameObject.layer == 11)
@@ -269,20 +269,20 @@ namespace BubbleShooter
                                     // from this cell centre; otherwise it heads to the next wind
                                     // cell.
                                     Vector3 nextPos = nextWind == null ? myPos + direction : nextWind.CurrentTile.GetWorldPosition();
-                                    r = nextPos - myPos;
+                                    nextDirection = nextPos - myPos;
                                     data.HitPoints.Add(ManipulateHitPoint(hit.point));
                                     data.HitPoints.Add(ManipulateHitPoint(myPos));
                                     setActiveAtEnd.Add(hit.collider.gameObject);
                                     // The wind ball is queued for the end, so nothing is reshown
                                     // after the next step.
-                                    setActive = null; CalcRay(myPos, r, setActive, setActiveAtEnd, data);
+                                    setActive = null; CalcRay(myPos, nextDirection, setActive, setActiveAtEnd, data);
                                 }
                             }
                             else
                             {
-                                r = Vector3.Reflect(direction, hit.normal);
+                                nextDirection = Vector3.Reflect(direction, hit.normal);
                                 data.HitPoints.Add(ManipulateHitPoint(hit.point));
-                                CalcRay(hit.point, r, setActive, setActiveAtEnd, data);
+                                CalcRay(hit.point, nextDirection, setActive, setActiveAtEnd, data);
                             }
                         }
                         else
