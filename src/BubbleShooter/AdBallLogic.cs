@@ -21,7 +21,7 @@ namespace BubbleShooter
         public Func<BallBaseUI> GetUIFunc;
 
         public int objectLives = 1;
-        public bool ManipulatedBool = true;
+        public bool BlocksPassThrough = true;
 
         public event Action<BallBaseLogic, CounterByReferance> OnHitEvent;
         public event Action<bool, CounterByReferance> OnDestroyedEvent;

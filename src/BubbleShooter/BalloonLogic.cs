@@ -10,11 +10,11 @@ namespace BubbleShooter
     public class BalloonLogic : BallBaseLogic
     {
         /// <summary>
-        /// Pass-through is allowed only when ManipulatedBool is false.
+        /// Pass-through is allowed only when BlocksPassThrough is false.
         /// </summary>
         public override bool GetIsPassThrough()
         {
-            if (ManipulatedBool)
+            if (BlocksPassThrough)
             {
                 return false;
             }
