@@ -67,7 +67,7 @@ namespace BubbleShooter
                 first = first == -1 ? d : first;
                 last = d;
             }
-            AudioSource av = null;
+            AudioSource sound = null;
             for (int d = 0; d < movableBats.Count; d++)
             {
                 BatLogic current = movableBats[d];
@@ -87,9 +87,9 @@ namespace BubbleShooter
                     // One sound starts for the first moving bat, and only the last bat stops it.
                     if(d == first)
                     {
-                        av = Audio.instance.playSound("ObviNor2-alien", 0.2f);
+                        sound = Audio.instance.playSound("ObviNor2-alien", 0.2f);
                     }
-                    current.uiObject.StartCoroutine(current.uiObject.SwitchTiles(randomTile, handle, counter, d, d == last, av));
+                    current.uiObject.StartCoroutine(current.uiObject.SwitchTiles(randomTile, handle, counter, d, d == last, sound));
                 }
                 else
                 {

@@ -36,17 +36,17 @@ namespace BubbleShooter
             // Needs CurrentTile to be set.
             for (int a = 0; a < CurrentTile.Neighbors.Count; a++)
             {
-                Tile a1 = CurrentTile.Neighbors[a];
-                if (hitableTiles.Contains(a1) == false)
+                Tile neighbor = CurrentTile.Neighbors[a];
+                if (hitableTiles.Contains(neighbor) == false)
                 {
-                    hitableTiles.Add(a1);
+                    hitableTiles.Add(neighbor);
                 }
-                for (int b = 0; b < a1.Neighbors.Count; b++)
+                for (int b = 0; b < neighbor.Neighbors.Count; b++)
                 {
-                    Tile b1 = a1.Neighbors[b];
-                    if (hitableTiles.Contains(b1) == false)
+                    Tile secondNeighbor = neighbor.Neighbors[b];
+                    if (hitableTiles.Contains(secondNeighbor) == false)
                     {
-                        hitableTiles.Add(b1);
+                        hitableTiles.Add(secondNeighbor);
                     }
                 }
             }
