@@ -15,13 +15,13 @@ public class ContactUsPanel : MenuPanel,IManageStart
     public Text DidSendText;
     public void ManageStart()
     {
-        Startt();
+        Init();
     }
     public int Priority()
     {
         return 0;
     }
-    void Startt()
+    void Init()
     {
         // The static instance exists only after ManageStart runs, so Show must not be reached
         // before then.

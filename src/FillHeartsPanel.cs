@@ -28,10 +28,10 @@ public class FillHeartsPanel : MenuPanel, IManageStart
 
     public void ManageStart()
     {
-        Startt();
+        Init();
     }
 
-    private void Startt()
+    private void Init()
     {
         instance = this;
         // Price is the first entry of the purchase amounts, so it is only valid once that panel's

@@ -21,10 +21,10 @@ public class LoseHeartPanel : MenuPanel, IManageStart
 
     public void ManageStart()
     {
-        Startt();
+        Init();
     }
 
-    void Startt()
+    void Init()
     {
         instance = this;
     }

@@ -17,7 +17,7 @@ public class MapRewardPanel : MenuPanel, IManageStart
 
     public void ManageStart()
     {
-        Startt();
+        Init();
     }
 
     public int Priority()
@@ -25,7 +25,7 @@ public class MapRewardPanel : MenuPanel, IManageStart
         return 0;
     }
 
-    private void Startt()
+    private void Init()
     {
         instance = this;
     }

@@ -4,11 +4,11 @@ public class UpdateRewardPanel :
 {
     public static UpdateRewardPanel instance;
     
-    public void ManageStart () => this.Startt ();
+    public void ManageStart () => this.Init ();
 
     public int Priority () => 0;
     /// <summary>
     /// Publishes this panel through instance; the latest ManageStart call wins.
     /// </summary>
-    private void Startt () => UpdateRewardPanel.instance = this;
+    private void Init () => UpdateRewardPanel.instance = this;
 }
