@@ -21,7 +21,7 @@ public class UIAnimation : UnityEngine.MonoBehaviour
             {
                 // Only active objects take a stagger slot, so the third active one starts 0.2 s
                 // after the first.
-                this.StartCoroutine (this.ScaleC (this.copy[index], (float) num * 0.1f));
+                this.StartCoroutine (this.ScaleC (this.copy[index], num * 0.1f));
                 ++num;
             }
         }
@@ -35,37 +35,35 @@ public class UIAnimation : UnityEngine.MonoBehaviour
       UnityEngine.Transform tran,
       float sdelay)
     {
-        UIAnimation uiAnimation = this;
-        yield return (object) null;
-        yield return (object) new UnityEngine.WaitForSeconds (sdelay);
+        yield return null;
+        yield return new UnityEngine.WaitForSeconds (sdelay);
         // Otherwise the scale the object had when first animated is the base.
-        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : uiAnimation.BaseScale (tran);
+        UnityEngine.Vector3 scaleStart = this.forceOneScale ? UnityEngine.Vector3.one : this.BaseScale (tran);
         UnityEngine.Vector3 scaleEnd = scaleStart * 1.1f;
         float startTime = UnityEngine.Time.time;
         float normalize = 0.0f;
         while (normalize < 1.0f)
         {
             // One pop lasts delay * 2: at 0.2, it grows to 1.1x in 0.2 s and returns in 0.2 s.
-            normalize = (UnityEngine.Time.time - startTime) / (uiAnimation.delay * 2.0f);
+            normalize = (UnityEngine.Time.time - startTime) / (this.delay * 2.0f);
             // Clamp so the final frame lands exactly on scaleStart.
             normalize = normalize <= 1.0f ? normalize : 1f;
             if (normalize < 0.5f)
                 tran.localScale = UnityEngine.Vector3.Lerp (scaleStart, scaleEnd, normalize * 2f);
             else
                 tran.localScale = UnityEngine.Vector3.Lerp (scaleEnd, scaleStart, normalize * 2f - 1f);
-            yield return (object) null;
+            yield return null;
         }
-        uiAnimation.copy.Remove (tran);
+        this.copy.Remove (tran);
     }
 
     private System.Collections.IEnumerator Repeat (UnityEngine.Transform tran)
     {
-        UIAnimation uiAnimation = this;
-        while (uiAnimation.copy.Contains (tran))
-            yield return (object) null;
-        UnityEngine.Vector3 scaleStart = uiAnimation.forceOneScale ? UnityEngine.Vector3.one : uiAnimation.BaseScale (tran);
+        while (this.copy.Contains (tran))
+            yield return null;
+        UnityEngine.Vector3 scaleStart = this.forceOneScale ? UnityEngine.Vector3.one : this.BaseScale (tran);
         UnityEngine.Vector3 scaleEnd = scaleStart * 1.05f;
-        ++uiAnimation.repeatCount;
+        ++this.repeatCount;
         while (true)
         {
             float startTime = UnityEngine.Time.time;
@@ -74,13 +72,13 @@ public class UIAnimation : UnityEngine.MonoBehaviour
             {
                 // Each cycle lasts delay * 6 (1.2 s at 0.2), up to 1.05x and back, looping until
                 // stopped.
-                normalize = (UnityEngine.Time.time - startTime) / (uiAnimation.delay * 6.0f);
+                normalize = (UnityEngine.Time.time - startTime) / (this.delay * 6.0f);
                 normalize = normalize <= 1.0f ? normalize : 1f;
                 if (normalize < 0.5f)
                     tran.localScale = UnityEngine.Vector3.Lerp (scaleStart, scaleEnd, normalize * 2f);
                 else
                     tran.localScale = UnityEngine.Vector3.Lerp (scaleEnd, scaleStart, normalize * 2f - 1f);
-                yield return (object) null;
+                yield return null;
             }
         }
     }
