@@ -14,15 +14,15 @@ public class UIAnimation : UnityEngine.MonoBehaviour
         // Snapshot of ScaleObjects; each finished pop removes its transform, and Repeat waits for
         // that, so pulsing starts only after the pop.
         this.copy = new System.Collections.Generic.List<UnityEngine.Transform> (this.ScaleObjects);
-        int num = 0;
+        int slot = 0;
         for (int index = 0; index < this.copy.Count; ++index)
         {
             if (this.copy[index].gameObject.activeSelf)
             {
                 // Only active objects take a stagger slot, so the third active one starts 0.2 s
                 // after the first.
-                this.StartCoroutine (this.ScaleC (this.copy[index], num * 0.1f));
-                ++num;
+                this.StartCoroutine (this.ScaleC (this.copy[index], slot * 0.1f));
+                ++slot;
             }
         }
         for (int index = 0; index < this.RepeatObjects.Count; ++index)
@@ -33,10 +33,10 @@ public class UIAnimation : UnityEngine.MonoBehaviour
 
     private System.Collections.IEnumerator ScaleC (
       UnityEngine.Transform tran,
-      float sdelay)
+      float startDelay)
     {
         yield return null;
-        yield return new UnityEngine.WaitForSeconds (sdelay);
+        yield return new UnityEngine.WaitForSeconds (startDelay);
         // Otherwise the scale the object had when first animated is the base.
         UnityEngine.Vector3 scaleStart = this.forceOneScale ? UnityEngine.Vector3.one : this.BaseScale (tran);
         UnityEngine.Vector3 scaleEnd = scaleStart * 1.1f;
