@@ -100,7 +100,7 @@ public class ReferanceHandler : MonoBehaviour
 		}
 				
 		// No inactive object found, so a new one is made and kept for reuse.
-		GameObject go = GameObject.Instantiate(prefab) as GameObject;		
+		GameObject go = GameObject.Instantiate(prefab);		
 		Pool[prefab].Add(go);
 		return go;
 	}
