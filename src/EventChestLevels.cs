@@ -48,17 +48,17 @@ public class EventChestLevels : MonoBehaviour
         {
             return;
         }
-        int sp1 = UnityEngine.Random.Range(0, 3);
-        int sp2 = UnityEngine.Random.Range(0, 3);
-        int sp3 = UnityEngine.Random.Range(0, 3);
+        int nonPlayBoostIndex = UnityEngine.Random.Range(0, 3);
+        int playBoostIndex = UnityEngine.Random.Range(0, 3);
+        int coinsIndex = UnityEngine.Random.Range(0, 3);
         var all = new List<SinglePrize>();
-        all.Add(PrizeManager.GetNonPlayObjectsBoosts()[sp1]);
-        all.Add(PrizeManager.GetPlayObjectsBoosts()[sp2]);
-        all.Add(PrizeManager.GetCoins()[sp3]);
+        all.Add(PrizeManager.GetNonPlayObjectsBoosts()[nonPlayBoostIndex]);
+        all.Add(PrizeManager.GetPlayObjectsBoosts()[playBoostIndex]);
+        all.Add(PrizeManager.GetCoins()[coinsIndex]);
         // Only the middle slot ends up with a prize: one of the three drawn prizes is picked at
         // random and the other slots are cleared.
-        int sp1d = UnityEngine.Random.Range(0, all.Count);
-        all[1] = all[sp1d];
+        int pickedIndex = UnityEngine.Random.Range(0, all.Count);
+        all[1] = all[pickedIndex];
         all[0] = null;
         all[2] = null;
         var prizePanel = PrizePanel.instance;

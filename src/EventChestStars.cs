@@ -60,8 +60,8 @@ public class EventChestStars : MonoBehaviour
     }
     public static string GetProgressButtonString()
     {
-        int x = GetProgress();
-        if (x >= needToCollect)
+        int progress = GetProgress();
+        if (progress >= needToCollect)
         {
             return "Click To Open";
         }
@@ -71,23 +71,23 @@ public class EventChestStars : MonoBehaviour
     {
 
         // Progress is clamped to needToCollect, so any amount at or above 40 qualifies.
-        int p = GetProgress() > needToCollect ? needToCollect : GetProgress();
-        bool canPrize = needToCollect == p;
+        int progress = GetProgress() > needToCollect ? needToCollect : GetProgress();
+        bool canPrize = needToCollect == progress;
         if (!canPrize)
         {
             return;
         }
-        int sp1 = Random.Range(0, 3);
-        int sp2 = Random.Range(0, 3);
-        int sp3 = Random.Range(0, 3);
+        int nonPlayBoostIndex = Random.Range(0, 3);
+        int playBoostIndex = Random.Range(0, 3);
+        int coinsIndex = Random.Range(0, 3);
         var all = new List<SinglePrize>();
-        all.Add(PrizeManager.GetNonPlayObjectsBoosts()[sp1]);
-        all.Add(PrizeManager.GetPlayObjectsBoosts()[sp2]);
-        all.Add(PrizeManager.GetCoins()[sp3]);
+        all.Add(PrizeManager.GetNonPlayObjectsBoosts()[nonPlayBoostIndex]);
+        all.Add(PrizeManager.GetPlayObjectsBoosts()[playBoostIndex]);
+        all.Add(PrizeManager.GetCoins()[coinsIndex]);
         // One of the three drawn prizes goes to the middle slot and the side slots are emptied, so
         // a single prize is granted.
-        int sp1d = Random.Range(0, all.Count);
-        all[1] = all[sp1d];
+        int pickedIndex = Random.Range(0, all.Count);
+        all[1] = all[pickedIndex];
         all[0] = null;
         all[2] = null;
         var prizePanel = PrizePanel.instance;
