@@ -78,24 +78,24 @@ public class DailyRewardPanel : MenuPanel
             int index = i;
             // Scale x from -1 to 1 plays the card flipping face-up; the gift face turns on at the
             // halfway point.
-            Action<float> a1 = (float f) => cardT.localScale = Vector3.Lerp(new Vector3(-1, 1, 1), new Vector3(1, 1, 1), f);
-            Action a2 = null;
-            Action a3 = () => cardT.Find("giftHolder").gameObject.SetActive(true);
-            Action a4 = () => 
+            Action<float> onRun = (float f) => cardT.localScale = Vector3.Lerp(new Vector3(-1, 1, 1), new Vector3(1, 1, 1), f);
+            Action onStart = null;
+            Action onMiddle = () => cardT.Find("giftHolder").gameObject.SetActive(true);
+            Action onEnd = () => 
             {
                 if(index == 9)
                 {
                     CanClick = true;
                 }
             };
-            float du = 0.2f;
+            float duration = 0.2f;
             // Staggered by 0.05 s per card: card 1 starts at 0.05 s, card 9 at 0.45 s and ends at
             // 0.65 s.
             float delay = i * 0.05f;
 
             cardT.Find("giftHolder").gameObject.SetActive(false);
             cardT.Find("prizeImage").gameObject.SetActive(false);
-            StartCoroutine(RunC(a1, a2, a3, a4, du, delay));
+            StartCoroutine(RunC(onRun, onStart, onMiddle, onEnd, duration, delay));
         }
     }
     void SetPrizeList()
@@ -115,13 +115,13 @@ public class DailyRewardPanel : MenuPanel
         prizesList.Add(PrizeManager.GetPlayObjectsBoosts()[2]);
         prizesList.Add(PrizeManager.GetCoins()[2]);
 
-        List<SinglePrize> prizesList2 = new List<SinglePrize>();
+        List<SinglePrize> shuffledPrizes = new List<SinglePrize>();
 
         // Removing a random element each pass gives a uniform shuffle of the nine prizes.
         while(prizesList.Count > 0)
         {
             int i = UnityEngine.Random.Range(0, prizesList.Count);
-            prizesList2.Add(prizesList[i]);
+            shuffledPrizes.Add(prizesList[i]);
             prizesList.RemoveAt(i);
         }
         cardsGiftDic.Clear();
@@ -130,7 +130,7 @@ public class DailyRewardPanel : MenuPanel
         // insertion order here since nothing is removed.
         foreach(var card in cardsStartPos.Keys)
         {
-            cardsGiftDic.Add(card, prizesList2[index]);
+            cardsGiftDic.Add(card, shuffledPrizes[index]);
             index++;
         }
     }
@@ -161,19 +161,19 @@ public class DailyRewardPanel : MenuPanel
             var cardT = transform.Find("Card" + i);
             // Listeners are removed so revealed cards take no further clicks.
             cardT.GetComponent<Button>().onClick.RemoveAllListeners();
-            var currentSp = cardsGiftDic[cardT];
+            var prize = cardsGiftDic[cardT];
             Image prizeImage = cardT.Find("prizeImage").GetComponent<Image>();
-            prizeImage.sprite = currentSp.BoostSprite;
+            prizeImage.sprite = prize.BoostSprite;
 
             int index = i;
-            Action<float> a1 = (float f) => cardT.localScale = Vector3.Lerp(new Vector3(1, 1, 1), new Vector3(-1, 1, 1), f);
-            Action a2 = null;
-            Action a3 = () => 
+            Action<float> onRun = (float f) => cardT.localScale = Vector3.Lerp(new Vector3(1, 1, 1), new Vector3(-1, 1, 1), f);
+            Action onStart = null;
+            Action onMiddle = () => 
             {
                 cardT.Find("giftHolder").gameObject.SetActive(false);
                 prizeImage.gameObject.SetActive(true);
             };
-            Action a4 = () => 
+            Action onEnd = () => 
             {
                 if (index == 9)
                 {
@@ -182,24 +182,24 @@ public class DailyRewardPanel : MenuPanel
                     MoveCardToCenter(choosenCard);
                 }
             };
-            float du = 0.2f;
+            float duration = 0.2f;
             float delay = i * 0.05f;
-            StartCoroutine(RunC(a1, a2, a3, a4, du, delay));
+            StartCoroutine(RunC(onRun, onStart, onMiddle, onEnd, duration, delay));
         }
     }
     private void MoveCardToCenter(Transform card)
     {
-        Action<float> a1 = (float f) =>
+        Action<float> onRun = (float f) =>
         {
             card.localScale = Vector3.Lerp(new Vector3(-1, 1, 1), new Vector3(-2, 2, 2), f);
             card.localPosition = Vector3.Lerp(card.localPosition, Vector3.zero, f);
         };
         // Moved to last sibling so the enlarged card draws above the others.
-        Action a2 = () => card.SetAsLastSibling();
-        Action a3 = () => { };
-        Action a4 = () =>
+        Action onStart = () => card.SetAsLastSibling();
+        Action onMiddle = () => { };
+        Action onEnd = () =>
         {
-            SinglePrize currentSt = cardsGiftDic[card];
+            SinglePrize prize = cardsGiftDic[card];
 
             for (int i = 0; i < 3; i++)
             {
@@ -209,19 +209,19 @@ public class DailyRewardPanel : MenuPanel
             PrizePanel.Images[1].gameObject.SetActive(true);
             PrizePanel.Texts[1].gameObject.SetActive(true);
 
-            PrizePanel.Images[1].sprite = currentSt.BoostSprite;
-            PrizePanel.Texts[1].text = currentSt.Name;
+            PrizePanel.Images[1].sprite = prize.BoostSprite;
+            PrizePanel.Texts[1].text = prize.Name;
             // The prize is given before the day is recorded; if giving throws, the day stays
             // unrecorded and the draw can be retried.
-            currentSt.giveOneAction();
+            prize.giveOneAction();
             SetLastDayCollected();
             PrizePanel.gameObject.SetActive(true);
             PrizePanel.GetComponentInChildren<Button>(true).onClick.RemoveAllListeners();
             PrizePanel.GetComponentInChildren<Button>(true).onClick.AddListener(OnClickOkPrize);
         };
-        float du = 0.2f;
+        float duration = 0.2f;
         float delay = 0;
-        StartCoroutine(RunC(a1, a2, a3, a4, du, delay));
+        StartCoroutine(RunC(onRun, onStart, onMiddle, onEnd, duration, delay));
     }
     IEnumerator RunC(Action<float> onRun,Action onStart,Action onMiddle, Action onEnd, float duration,float delay)
     {
@@ -230,11 +230,11 @@ public class DailyRewardPanel : MenuPanel
         {
             onStart();
         }
-        float st = Time.time;
+        float startTime = Time.time;
         float normalize = 0;
         while(normalize<1)
         {
-            normalize = (Time.time - st) / duration;
+            normalize = (Time.time - startTime) / duration;
             normalize = normalize > 1 ? 1 : normalize;
             // onMiddle is cleared after one call so it fires once, on the first frame at or past
             // half the duration.
