@@ -94,7 +94,7 @@ public class TutorialAnimItem:MonoBehaviour
     Transform vt;
 
     Vector3 positionStart;
-    string namee;
+    string nameStart;
     public void Reset()
     {
         if (!cache)
@@ -127,7 +127,7 @@ public class TutorialAnimItem:MonoBehaviour
 
         transform.position = positionStart;
         // Moves rename tiles, so the name must be restored for later grid lookups.
-        transform.name = namee;
+        transform.name = nameStart;
     }
 
     void Cache()
@@ -150,7 +150,7 @@ public class TutorialAnimItem:MonoBehaviour
         vt = transform.Find("V");
 
         positionStart = this.transform.position;
-        namee = transform.name;
+        nameStart = transform.name;
     }
 
     public IEnumerator MoveObjectToTile(Transform finger, CounterByReferance counter)

@@ -25,10 +25,10 @@ public class TutorialAnimManager : MonoBehaviour {
     void Start () {
         datas.AddRange(GetComponentsInChildren<TutorialAnimItem>(true));
 
-        StartCoroutine(Runn(true));
+        StartCoroutine(RunLoop(true));
 	}
 
-    IEnumerator Runn(bool first)
+    IEnumerator RunLoop(bool first)
     {
         if (first)
         {
@@ -132,7 +132,7 @@ public class TutorialAnimManager : MonoBehaviour {
             yield return new WaitForSeconds(1F);
         }
         // Starts a fresh loop without the first-run setup.
-        StartCoroutine(Runn(false));
+        StartCoroutine(RunLoop(false));
 
     }
 
@@ -153,7 +153,7 @@ public class TutorialAnimManager : MonoBehaviour {
 
         // A random arc height makes each swipe look slightly different.
         float randomBend = Random.Range(2.5F * bendMultiplyN, 4.5F * bendMultiplyP);
-        Vector3 bendinggg = new Vector3(0, randomBend, randomBend);
+        Vector3 bend = new Vector3(0, randomBend, randomBend);
 
 
         float startTime = Time.time;
@@ -167,9 +167,9 @@ public class TutorialAnimManager : MonoBehaviour {
 
             // The sine is zero at both ends, so the arc begins and ends exactly at the start and
             // target.
-            currentPos.x += bendinggg.x * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
-            currentPos.y += bendinggg.y * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
-            currentPos.z += bendinggg.z * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+            currentPos.x += bend.x * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+            currentPos.y += bend.y * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+            currentPos.z += bend.z * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
 
             finger.position = currentPos;
 
