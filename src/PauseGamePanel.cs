@@ -41,39 +41,39 @@ public class PauseGamePanel : MenuPanel
         }
 
         bool eventOpen = false;
-        int progrs = 0;
+        int progress = 0;
 
         Common.EGAME_MODE eventGM = Common.EGAME_MODE.COMPLETE_LEVELS_EVENT;
         eventOpen = EventsManager.GetEventsTimes()[eventGM].GetIsEventOpen() &&
                     !EventCompleteLevels.GetDidWinAndCollectReward();
-        progrs = EventCompleteLevels.GetProgress();
+        progress = EventCompleteLevels.GetProgress();
         // Each check ORs into activeSelf, so one open, unfinished event with progress keeps the
         // warning on.
-        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progrs > 0));
+        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progress > 0));
 
         eventGM = Common.EGAME_MODE.COLLECT_STARS_EVENT;
         eventOpen = EventsManager.GetEventsTimes()[eventGM].GetIsEventOpen() &&
                     !EventCollectStars.GetDidWinAndCollectReward();
-        progrs = EventCollectStars.GetProgress();
-        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progrs > 0));
+        progress = EventCollectStars.GetProgress();
+        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progress > 0));
 
         eventGM = Common.EGAME_MODE.TREE_EVENT;
         eventOpen = EventsManager.GetEventsTimes()[eventGM].GetIsEventOpen() &&
                     !TreeEventManager.GetDidWinAndCollectReward();
-        progrs = TreeEventManager.GetMaxLevelCompleted();
-        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progrs > 0));
+        progress = TreeEventManager.GetMaxLevelCompleted();
+        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progress > 0));
 
         eventGM = Common.EGAME_MODE.COLLECT_ITEM_EVENT;
         eventOpen = EventsManager.GetEventsTimes()[eventGM].GetIsEventOpen() &&
                     !EventCollectItems.GetDidWinAndCollectReward();
-        progrs = EventCollectItems.GetProgress();
-        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progrs > 0));
+        progress = EventCollectItems.GetProgress();
+        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progress > 0));
 
         eventGM = Common.EGAME_MODE.START_WITH_BOOSTER;
         // This event is not checked for a claimed reward; it only needs to be open.
         eventOpen = EventsManager.GetEventsTimes()[eventGM].GetIsEventOpen();
-        progrs = EventStartLevelWithBoost.GetProgress();
-        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progrs > 0));
+        progress = EventStartLevelWithBoost.GetProgress();
+        EventsLoseProgresWarning.SetActive(EventsLoseProgresWarning.activeSelf || (eventOpen && progress > 0));
     }
 
     /// <summary>

@@ -221,9 +221,9 @@ public class TreeEventManager : MonoBehaviour
         }
         lastTime = Time.time;
 
-        bool b = EventsManager.GetEventsTimes()[Common.EGAME_MODE.TREE_EVENT].GetIsEventOpen();
+        bool eventOpen = EventsManager.GetEventsTimes()[Common.EGAME_MODE.TREE_EVENT].GetIsEventOpen();
 
-        if (b)
+        if (eventOpen)
         {
             int sec = EventsManager.GetEventsTimes()[Common.EGAME_MODE.TREE_EVENT].GetSecondsToEnd();
 
