@@ -25,96 +25,96 @@ class PrizeManager
 
     public static List<SinglePrize> GetNonPlayObjectsBoosts()
     {
-        List<SinglePrize> l = new List<SinglePrize>();
+        List<SinglePrize> prizes = new List<SinglePrize>();
 
         // Each id is a separate local, so each lambda captures its own value rather than a shared
         // variable.
         int brush_id = 1;
-        SinglePrize r = new SinglePrize();
-        r.Name = OverRideEvents.instance.GetBoostName(brush_id);
-        r.BoostSprite = GetNonPlayObjectSprites()[brush_id - 1];
+        SinglePrize brush = new SinglePrize();
+        brush.Name = OverRideEvents.instance.GetBoostName(brush_id);
+        brush.BoostSprite = GetNonPlayObjectSprites()[brush_id - 1];
         // Each grant adds one to the stored boost count; a missing key reads as 0, so the first
         // grant stores 1.
-        r.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostKey(brush_id),
+        brush.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostKey(brush_id),
             PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostKey(brush_id)) + 1); };
 
         int hammer_id = 2;
-        SinglePrize r1 = new SinglePrize();
-        r1.Name = OverRideEvents.instance.GetBoostName(hammer_id);
-        r1.BoostSprite = GetNonPlayObjectSprites()[hammer_id - 1];
-        r1.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostKey(hammer_id),
+        SinglePrize hammer = new SinglePrize();
+        hammer.Name = OverRideEvents.instance.GetBoostName(hammer_id);
+        hammer.BoostSprite = GetNonPlayObjectSprites()[hammer_id - 1];
+        hammer.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostKey(hammer_id),
             PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostKey(hammer_id)) + 1); };
 
         int wand_id = 3;
-        SinglePrize r2 = new SinglePrize();
-        r2.Name = OverRideEvents.instance.GetBoostName(wand_id);
-        r2.BoostSprite = GetNonPlayObjectSprites()[wand_id - 1];
-        r2.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostKey(wand_id),
+        SinglePrize wand = new SinglePrize();
+        wand.Name = OverRideEvents.instance.GetBoostName(wand_id);
+        wand.BoostSprite = GetNonPlayObjectSprites()[wand_id - 1];
+        wand.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostKey(wand_id),
             PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostKey(wand_id)) + 1); };
 
-        l.Add(r);
-        l.Add(r1);
-        l.Add(r2);
+        prizes.Add(brush);
+        prizes.Add(hammer);
+        prizes.Add(wand);
 
 
 
 
-        return l;
+        return prizes;
     }
 
     public static List<SinglePrize> GetPlayObjectsBoosts()
     {
-        List<SinglePrize> l = new List<SinglePrize>();
+        List<SinglePrize> prizes = new List<SinglePrize>();
 
         int missle_id = 1;
-        SinglePrize r = new SinglePrize();
+        SinglePrize missile = new SinglePrize();
         // In-game boosts use the P name and key lookups, kept apart from the bar boosts above.
-        r.Name = OverRideEvents.instance.GetBoostPName(missle_id);
-        r.BoostSprite = GetInGamePlayObjectSprites()[missle_id - 1];
-        r.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(missle_id),
+        missile.Name = OverRideEvents.instance.GetBoostPName(missle_id);
+        missile.BoostSprite = GetInGamePlayObjectSprites()[missle_id - 1];
+        missile.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(missle_id),
             PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostPKey(missle_id)) + 1); };
 
         int bomb_id = 2;
-        SinglePrize r1 = new SinglePrize();
-        r1.Name = OverRideEvents.instance.GetBoostPName(bomb_id);
-        r1.BoostSprite = GetInGamePlayObjectSprites()[bomb_id - 1];
-        r1.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(bomb_id),
+        SinglePrize bomb = new SinglePrize();
+        bomb.Name = OverRideEvents.instance.GetBoostPName(bomb_id);
+        bomb.BoostSprite = GetInGamePlayObjectSprites()[bomb_id - 1];
+        bomb.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(bomb_id),
             PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostPKey(bomb_id)) + 1); };
         int disco_id = 3;
-        SinglePrize r2 = new SinglePrize();
-        r2.Name = OverRideEvents.instance.GetBoostPName(disco_id);
-        r2.BoostSprite = GetInGamePlayObjectSprites()[disco_id - 1];
-        r2.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(disco_id),
+        SinglePrize disco = new SinglePrize();
+        disco.Name = OverRideEvents.instance.GetBoostPName(disco_id);
+        disco.BoostSprite = GetInGamePlayObjectSprites()[disco_id - 1];
+        disco.giveOneAction = () => { PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(disco_id),
             PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostPKey(disco_id)) + 1); };
 
 
-        l.Add(r);
-        l.Add(r1);
-        l.Add(r2);
-        return l;
+        prizes.Add(missile);
+        prizes.Add(bomb);
+        prizes.Add(disco);
+        return prizes;
     }
 
     public static List<SinglePrize> GetCoins()
     {
-        List<SinglePrize> l = new List<SinglePrize>();
+        List<SinglePrize> prizes = new List<SinglePrize>();
 
 
-        SinglePrize r = new SinglePrize();
-        r.Name = "5 Coins";
-        r.BoostSprite = ReferanceHandler.instance.Coin;
+        SinglePrize fiveCoins = new SinglePrize();
+        fiveCoins.Name = "5 Coins";
+        fiveCoins.BoostSprite = ReferanceHandler.instance.Coin;
         // Adds to the stored "cur" balance; the label is refreshed only when the shared currency
         // text exists in this scene.
-        r.giveOneAction = () => { PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + 5);
+        fiveCoins.giveOneAction = () => { PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + 5);
             if (Common.instance != null && Common.instance.CurrencyText != null)
             {
                 Common.instance.CurrencyText.text = PlayerPrefs.GetInt("cur").ToString() + "";
             }
         };
 
-        SinglePrize r1 = new SinglePrize();
-        r1.Name = "10 Coins";
-        r1.BoostSprite = ReferanceHandler.instance.Coin;
-        r1.giveOneAction = () => { PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + 10);
+        SinglePrize tenCoins = new SinglePrize();
+        tenCoins.Name = "10 Coins";
+        tenCoins.BoostSprite = ReferanceHandler.instance.Coin;
+        tenCoins.giveOneAction = () => { PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + 10);
             if (Common.instance != null && Common.instance.CurrencyText != null)
             {
                 Common.instance.CurrencyText.text = PlayerPrefs.GetInt("cur").ToString() + "";
@@ -122,21 +122,21 @@ class PrizeManager
         };
 
 
-        SinglePrize r2 = new SinglePrize();
-        r2.Name = "15 Coins";
-        r2.BoostSprite = ReferanceHandler.instance.Coin;
-        r2.giveOneAction = () => { PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + 15);
+        SinglePrize fifteenCoins = new SinglePrize();
+        fifteenCoins.Name = "15 Coins";
+        fifteenCoins.BoostSprite = ReferanceHandler.instance.Coin;
+        fifteenCoins.giveOneAction = () => { PlayerPrefs.SetInt("cur", PlayerPrefs.GetInt("cur") + 15);
             if (Common.instance != null && Common.instance.CurrencyText != null)
             {
                 Common.instance.CurrencyText.text = PlayerPrefs.GetInt("cur").ToString() + "";
             }
         };
 
-        l.Add(r);
-        l.Add(r1);
-        l.Add(r2);
+        prizes.Add(fiveCoins);
+        prizes.Add(tenCoins);
+        prizes.Add(fifteenCoins);
 
-        return l;
+        return prizes;
     }
 
 
