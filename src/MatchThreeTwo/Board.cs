@@ -323,10 +323,10 @@ namespace MatchThreeTwo
 
                     //multi tile checking
                     List<Tile> tileList = null;
-                    bool mainIsMultiTileMaster = false;
-                    bool frontIsMultiTileMaster = false;
-                    bool mainIsMultiTileSlave = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.MainPlayObject));
-                    bool frontIsMultiTileSlave = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.FrontPlayObject));
+                    bool mainInMultiTile = false;
+                    bool frontInMultiTile = false;
+                    bool mainIsMultiTileMaster = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.MainPlayObject));
+                    bool frontIsMultiTileMaster = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.FrontPlayObject));
                     int size = 0;
                     for (int i = 0; i < multiTileCreationData.Count; i++)
                     {
@@ -341,8 +341,8 @@ namespace MatchThreeTwo
                         {
                             if (tile == multiTileCreationData[i][j])
                             {
-                                mainIsMultiTileMaster = mainIsMultiTileObject; //this is slave
-                                frontIsMultiTileMaster = frontIsMultiTileObject; //this is slave
+                                mainInMultiTile = mainIsMultiTileObject; //this tile is in the group
+                                frontInMultiTile = frontIsMultiTileObject; //this tile is in the group
                             }
                             // The comparison uses <=, so the master is the member that is not
                             // greater than any other in both x and y. For the rectangular pieces
@@ -351,14 +351,14 @@ namespace MatchThreeTwo
                                 masterTile = multiTileCreationData[i][j]; //new master tile
                         }
 
-                        mainIsMultiTileSlave = masterTile == tile && mainIsMultiTileObject;
-                        frontIsMultiTileSlave = masterTile == tile && frontIsMultiTileObject;
+                        mainIsMultiTileMaster = masterTile == tile && mainIsMultiTileObject;
+                        frontIsMultiTileMaster = masterTile == tile && frontIsMultiTileObject;
                         tileList = multiTileCreationData[i];
                         size = multiTileCreationData[i].Count;
 
                         // Stops at the group that contains this tile. Otherwise tileList and size
                         // would be left pointing at the last group that was scanned.
-                        if (mainIsMultiTileMaster || frontIsMultiTileMaster)
+                        if (mainInMultiTile || frontInMultiTile)
                             break;
                     }
 
@@ -373,14 +373,14 @@ namespace MatchThreeTwo
                     // True for every member of a multi-tile group except the corner tile. Those
                     // members skip creation, so the shared object is created once, on the corner,
                     // and given the full tile list through SetTile.
-                    bool createMain = mainIsMultiTileMaster && !mainIsMultiTileSlave;
-                    bool createFront = frontIsMultiTileMaster && !frontIsMultiTileSlave;
+                    bool skipMain = mainInMultiTile && !mainIsMultiTileMaster;
+                    bool skipFront = frontInMultiTile && !frontIsMultiTileMaster;
                     // An EMPTY_TILE clears whatever is on the tile and does not create a main
                     // object.
                     if (type == PlayObjectBaseLogic.PlayObjectType.EMPTY_TILE)
                     {
                         tile.OnPlayObjectExit(null); //erase main object, guitar for example
-                        createMain = true;
+                        skipMain = true;
                     }
 
                     // Code 0 means no main object was given, and it becomes a normal cube with a
@@ -395,7 +395,7 @@ namespace MatchThreeTwo
                     {
                         subType = (PlayObjectBaseLogic.PlayObjectColor)(tileData.MainPlayObject - 10000);
                     }
-                    if (!createMain) //main object
+                    if (!skipMain) //main object
                     {
                         // size is the group's tile count and is passed on as customID. Example: a
                         // 2x2 wall piece passes 4, which selects Wall2Logic in CreatePlayObject,
@@ -407,7 +407,7 @@ namespace MatchThreeTwo
                             play.SetTile(tileList);
                         }
                     }
-                    if (tileData.FrontPlayObject != 0 && !createFront)
+                    if (tileData.FrontPlayObject != 0 && !skipFront)
                     {
                         type = GameHandler.ConvertMainType(tileData.FrontPlayObject);
                         subType = GetSubByMain(type);
@@ -450,10 +450,10 @@ namespace MatchThreeTwo
                         Tile tile = BoardTiles[x][y];
                         //similar multi tile checking as before
                         //check multi tile creation
-                        bool mainIsMultiTileMaster = false;
-                        bool frontIsMultiTileMaster = false;
-                        bool mainIsMultiTileSlave = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.MainPlayObject));
-                        bool frontIsMultiTileSlave = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.FrontPlayObject));
+                        bool mainInMultiTile = false;
+                        bool frontInMultiTile = false;
+                        bool mainIsMultiTileMaster = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.MainPlayObject));
+                        bool frontIsMultiTileMaster = !IsMultiTileObject(GameHandler.ConvertMainType(tile.tileData.FrontPlayObject));
                         for (int i = 0; i < multiTileCreationData.Count; i++)
                         {
                             PlayObjectBaseLogic.PlayObjectType mainType = GameHandler.ConvertMainType(tile.tileData.MainPlayObject);
@@ -467,17 +467,17 @@ namespace MatchThreeTwo
                             {
                                 if (tile == multiTileCreationData[i][j])
                                 {
-                                    mainIsMultiTileMaster = mainIsMultiTileObject; //this is slave
-                                    frontIsMultiTileMaster = frontIsMultiTileObject; //this is slave
+                                    mainInMultiTile = mainIsMultiTileObject; //this tile is in the group
+                                    frontInMultiTile = frontIsMultiTileObject; //this tile is in the group
                                 }
                                 if (multiTileCreationData[i][j].GetX() <= masterTile.GetX() && multiTileCreationData[i][j].GetY() <= masterTile.GetY())
                                     masterTile = multiTileCreationData[i][j]; //new master tile
                             }
 
-                            mainIsMultiTileSlave = masterTile == tile && mainIsMultiTileObject;
-                            frontIsMultiTileSlave = masterTile == tile && frontIsMultiTileObject;
+                            mainIsMultiTileMaster = masterTile == tile && mainIsMultiTileObject;
+                            frontIsMultiTileMaster = masterTile == tile && frontIsMultiTileObject;
 
-                            if (mainIsMultiTileMaster || frontIsMultiTileMaster)
+                            if (mainInMultiTile || frontInMultiTile)
                                 break;
                         }
 
@@ -489,9 +489,9 @@ namespace MatchThreeTwo
 
                             if (IsMultiTileObject(playObject.MainType))
                             {
-                                if (mainIsMultiTileMaster || frontIsMultiTileMaster)
+                                if (mainInMultiTile || frontInMultiTile)
                                 {
-                                    if (mainIsMultiTileSlave || frontIsMultiTileSlave)
+                                    if (mainIsMultiTileMaster || frontIsMultiTileMaster)
                                     {
                                         //this is the master object, create it only on this object
                                     }
@@ -519,7 +519,7 @@ namespace MatchThreeTwo
         /// </summary>
         private List<List<Tile>> SplitMultiTiles(List<List<Tile>> origin, List<PlayObjectBaseLogic.PlayObjectType> types)
         {
-            List<PlayObjectBaseLogic.PlayObjectType> reversedList = new List<PlayObjectBaseLogic.PlayObjectType>
+            List<PlayObjectBaseLogic.PlayObjectType> splitTypes = new List<PlayObjectBaseLogic.PlayObjectType>
             {
                 PlayObjectBaseLogic.PlayObjectType.BOSS_CHARACTAER_A,
                 PlayObjectBaseLogic.PlayObjectType.BOSS_CHARACTAER_B,
@@ -555,7 +555,7 @@ namespace MatchThreeTwo
             {
                 List<Tile> all = origin[i];
                 PlayObjectBaseLogic.PlayObjectType type = types[i];
-                if (!reversedList.Contains(type))
+                if (!splitTypes.Contains(type))
                 {
                     result.Add(all); //unchanged, add to final list as is
                     continue;
@@ -586,23 +586,23 @@ namespace MatchThreeTwo
                         for (int l = pureCopied.Count - 1; l >= 0; l--)
                         {
                             Tile neibor = all[l];
-                            int playerX = neibor.GetX() - starter.GetX();
-                            int playerY = neibor.GetY() - starter.GetY();
+                            int offsetX = neibor.GetX() - starter.GetX();
+                            int offsetY = neibor.GetY() - starter.GetY();
 
                             // Excludes the starter itself, whose offsets are (0,0).
-                            if (playerX + playerY < 1)
+                            if (offsetX + offsetY < 1)
                                 continue;
-                            if (playerX >= tset.GetLength(0))
+                            if (offsetX >= tset.GetLength(0))
                                 continue;
-                            if (playerY >= tset.GetLength(1))
-                                continue;
-
-                            if (playerX < 0)
-                                continue;
-                            if (playerY < 0)
+                            if (offsetY >= tset.GetLength(1))
                                 continue;
 
-                            tset[playerX, playerY] = neibor; //for debug
+                            if (offsetX < 0)
+                                continue;
+                            if (offsetY < 0)
+                                continue;
+
+                            tset[offsetX, offsetY] = neibor; //for debug
                             leftovers--; //so we check when there is 0 tiles left
                             chosenTiles.Add(pureCopied[l]);
                             pureCopied.RemoveAt(l);
