@@ -18,7 +18,7 @@ namespace MatchThreeTwo
         public static Board instance;
 
         /// <summary>
-        /// The board is always 9x9. Several loops and the centering math hard-code 9, 4 (the middle
+        /// The board is always 9x9. The centering math and some other code hard-code 4 (the middle
         /// index) and 8, so changing this alone is not enough.
         /// </summary>
         public const int MaxBoardCells = 9;
@@ -171,12 +171,12 @@ namespace MatchThreeTwo
 
                     List<TileData> normalCubes = new List<TileData>();
 
-                    for (int x = 0; x < 9; x++)
+                    for (int x = 0; x < MaxBoardCells; x++)
                     {
-                        for (int y = 0; y < 9; y++)
+                        for (int y = 0; y < MaxBoardCells; y++)
                         {
                             TileData tileData = GetTileData(x, y);
-                            if (tileData.MainPlayObject == 1)
+                            if (tileData.MainPlayObject == (int)PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE)
                             {
                                 normalCubes.Add(tileData);
                             }
@@ -201,12 +201,12 @@ namespace MatchThreeTwo
                         else if (GameHandler.BoostData.B > 0)
                         {
                             GameHandler.BoostData.B--;
-                            tileData.MainPlayObject = 4; //bomb
+                            tileData.MainPlayObject = (int)PlayObjectBaseLogic.PlayObjectType.BOMB;
                         }
                         else if (GameHandler.BoostData.C > 0)
                         {
                             GameHandler.BoostData.C--;
-                            tileData.MainPlayObject = 5; //color switch
+                            tileData.MainPlayObject = (int)PlayObjectBaseLogic.PlayObjectType.COLOR_SWITCH;
                         }
                     }
                 }
@@ -1023,7 +1023,7 @@ namespace MatchThreeTwo
         public float GetTileSize()
         {
             // Board width divided into 9 equal cells, in local units.
-            return BoardParent.sizeDelta.x / (float)9;
+            return BoardParent.sizeDelta.x / MaxBoardCells;
         }
 
         public float GetWorldTileSize()
@@ -1032,7 +1032,7 @@ namespace MatchThreeTwo
             BoardParent.GetWorldCorners(corners);
             // In Unity's GetWorldCorners order, corner 0 is the bottom-left and corner 2 is the
             // top-right, so this is the world width divided by 9.
-            return (corners[2].x - corners[0].x) / (float)9;
+            return (corners[2].x - corners[0].x) / MaxBoardCells;
         }
 
         /// <summary>

@@ -205,9 +205,9 @@ namespace MatchThreeTwo
                     }
                     // Scans a fixed 9 × 9 grid, so every tile index from 0 to 8 must exist on the
                     // board.
-                    for (int x = 0; x < 9; x++)
+                    for (int x = 0; x < Board.MaxBoardCells; x++)
                     {
-                        for (int y = 0; y < 9; y++)
+                        for (int y = 0; y < Board.MaxBoardCells; y++)
                         {
                             PlayObjectBaseLogic planyObj = Board.GetTile(x, y).GetMainObject();
                             if (planyObj != null)
@@ -366,9 +366,9 @@ namespace MatchThreeTwo
 
         private void ShuffleOnStart()
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Board.MaxBoardCells; i++)
             {
-                for (int j = 0; j < 9; j++)
+                for (int j = 0; j < Board.MaxBoardCells; j++)
                 {
                     Tile tileA = Board.instance.BoardTiles[i][j];
                     if (tileA.CanUseForShuffle() )
@@ -2791,9 +2791,9 @@ namespace MatchThreeTwo
 
                 allUsabelTiles.Clear();
                 matchThreeTiles.Clear();
-                for (int i = 0; i < 9; i++)
+                for (int i = 0; i < Board.MaxBoardCells; i++)
                 {
-                    for (int j = 0; j < 9; j++)
+                    for (int j = 0; j < Board.MaxBoardCells; j++)
                     {
                         Tile tileA = Board.instance.BoardTiles[i][j];
                         if (tileA.CanUseForShuffle())
@@ -3104,9 +3104,9 @@ namespace MatchThreeTwo
             Dictionary<int, List<Hint>> ret = new Dictionary<int, List<Hint>>();
 
             List<Tile> allpartialHintTiles = new List<Tile>();
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Board.MaxBoardCells; i++)
             {
-                for (int j = 0; j < 9; j++)
+                for (int j = 0; j < Board.MaxBoardCells; j++)
                 {
                     Tile tileA = Board.instance.BoardTiles[i][j];
 
