@@ -260,9 +260,9 @@ namespace MatchThreeTwo
                     // Parts appear one after another as progress passes each part's fraction; the
                     // last part is never shown and serves only as the end point for the part
                     // before it.
-                    active = (normalize / tDuration) >= ((float)i / (float)currentMaxParts) && (i != currentMaxParts - 1);
+                    active = (normalize / tDuration) >= ((float)i / currentMaxParts) && (i != currentMaxParts - 1);
 
-                    rollPos.y = localDistance * ((float)i / (float)currentMaxParts);
+                    rollPos.y = localDistance * ((float)i / currentMaxParts);
 
                     // Because the check sits inside the part loop, the idle particle at the target
                     // is fetched at most once.
@@ -330,7 +330,7 @@ namespace MatchThreeTwo
                         }
                         float f2 = (normalize - myHidePrecent) / (1 - myHidePrecent);
                         f2 = f2 > 1 ? 1 : f2;
-                        float selp = 1 - ((float)i / (float)currentMaxParts);
+                        float selp = 1 - ((float)i / currentMaxParts);
 
                         if (selp <= f2)
                         {

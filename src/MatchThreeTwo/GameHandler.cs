@@ -2999,7 +2999,7 @@ namespace MatchThreeTwo
 
                     // Each object starts its shake a little after the previous one, up to half the
                     // 1.5 s effect. For example, object 40 of 80 starts at 0.25.
-                    float timeOffset = (((float)i / (float)allUsabelTiles.Count)) * 0.5f;
+                    float timeOffset = (((float)i / allUsabelTiles.Count)) * 0.5f;
                     if (normalize > timeOffset)
                     {
                         float normalizeLiltle = (normalize - timeOffset) / (1 - timeOffset);
@@ -3747,7 +3747,7 @@ namespace MatchThreeTwo
                             // MaxColor colours are tried, and the last one is kept even if it
                             // still matches.
                             int dn = (int)newNormalCubesList[i].SubType - 1;
-                            int checkNextColor = (int)((dn + 1) % MaxColor) + 1;
+                            int checkNextColor = (dn + 1) % MaxColor + 1;
 
                             newNormalCubesList[i].SubType = (PlayObjectBaseLogic.PlayObjectColor)checkNextColor;
 
@@ -4210,9 +4210,9 @@ namespace MatchThreeTwo
             clone.SetActive(true);
             // The effect rises 1.5 tiles in 0.15 s, drops back to 1 tile in 0.05 s, stays 0.3 s
             // and is then destroyed.
-            Vector3 startPosition = tilePosition + new Vector3(0, (float)Board.instance.GetWorldTileSize() * 0.5f, 0);
-            Vector3 midPosition = startPosition + new Vector3(0, (float)Board.instance.GetWorldTileSize() * 1.5f, 0);
-            Vector3 endPosition = startPosition + new Vector3(0, (float)Board.instance.GetWorldTileSize() * 1f, 0);
+            Vector3 startPosition = tilePosition + new Vector3(0, Board.instance.GetWorldTileSize() * 0.5f, 0);
+            Vector3 midPosition = startPosition + new Vector3(0, Board.instance.GetWorldTileSize() * 1.5f, 0);
+            Vector3 endPosition = startPosition + new Vector3(0, Board.instance.GetWorldTileSize() * 1f, 0);
             float durationA = 0.15f;
             float durationB = 0.05f;
             float startTime = Time.time;

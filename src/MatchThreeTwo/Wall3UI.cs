@@ -51,7 +51,7 @@ namespace MatchThreeTwo{
 			// World position of the counter, captured before the flight starts, is where the
 			// flying piece ends.
 			var curveSpinTo = this.Text.transform.position;
-			var effect = GameObject.Instantiate(ReferanceHandler.instance.CurveSprite) as GameObject;
+			var effect = GameObject.Instantiate(ReferanceHandler.instance.CurveSprite);
 			effect.transform.position = incomingObjectLogic.CurrentTile.GetPosition();
 			effect.transform.localScale = Vector3.one;
 
@@ -93,7 +93,7 @@ namespace MatchThreeTwo{
 				BreakEffect.instance.CreateSpinFallDown(
 					this.GetComponentInChildren<SpriteRenderer>().sprite
 				);
-				var explodeEffect = ReferanceHandler.Get(ReferanceHandler.instance.BombExplodeParticle) as GameObject;
+				var explodeEffect = ReferanceHandler.Get(ReferanceHandler.instance.BombExplodeParticle);
 				explodeEffect.transform.position = this.transform.position;
 				explodeEffect.SetActive(true);
 				Audio.instance.playSound("ObviNor-Bomb",0.05f);
