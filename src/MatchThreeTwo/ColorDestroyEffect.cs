@@ -203,7 +203,6 @@ namespace MatchThreeTwo
             List<Noise> noises = new List<Noise>();
 
             var noisePartsAmount = noiseParts;
-            int noisePFullParts = (int)(noisePartsAmount * (localDistance / 1)) + 1;
             for (int i = 0; i < noisePartsAmount; i++)
             {
                 Noise noise = CreateNoise(i, noiseStrength, noiseSpeed, localDistance);

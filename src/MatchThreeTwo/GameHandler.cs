@@ -110,8 +110,6 @@ namespace MatchThreeTwo
                 //logic for matches:
                 List<MatchResult> matchesResults = new List<MatchResult>();
 
-                CounterByReferance MatchCountre = new CounterByReferance();
-
                 List<Tile> tmpChangedTiles = new List<Tile>(ChangedTiles);
                 List<Tile> allChangedList = new List<Tile>(ChangedTiles);
                 ChangedTiles.Clear();
@@ -474,9 +472,7 @@ namespace MatchThreeTwo
             // Objects other than normal cubes, boxes and toys are created with the last flag set
             // to true.
             bool moveDown = mas.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE && mas.Main != PlayObjectBaseLogic.PlayObjectType.BOX && mas.Main != PlayObjectBaseLogic.PlayObjectType.TOY;
-            var newObject = Board.instance.CommonCreateNewPlayObject(tile, mas.Main, mas.Sub, false, moveDown);
-
-            return newObject;
+            return Board.instance.CommonCreateNewPlayObject(tile, mas.Main, mas.Sub, false, moveDown);
         }
 
         #region on click
@@ -3234,10 +3230,8 @@ namespace MatchThreeTwo
                 // lines on both sides.
                 for (int j = hintTiles.Count - 1; j >= 0; j--)
                 {
-                    bool satidy = true;
-
                     var dist = Vector2.Distance(new Vector2(hintTiles[j].GetX(), hintTiles[j].GetY()), new Vector2(setX, setY));
-                    if (dist <= 1 && satidy)
+                    if (dist <= 1)
                     {
                         List<Tile> matchListA = new List<Tile>();
                         MatchLogic.FindNearTilesByColor(hintTiles[j], hintTiles[j], matchListA, ++MatchLogic.RecursiveSearchCounter, false);

@@ -276,8 +276,7 @@ namespace MatchThreeTwo
 
         public  PlayObject GetUnFallingObject()
         {
-            PlayObject obj = null;
-            return obj;
+            return null;
         }
         public  PlayObject GetSpreading()
         {
@@ -332,8 +331,7 @@ namespace MatchThreeTwo
         {
             if (ObjectsInTile.Count == 0)
                 return false;
-            bool checkifAll = true;
-            return checkifAll;
+            return true;
         }
         public bool CanUseForSpreading()
         {
