@@ -778,43 +778,35 @@ namespace MatchThreeTwo
                 int y = 4;
                 if (i == 1)
                 {
-                    x = x;
                     y += -1;
                 }
                 if (i == 2)
                 {
-                    x = x;
                     y += 1;
                 }
                 if (i == 3)
                 {
                     x += -1;
-                    y = y;
                 }
                 if (i == 4)
                 {
                     x += 1;
-                    y = y;
                 }
                 if (i == 5)
                 {
-                    x = x;
                     y += -2;
                 }
                 if (i == 6)
                 {
-                    x = x;
                     y += 2;
                 }
                 if (i == 7)
                 {
                     x += -2;
-                    y = y;
                 }
                 if (i == 8)
                 {
                     x += 2;
-                    y = y;
                 }
 
                 Tile tile = GetTile(x, y);

@@ -653,10 +653,6 @@ namespace MatchThreeTwo
                 return false;
             for (int i = 0; i < ObjectsInTile.Count; i++)
             {
-                
-            }
-            for (int i = 0; i < ObjectsInTile.Count; i++)
-            {
                 if (ObjectsInTile[i].MainType == PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE || ObjectsInTile[i].GetIsBoost() || ObjectsInTile[i].MainType == PlayObjectBaseLogic.PlayObjectType.CUBE_CHANGE_COLOR)
                 {
                     return true;
