@@ -207,12 +207,12 @@ namespace MatchThreeTwo
                     {
                         for (int y = 0; y < Board.MaxBoardCells; y++)
                         {
-                            PlayObjectBaseLogic planyObj = Board.GetTile(x, y).GetMainObject();
-                            if (planyObj != null)
+                            PlayObjectBaseLogic playObj = Board.GetTile(x, y).GetMainObject();
+                            if (playObj != null)
                             {
-                                if (planyObj.forceHitOnFinishMatch)
+                                if (playObj.forceHitOnFinishMatch)
                                 {
-                                    forceHitOnMatchObjects.Add(planyObj);
+                                    forceHitOnMatchObjects.Add(playObj);
                                 }
                             }
                         }
@@ -1368,7 +1368,7 @@ namespace MatchThreeTwo
                     bool bombAndBomb = bombCount > 1 && colorDestroyCount == 0;
                     bool colorDestroyAndMissle = missleCount > 0 && bombCount == 0 && colorDestroyCount == 1;
                     bool colorDestroyAndBomb = bombCount > 0 && colorDestroyCount == 1;
-                    bool colorDestroyAndColorDesytoy = colorDestroyCount > 1;
+                    bool colorDestroyAndColorDestroy = colorDestroyCount > 1;
 
                     bool colorSwitchAndMissle = missleCount > 0 && bombCount == 0 && ColorSwitchCount == 1;
                     bool colorSwitchAndBomb = bombCount > 0 && ColorSwitchCount == 1;
@@ -1377,12 +1377,12 @@ namespace MatchThreeTwo
 
                     // Combos with two missiles, a missile and a bomb, two bombs, or a colour
                     // destroy with a missile or bomb force the boost behaviour in the hit tree.
-                    forceBoost = missleAndMissle || missleAndBomb || bombAndBomb || colorDestroyAndMissle || colorDestroyAndBomb || colorDestroyAndColorDesytoy;
+                    forceBoost = missleAndMissle || missleAndBomb || bombAndBomb || colorDestroyAndMissle || colorDestroyAndBomb || colorDestroyAndColorDestroy;
 
                     PlayObjectBaseLogic.PlayObjectType colorDestroyCreateBoostType = PlayObjectBaseLogic.PlayObjectType.NON;
 
                     // Any pair of colour boosts hits the whole board.
-                    if (colorDestroyAndColorDesytoy || colorSwitchAndColorSwitch || colorDestroyAndColorSwitch)
+                    if (colorDestroyAndColorDestroy || colorSwitchAndColorSwitch || colorDestroyAndColorSwitch)
                     {
                         enlargeAndFade = true;
                         tilesToHit = Board.instance.GetAllTiles();
@@ -2998,7 +2998,7 @@ namespace MatchThreeTwo
                     float timeOffset = (((float)i / allUsabelTiles.Count)) * 0.5f;
                     if (normalize > timeOffset)
                     {
-                        float normalizeLiltle = (normalize - timeOffset) / (1 - timeOffset);
+                        float normalizeLittle = (normalize - timeOffset) / (1 - timeOffset);
                         Vector3 objPos = co.GetUI().transform.localPosition;
                         Vector3 targetPos = co.CurrentTile.GetLocalPositionForPlayObject();
                         Vector3 targetPosUp = objPos + (Vector3.up * Board.instance.GetTileSize() * 0.1f);
@@ -3008,13 +3008,13 @@ namespace MatchThreeTwo
                             // In the first half, the object moves up and down, switching every
                             // 0.075 of its local progress. In the second half, it slides to its
                             // new tile.
-                            if((normalizeLiltle / 0.075f) % 2 < 1)
+                            if((normalizeLittle / 0.075f) % 2 < 1)
                             {
-                                co.GetUI().transform.localPosition = Vector3.Lerp(co.GetUI().transform.localPosition, targetPosUp, normalizeLiltle);
+                                co.GetUI().transform.localPosition = Vector3.Lerp(co.GetUI().transform.localPosition, targetPosUp, normalizeLittle);
                             }
                             else
                             {
-                                co.GetUI().transform.localPosition = Vector3.Lerp(co.GetUI().transform.localPosition, targetPosDown, normalizeLiltle);
+                                co.GetUI().transform.localPosition = Vector3.Lerp(co.GetUI().transform.localPosition, targetPosDown, normalizeLittle);
                             }
 
                         }
@@ -3128,11 +3128,11 @@ namespace MatchThreeTwo
                 // For each candidate, looks one and two steps in every direction. The second step
                 // counts only when its colour matches the first step, so it stands for a line of
                 // two that the candidate could join.
-                PlayObjectBaseLogic powerUp = (Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
+                PlayObjectBaseLogic potUp = (Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
 
                 pos = new Vector2Int(setX, setY + 2);
-                PlayObjectBaseLogic powerUpUp = (powerUp == null || Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
-                powerUpUp = (powerUpUp != null && powerUpUp.SubType == powerUp.SubType) ? powerUpUp : null;
+                PlayObjectBaseLogic potUpUp = (potUp == null || Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
+                potUpUp = (potUpUp != null && potUpUp.SubType == potUp.SubType) ? potUpUp : null;
 
                 //DOWN
                 pos = new Vector2Int(setX, setY - 1);
@@ -3155,8 +3155,8 @@ namespace MatchThreeTwo
                 PlayObjectBaseLogic potRight = (Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
 
                 pos = new Vector2Int(setX + 2, setY);
-                PlayObjectBaseLogic pationRightRight = (potRight == null || Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
-                pationRightRight = (pationRightRight != null && pationRightRight.SubType == potRight.SubType) ? pationRightRight : null;
+                PlayObjectBaseLogic potRightRight = (potRight == null || Board.GetTile(pos.x, pos.y, true) == null) ? null : Board.GetTile(pos.x, pos.y, true).GetTouchableObject();
+                potRightRight = (potRightRight != null && potRightRight.SubType == potRight.SubType) ? potRightRight : null;
 
 
                 // Finds the colour seen most often among the neighbours. max is that count and
@@ -3165,25 +3165,25 @@ namespace MatchThreeTwo
                 int max = 0;
 
                 Dictionary<PlayObjectBaseLogic.PlayObjectColor, int> occurences = new Dictionary<PlayObjectBaseLogic.PlayObjectColor, int>();
-                List<PlayObjectBaseLogic> allPowerUps = new List<PlayObjectBaseLogic>() {powerUp, powerUpUp, potDown, potDownDown, potLeft , potLeftLeft , potRight , pationRightRight  };
+                List<PlayObjectBaseLogic> nearObjects = new List<PlayObjectBaseLogic>() {potUp, potUpUp, potDown, potDownDown, potLeft , potLeftLeft , potRight , potRightRight  };
 
-                for (int j = allPowerUps.Count - 1; j >= 0; j--)
+                for (int j = nearObjects.Count - 1; j >= 0; j--)
                 {
-                    if (allPowerUps[j] == null)
+                    if (nearObjects[j] == null)
                     {
-                        allPowerUps.RemoveAt(j);
+                        nearObjects.RemoveAt(j);
                         continue;
                     }
 
-                    if (!occurences.ContainsKey(allPowerUps[j].SubType))
+                    if (!occurences.ContainsKey(nearObjects[j].SubType))
                     {
-                        occurences.Add(allPowerUps[j].SubType, 0);
+                        occurences.Add(nearObjects[j].SubType, 0);
                     }
-                    occurences[allPowerUps[j].SubType]++;
-                    if (occurences[allPowerUps[j].SubType] > max)
+                    occurences[nearObjects[j].SubType]++;
+                    if (occurences[nearObjects[j].SubType] > max)
                     {
-                        sType = allPowerUps[j].SubType;
-                        max = occurences[allPowerUps[j].SubType];
+                        sType = nearObjects[j].SubType;
+                        max = occurences[nearObjects[j].SubType];
                     }
                 }
 
@@ -3195,33 +3195,33 @@ namespace MatchThreeTwo
                 Dictionary<int, int> yDis = new Dictionary<int, int>();
                 int maxXDis = 0;
                 int maxYDis = 0;
-                for (int j = allPowerUps.Count - 1; j >= 0; j--)
+                for (int j = nearObjects.Count - 1; j >= 0; j--)
                 {
-                    if (allPowerUps[j].SubType != sType)
+                    if (nearObjects[j].SubType != sType)
                     {
-                        allPowerUps.RemoveAt(j);
+                        nearObjects.RemoveAt(j);
                     }
                     else
                     {
-                        if (!xDis.ContainsKey(allPowerUps[j].CurrentTile.GetX()))
+                        if (!xDis.ContainsKey(nearObjects[j].CurrentTile.GetX()))
                         {
-                            xDis.Add(allPowerUps[j].CurrentTile.GetX(), 0);
+                            xDis.Add(nearObjects[j].CurrentTile.GetX(), 0);
                         }
-                        xDis[allPowerUps[j].CurrentTile.GetX()]++;
-                        if (!yDis.ContainsKey(allPowerUps[j].CurrentTile.GetY()))
+                        xDis[nearObjects[j].CurrentTile.GetX()]++;
+                        if (!yDis.ContainsKey(nearObjects[j].CurrentTile.GetY()))
                         {
-                            yDis.Add(allPowerUps[j].CurrentTile.GetY(), 0);
+                            yDis.Add(nearObjects[j].CurrentTile.GetY(), 0);
                         }
-                        yDis[allPowerUps[j].CurrentTile.GetY()]++;
-                        if (yDis[allPowerUps[j].CurrentTile.GetY()] > maxYDis)
+                        yDis[nearObjects[j].CurrentTile.GetY()]++;
+                        if (yDis[nearObjects[j].CurrentTile.GetY()] > maxYDis)
                         {
-                            maxYDis = yDis[allPowerUps[j].CurrentTile.GetY()];
+                            maxYDis = yDis[nearObjects[j].CurrentTile.GetY()];
                         }
-                        if (xDis[allPowerUps[j].CurrentTile.GetX()] > maxXDis)
+                        if (xDis[nearObjects[j].CurrentTile.GetX()] > maxXDis)
                         {
-                            maxXDis = xDis[allPowerUps[j].CurrentTile.GetX()];
+                            maxXDis = xDis[nearObjects[j].CurrentTile.GetX()];
                         }
-                        hintTiles.Add(allPowerUps[j].CurrentTile);
+                        hintTiles.Add(nearObjects[j].CurrentTile);
                     }
                 }
 
@@ -3235,19 +3235,19 @@ namespace MatchThreeTwo
                     {
                         List<Tile> matchListA = new List<Tile>();
                         MatchLogic.FindNearTilesByColor(hintTiles[j], hintTiles[j], matchListA, ++MatchLogic.RecursiveSearchCounter, false);
-                        for (int ui = matchListA.Count - 1; ui >= 0; ui--)
+                        for (int k = matchListA.Count - 1; k >= 0; k--)
                         {
-                            if (!hintTiles.Contains(matchListA[ui]))
+                            if (!hintTiles.Contains(matchListA[k]))
                             {
-                                matchListA.RemoveAt(ui);
+                                matchListA.RemoveAt(k);
                             }
                         }
                         //remove all tiles the center cube can go to.
-                        for (int ui = matchListA.Count - 1; ui >= 0; ui--)
+                        for (int k = matchListA.Count - 1; k >= 0; k--)
                         {
-                            if (!hintTiles[j].Neighbors.Contains(matchListA[ui]))
+                            if (!hintTiles[j].Neighbors.Contains(matchListA[k]))
                             {
-                                matchListA.RemoveAt(ui);
+                                matchListA.RemoveAt(k);
                             }
                         }
 
@@ -3264,15 +3264,15 @@ namespace MatchThreeTwo
                 // hints becomes a target.
                 if (hintTilesPreffered.Count == 0 && hintTiles.Count == 4)
                 {
-                    for (int ui = hintTiles.Count - 1; ui >= 0; ui--)
+                    for (int k = hintTiles.Count - 1; k >= 0; k--)
                     {
 
-                        bool satidyt = hintTiles[ui].CanUseForHint();
-                        var dist = Vector2.Distance(new Vector2(hintTiles[ui].GetX(), hintTiles[ui].GetY()), new Vector2(setX, setY));
-                        if (dist <= 1 && satidyt)
+                        bool canUseForHint = hintTiles[k].CanUseForHint();
+                        var dist = Vector2.Distance(new Vector2(hintTiles[k].GetX(), hintTiles[k].GetY()), new Vector2(setX, setY));
+                        if (dist <= 1 && canUseForHint)
                         {
 
-                            hintTilesPreffered.Add(hintTiles[ui]);
+                            hintTilesPreffered.Add(hintTiles[k]);
                         }
                     }
                 }
@@ -3288,9 +3288,9 @@ namespace MatchThreeTwo
                     Tile candidate = hintTilesPreffered[pc];
                     int cX = 0;
                     int cY = 0;
-                    for (int pco = 0; pco < allPowerUps.Count; pco++)
+                    for (int pco = 0; pco < nearObjects.Count; pco++)
                     {
-                        Tile compareTile = allPowerUps[pco].CurrentTile;
+                        Tile compareTile = nearObjects[pco].CurrentTile;
                         if (candidate == compareTile)
                         {
                             continue;
@@ -3322,9 +3322,9 @@ namespace MatchThreeTwo
                     Tile candidate = hintTilesPreffered[pc];
                     int cX = 0;
                     int cY = 0;
-                    for (int pco = 0; pco < allPowerUps.Count; pco++)
+                    for (int pco = 0; pco < nearObjects.Count; pco++)
                     {
-                        Tile compareTile = allPowerUps[pco].CurrentTile;
+                        Tile compareTile = nearObjects[pco].CurrentTile;
                         if (candidate == compareTile)
                         {
                             continue;
@@ -3361,7 +3361,7 @@ namespace MatchThreeTwo
                 // the target.
                 if (max == 8)
                 {
-                    centerTileCube = powerUp.CurrentTile;
+                    centerTileCube = potUp.CurrentTile;
                 }
 
                 if (centerTileCube == null)
@@ -3660,19 +3660,19 @@ namespace MatchThreeTwo
             bool couldContainToys = false;
             for (int x = 0; x < tilesRow.Count; x++)
             {
-                Tile tileInColumn = tilesRow[x];
-                maxRowCount += tileInColumn.GetIsProgressObjectiveCompletion();
+                Tile tileInRow = tilesRow[x];
+                maxRowCount += tileInRow.GetIsProgressObjectiveCompletion();
             }
 
             for (int y = 0; y < tilesColumns.Count; y++)
             {
-                Tile tileInRow = tilesColumns[y];
-                maxColumnCount += tileInRow.GetIsProgressObjectiveCompletion();
+                Tile tileInColumn = tilesColumns[y];
+                maxColumnCount += tileInColumn.GetIsProgressObjectiveCompletion();
                 if (!couldContainToys)
                 {
-                    for (int i = 0; i < tileInRow.ObjectsInTile.Count; i++)
+                    for (int i = 0; i < tileInColumn.ObjectsInTile.Count; i++)
                     {
-                        if (tileInRow.ObjectsInTile[i].MainType == PlayObjectBaseLogic.PlayObjectType.TOY)
+                        if (tileInColumn.ObjectsInTile[i].MainType == PlayObjectBaseLogic.PlayObjectType.TOY)
                         {
                             couldContainToys = true;
                             break;
@@ -4109,8 +4109,8 @@ namespace MatchThreeTwo
                         }
 
                         boostBCounter.counter++;
-                        Task waitFoeEffect = TasksManager.CreateTask(false, effectCounter);
-                        waitFoeEffect.AddAction(() =>
+                        Task waitForEffect = TasksManager.CreateTask(false, effectCounter);
+                        waitForEffect.AddAction(() =>
                         {
                             if (mainPlayObject != null)
                             {
