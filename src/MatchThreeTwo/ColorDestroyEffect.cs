@@ -232,13 +232,13 @@ namespace MatchThreeTwo
                 int noisesCount = noises.Count;
                 for (int i = 0; i < noisesCount; i++)
                 {
-                    Noise noice = noises[i];
-                    noice.position += Vector3.up * noice.speed * Time.deltaTime;
+                    Noise noise = noises[i];
+                    noise.position += Vector3.up * noise.speed * Time.deltaTime;
                     // Bumps that travel past the far end start again at the source, so the waver
                     // keeps flowing along the beam.
-                    if (noice.position.y > localDistance)
+                    if (noise.position.y > localDistance)
                     {
-                        noice.position = Vector3.zero;
+                        noise.position = Vector3.zero;
                     }
                 }
 
@@ -249,7 +249,7 @@ namespace MatchThreeTwo
 
                     Vector3 rollPos = Vector3.zero;
 
-                    var trans2 = parts[i].transform;
+                    var partTransform = parts[i].transform;
 
                     // Each part's growth time is this beam's share of largestDuration times
                     // growPrecent, so beams grow in step across a group because they share one
@@ -276,24 +276,24 @@ namespace MatchThreeTwo
                     // bunu burda yapmak zorundayim, cunku parcalarimdan (diger yamuk kisimlardan) konum almak zorundayim.
                     for (int j = 0; j < noisesCount; j++)
                     {
-                        Noise currentNoice = noises[j];
+                        Noise currentNoise = noises[j];
 
                         float rollPosX = rollPos.x < 0 ? rollPos.x * -1 : rollPos.x;
 
-                        float tDistance = rollPos.y < currentNoice.position.y ? currentNoice.position.y - rollPos.y : rollPos.y - currentNoice.position.y;
+                        float tDistance = rollPos.y < currentNoise.position.y ? currentNoise.position.y - rollPos.y : rollPos.y - currentNoise.position.y;
                         // A bump moves only parts that lie closer than the size of its force, so
                         // each bump bends a short stretch of the beam.
-                        bool IsInRange = currentNoice.forceX > 0 ? (tDistance - rollPosX) < (currentNoice.forceX) : (tDistance - rollPosX) < (currentNoice.forceX * -1);
+                        bool IsInRange = currentNoise.forceX > 0 ? (tDistance - rollPosX) < (currentNoise.forceX) : (tDistance - rollPosX) < (currentNoise.forceX * -1);
                         if (IsInRange)
                         {
                             float appl = 0;
-                            if (currentNoice.forceX > 0)
+                            if (currentNoise.forceX > 0)
                             {
-                                appl = currentNoice.forceX - (tDistance - rollPosX);
+                                appl = currentNoise.forceX - (tDistance - rollPosX);
                             }
                             else
                             {
-                                appl = currentNoice.forceX + (tDistance - rollPosX);
+                                appl = currentNoise.forceX + (tDistance - rollPosX);
                             }
 
                             // The waver fades to nothing once progress reaches 1 - 1.5 *
@@ -342,8 +342,8 @@ namespace MatchThreeTwo
                         }
                     }
 
-                    trans2.gameObject.SetActive(active);
-                    trans2.localPosition = rollPos;
+                    partTransform.gameObject.SetActive(active);
+                    partTransform.localPosition = rollPos;
                 }
 
 
@@ -354,24 +354,24 @@ namespace MatchThreeTwo
 
                 for (int i = 0; i < currentMaxParts - 1; i++)
                 {
-                    var trans2 = parts[i].transform;
+                    var partTransform = parts[i].transform;
 
-                    var p1 = trans2.localPosition;
+                    var p1 = partTransform.localPosition;
                     var p2 = parts[i + 1].transform.localPosition;
                     var pos = p1 + ((p2 - p1) * 0.5f);
 
-                    trans2.localPosition = pos;
+                    partTransform.localPosition = pos;
                     // Each part is centred between itself and the next one and stretched to span
                     // that gap, which closes the seams the waver makes.
-                    trans2.localScale *= Vector3.Distance(p1, p2) / parts[i].bounds.size.y;
+                    partTransform.localScale *= Vector3.Distance(p1, p2) / parts[i].bounds.size.y;
 
-                    trans2.localEulerAngles = offSet + (new Vector3(0, 0, AngleBetweenVector2(p1, p2)));
+                    partTransform.localEulerAngles = offSet + (new Vector3(0, 0, AngleBetweenVector2(p1, p2)));
 
-                    if (trans2.localScale.x > refScaleX)
+                    if (partTransform.localScale.x > refScaleX)
                     {
-                        var refScale = trans2.localScale;
+                        var refScale = partTransform.localScale;
                         refScale.x = refScaleX;
-                        trans2.localScale = refScale; // efect boyutlarini ayarla
+                        partTransform.localScale = refScale; // efect boyutlarini ayarla
                     }
                 }
 

@@ -54,7 +54,7 @@ namespace MatchThreeTwo
             // arcs upward when moving down or when forceUp is set, and downward otherwise.
             float randomBend = UnityEngine.Random.Range(2.5f * bendMultiplyN, 4.5f * bendMultiplyP);
             var positivity = startPos.y > endPos.y || forceUp ? randomBend : -randomBend;
-            Vector3 bendinggg = new Vector3(0, positivity, randomBend);
+            Vector3 bending = new Vector3(0, positivity, randomBend);
 
             float timeToTravel = duration;
             float startTime = Time.time;
@@ -69,9 +69,9 @@ namespace MatchThreeTwo
 
                 // Sin(normalize * PI) is 0 at both ends and peaks at the midpoint, so the arc
                 // starts and ends exactly on the straight path.
-                currentPos.x += bendinggg.x * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
-                currentPos.y += bendinggg.y * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
-                currentPos.z += bendinggg.z * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+                currentPos.x += bending.x * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+                currentPos.y += bending.y * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+                currentPos.z += bending.z * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
 
                 // BAKMASI GEREKILIYOR.
                 if (LookAt)

@@ -102,9 +102,9 @@ namespace MatchThreeTwo
             outline.transform.SetParent(TileImage.transform);
             outline.transform.localPosition = Vector3.zero;
             outline.transform.localScale = Vector3.one * 1.05f;
-            Color tileoc = ReferanceHandler.instance.BoarderColor;
-            tileoc.a = 1;
-            outline.color = tileoc;
+            Color outlineColor = ReferanceHandler.instance.BoarderColor;
+            outlineColor.a = 1;
+            outline.color = outlineColor;
             outline.sortingOrder = TileImage.sortingOrder - 1;
         }
         private Vector3 cachedPosition;
@@ -459,7 +459,7 @@ namespace MatchThreeTwo
                 // Set before neighbours are hit, so a chain of neighbour hits coming back to this
                 // cell is ignored by OnHitByNeighbor until OnFallDownFinish clears the flag.
                 TileHittedByNeighbor = true;
-                bool checkForStoneDelay = false;
+                bool hitsNeighbors = false;
                 // Only objects with the highest destroy priority in the cell take this hit. For
                 // example, with priorities 0 and 2 present, only the priority-2 objects are hit
                 // now and the others stay for a later hit.
@@ -475,7 +475,7 @@ namespace MatchThreeTwo
                     if (ObjectsInTile[i].GetDestroyPriority() == priority)
                     {
                         if (ObjectsInTile[i].GetCanHitNeighbor())
-                            checkForStoneDelay = true;
+                            hitsNeighbors = true;
                         ObjectsInTile[i].PreOnHit(pendingHitData, counter);
                         if (ObjectsInTile[i].GetCanBeHit(pendingHitData)
                             && ObjectsInTile[i].GetLogicHitCountOnTile(this))
@@ -494,7 +494,7 @@ namespace MatchThreeTwo
                     var play = pendingHitData.parent.hitData.playObject;
                     ignoreBombForBackground =( play.MainType == PlayObjectBaseLogic.PlayObjectType.COLOR_SWITCH);
                 }
-                if (checkForStoneDelay && !ignoreBombForBackground)
+                if (hitsNeighbors && !ignoreBombForBackground)
                     HitNeighbors(counter, pendingHitData);
                 // Clears the pending hit and resets the delay floor so the next hit pass starts
                 // fresh; pendingHitData is dereferenced above, so this method needs
@@ -606,15 +606,15 @@ namespace MatchThreeTwo
         /// </summary>
         public PlayObjectBaseLogic GetFallDownObject()
         {
-            PlayObjectBaseLogic save = null;
+            PlayObjectBaseLogic fallDownObject = null;
             for (int i = 0; i < ObjectsInTile.Count; i++)
             {
                 if (ObjectsInTile[i].GetIsFallDown())
-                    save = ObjectsInTile[i];
+                    fallDownObject = ObjectsInTile[i];
                 if (ObjectsInTile[i].GetIsBlockFallDown())
                     return null;
             }
-            return save;
+            return fallDownObject;
         }
         public bool IsJail()
         {
