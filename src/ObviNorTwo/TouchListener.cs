@@ -17,11 +17,11 @@ namespace ObviNorTwo
 
         private void initCorners()
         {
-            RectTransform canvas = Board.instance.BoardParent;
-            Vector3[] v = new Vector3[4];
-            canvas.GetWorldCorners(v);
-            downLeft = v[0];
-            topRight = v[2];
+            RectTransform boardParent = Board.instance.BoardParent;
+            Vector3[] corners = new Vector3[4];
+            boardParent.GetWorldCorners(corners);
+            downLeft = corners[0];
+            topRight = corners[2];
         }
 
         void Update()
@@ -71,22 +71,22 @@ namespace ObviNorTwo
         /// </summary>
         public static Tile GetTileFromTouch(Vector3 position)
         {
-            var startTile = Board.instance.BoardTiles[0][0];
-            position.z = startTile.GetPosition().z;
+            var nearestTile = Board.instance.BoardTiles[0][0];
+            position.z = nearestTile.GetPosition().z;
 
             for (int x = 0; x < Board.instance.BoardTiles.Count; x++)
                 for (int y = 0; y < Board.instance.BoardTiles[x].Count; y++)
                 {
                     var tile = Board.instance.BoardTiles[x][y];
 
-                    if (Vector3.Distance(position, tile.GetPosition()) < Vector3.Distance(position, startTile.GetPosition()))
-                        startTile = tile;
+                    if (Vector3.Distance(position, tile.GetPosition()) < Vector3.Distance(position, nearestTile.GetPosition()))
+                        nearestTile = tile;
                 }
 
-            if (Vector3.Distance(startTile.GetPosition(), position) > Board.instance.GetWorldTileSize() * 0.6f)
-                startTile = null;
+            if (Vector3.Distance(nearestTile.GetPosition(), position) > Board.instance.GetWorldTileSize() * 0.6f)
+                nearestTile = null;
 
-            return startTile;
+            return nearestTile;
         }
     }
 }
