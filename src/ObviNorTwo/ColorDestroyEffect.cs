@@ -69,7 +69,7 @@ public class ColorDestroyEffect : MonoBehaviour
         StartCoroutine(RunEffectC(sourceTile, targetTile, duration, largestDistance,delay,maxDelay,currentMaxParts));
 
     }
-    System.Collections.IEnumerator RunEffectC(Tile sourceTile, Tile targetTile,float durationnn, float largestDistance,float delay,float maxDelay,int currentMaxParts)
+    System.Collections.IEnumerator RunEffectC(Tile sourceTile, Tile targetTile,float effectDuration, float largestDistance,float delay,float maxDelay,int currentMaxParts)
     {
         bool hitParticleShow = false;
         GameObject IdleParticle = null;

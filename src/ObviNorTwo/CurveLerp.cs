@@ -38,7 +38,7 @@ public class CurveLerp : MonoBehaviour
 
         // The arc curves upward when moving down and downward when moving up, and always pushes
         // along +z. It has no x component.
-        Vector3 bendinggg = new Vector3(0, startPos.y > endPos.y ? randomBend : -randomBend, randomBend);
+        Vector3 bend = new Vector3(0, startPos.y > endPos.y ? randomBend : -randomBend, randomBend);
 
         float timeToTravel = duration;
         float startTime = Time.time;
@@ -50,9 +50,9 @@ public class CurveLerp : MonoBehaviour
             Vector3 currentPos = Vector3.Lerp(startPosition, endPosition, normalize);
             // The sin(π·t) term is 0 at both ends, so the path still begins and finishes exactly
             // on startPos and endPos.
-            currentPos.x += bendinggg.x * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
-            currentPos.y += bendinggg.y * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
-            currentPos.z += bendinggg.z * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+            currentPos.x += bend.x * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+            currentPos.y += bend.y * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
+            currentPos.z += bend.z * Mathf.Sin(Mathf.Clamp01(normalize) * Mathf.PI);
             if(LookAt)
             {
                 // Faces along the step from the previous position to the new one, so it has to run
