@@ -478,16 +478,16 @@ namespace ObviNorTwo
                 {
                     if (IsJail())
                     {
-                        var obj2 = new List<Tile>();
-                        obj2.Add(this);
-                        return obj2;
+                        var onlyThisTile = new List<Tile>();
+                        onlyThisTile.Add(this);
+                        return onlyThisTile;
                     }
 
-                    var objects2 = ObjectsInTile[i].GetHitableTiles();
-                    for (int j = 0; j < objects2.Count; j++)
+                    var objectHitableTiles = ObjectsInTile[i].GetHitableTiles();
+                    for (int j = 0; j < objectHitableTiles.Count; j++)
                     {
-                        if (!tiles.Contains(objects2[j]))
-                            tiles.Add(objects2[j]);
+                        if (!tiles.Contains(objectHitableTiles[j]))
+                            tiles.Add(objectHitableTiles[j]);
                     }
                 }
             }
@@ -760,8 +760,8 @@ namespace ObviNorTwo
 
                 ObjectsInTile[i].MyFakeHitCount = PlayObjectBaseLogic.FakeHitCount;
 
-                bool canCore = ObjectsInTile[i].GetCanBeHitType() != PlayObjectBaseLogic.CanBeHitTypes.NON;
-                if (canCore && LevelObjectives.instance.IsObjective(ObjectsInTile[i]))
+                bool canBeHit = ObjectsInTile[i].GetCanBeHitType() != PlayObjectBaseLogic.CanBeHitTypes.NON;
+                if (canBeHit && LevelObjectives.instance.IsObjective(ObjectsInTile[i]))
                     progress++;
 
                 if (ObjectsInTile[i].GetCanHitNeighbor())
@@ -778,8 +778,8 @@ namespace ObviNorTwo
 
                                 o.MyFakeHitCount = PlayObjectBaseLogic.FakeHitCount;
 
-                                bool canCore2 = o.GetCanBeHitType() != PlayObjectBaseLogic.CanBeHitTypes.NON;
-                                if (canCore2 && LevelObjectives.instance.IsObjective(o))
+                                bool neighborCanBeHit = o.GetCanBeHitType() != PlayObjectBaseLogic.CanBeHitTypes.NON;
+                                if (neighborCanBeHit && LevelObjectives.instance.IsObjective(o))
                                     progress++;
                             }
                         }
