@@ -557,8 +557,7 @@ namespace ObviNorTwo
 			List<Tile> tiles = new List<Tile>();
 			for (int i = 0; i < newNormalCubesList.Count; i++)
 			{
-				Tile currentTile = newNormalCubesList[i].CurrentTile;
-				tiles.Add(currentTile);
+				tiles.Add(newNormalCubesList[i].CurrentTile);
 			}
 			this.ManipulateTileNoMatch(tiles, new List<Tile>());
 			Dictionary<List<Tile>, PlayObjectBaseLogic.PlayObjectColor> candidates = new Dictionary<List<Tile>, PlayObjectBaseLogic.PlayObjectColor>();
@@ -576,8 +575,7 @@ namespace ObviNorTwo
 						{
 							colorCounts.Add(neighbor.SubType, 0);
 						}
-						int count = colorCounts[neighbor.SubType];
-						colorCounts[neighbor.SubType] = count + 1;
+						colorCounts[neighbor.SubType]++;
 					}
 				}
 				foreach (PlayObjectBaseLogic.PlayObjectColor color in colorCounts.Keys)

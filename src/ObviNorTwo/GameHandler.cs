@@ -257,8 +257,7 @@ namespace ObviNorTwo
             }
 
             bool isSpecilay = objectiveToCreate.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE;
-            PlayObjectBaseLogic playObject = Board.instance.CommonCreateNewPlayObject(tile, objectiveToCreate.Main, objectiveToCreate.Sub, false, isSpecilay);
-            return playObject;
+            return Board.instance.CommonCreateNewPlayObject(tile, objectiveToCreate.Main, objectiveToCreate.Sub, false, isSpecilay);
         }
 
         public void OnTouchDownTile(Tile tile)

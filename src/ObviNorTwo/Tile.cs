@@ -332,10 +332,7 @@ namespace ObviNorTwo
 
         public PlayObject GetUnFallingObject()
         {
-            PlayObject falling = null;
-
-
-            return falling;
+            return null;
         }
         public PlayObject GetSpreading()
         {
@@ -397,9 +394,7 @@ namespace ObviNorTwo
             if (ObjectsInTile.Count == 0)
                 return false;
 
-            bool can = true;
-
-            return can;
+            return true;
         }
 
         public bool CanUseForSpreading()
