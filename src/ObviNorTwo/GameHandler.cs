@@ -2731,7 +2731,7 @@ namespace ObviNorTwo
         {
             counter.counter++;
 
-            GameObject clone = Instantiate(prefab) as GameObject;
+            GameObject clone = Instantiate(prefab);
 
             clone.transform.localScale = prefab.transform.lossyScale;
             clone.SetActive(true);
