@@ -256,8 +256,8 @@ namespace ObviNorTwo
                 objectiveToCreate.Sub = (PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1);
             }
 
-            bool isSpecilay = objectiveToCreate.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE;
-            return Board.instance.CommonCreateNewPlayObject(tile, objectiveToCreate.Main, objectiveToCreate.Sub, false, isSpecilay);
+            bool isSpecial = objectiveToCreate.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE;
+            return Board.instance.CommonCreateNewPlayObject(tile, objectiveToCreate.Main, objectiveToCreate.Sub, false, isSpecial);
         }
 
         public void OnTouchDownTile(Tile tile)
@@ -727,14 +727,14 @@ namespace ObviNorTwo
             if (!BotActive)
             {
                 //set lose level to player to calculate difficulty
-                int lastlooslvl = PlayerPrefs.GetInt("looslvl" + Common.GetCurrentGameModePrefix());
-                int lastlooscou = PlayerPrefs.GetInt("looscou" + Common.GetCurrentGameModePrefix());
+                int lastLoseLevel = PlayerPrefs.GetInt("looslvl" + Common.GetCurrentGameModePrefix());
+                int lastLoseCount = PlayerPrefs.GetInt("looscou" + Common.GetCurrentGameModePrefix());
                 // Counts losses in a row on the same level. Losing a different level resets the
                 // count to 1, and CanEase reads this count.
-                lastlooscou = LevelNumber == lastlooslvl ? lastlooscou + 1 : 1;
+                lastLoseCount = LevelNumber == lastLoseLevel ? lastLoseCount + 1 : 1;
 
                 PlayerPrefs.SetInt("looslvl" + Common.GetCurrentGameModePrefix(), LevelNumber);
-                PlayerPrefs.SetInt("looscou" + Common.GetCurrentGameModePrefix(), lastlooscou);
+                PlayerPrefs.SetInt("looscou" + Common.GetCurrentGameModePrefix(), lastLoseCount);
             }
 
             //callback
@@ -855,10 +855,10 @@ namespace ObviNorTwo
                         //redirect made click location to disco destroy tile if he wasnt the clicked tile
                         if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                         {
-                            PlayObjectBaseLogic tt = tileClicked.GetMainObject();
-                            PlayObjectBaseLogic mm = colorDestroynonJail.GetMainObject();
-                            mm.SetTile(tileClicked);
-                            tt.SetTile(colorDestroynonJail);
+                            PlayObjectBaseLogic clickedObject = tileClicked.GetMainObject();
+                            PlayObjectBaseLogic colorDestroyObject = colorDestroynonJail.GetMainObject();
+                            colorDestroyObject.SetTile(tileClicked);
+                            clickedObject.SetTile(colorDestroynonJail);
                         }
 
 
@@ -876,10 +876,10 @@ namespace ObviNorTwo
                         //redirect made click location to disco destroy tile if he wasnt the clicked tile
                         if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                         {
-                            PlayObjectBaseLogic tt = tileClicked.GetMainObject();
-                            PlayObjectBaseLogic mm = colorDestroynonJail.GetMainObject();
-                            mm.SetTile(tileClicked);
-                            tt.SetTile(colorDestroynonJail);
+                            PlayObjectBaseLogic clickedObject = tileClicked.GetMainObject();
+                            PlayObjectBaseLogic colorDestroyObject = colorDestroynonJail.GetMainObject();
+                            colorDestroyObject.SetTile(tileClicked);
+                            clickedObject.SetTile(colorDestroynonJail);
                         }
                     }
                     else if (missleDiscoDestroy)
@@ -891,10 +891,10 @@ namespace ObviNorTwo
                         //redirect made click location to disco destroy tile if he wasnt the clicked tile
                         if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                         {
-                            PlayObjectBaseLogic tt = tileClicked.GetMainObject();
-                            PlayObjectBaseLogic mm = colorDestroynonJail.GetMainObject();
-                            mm.SetTile(tileClicked);
-                            tt.SetTile(colorDestroynonJail);
+                            PlayObjectBaseLogic clickedObject = tileClicked.GetMainObject();
+                            PlayObjectBaseLogic colorDestroyObject = colorDestroynonJail.GetMainObject();
+                            colorDestroyObject.SetTile(tileClicked);
+                            clickedObject.SetTile(colorDestroynonJail);
                         }
                     }
                     //order2- if bomb on bomb (or more)-> bigger boost that will destroy more
@@ -2248,8 +2248,8 @@ namespace ObviNorTwo
 
                         // Groups of 5–6 with a toy anywhere in the row of one of their tiles take
                         // priority.
-                        bool toisInFiveOfSix = nonJails.Count == 5 || nonJails.Count == 6;
-                        if (toisInFiveOfSix)
+                        bool isFiveOrSix = nonJails.Count == 5 || nonJails.Count == 6;
+                        if (isFiveOrSix)
                         {
                             for (int x = 0; x < nonJails.Count && !foundToy; x++)
                             {
@@ -2282,20 +2282,20 @@ namespace ObviNorTwo
                 bool likelyForObjective = UnityEngine.Random.Range(0, 3) != 1;
                 if (likelyForObjective)
                 {
-                    List<int> chories = new List<int>();
+                    List<int> objectiveChoices = new List<int>();
                     for (int i = 0; i < countFoundWithToy.Count; i++)
                     {
                         for (int j = 0; j < objectivesColors.Count; j++)
                         {
                             if (countFoundWithToy[i] == objectivesColors[j])
                             {
-                                chories.Add(i);
+                                objectiveChoices.Add(i);
                             }
                         }
                     }
-                    if (chories.Count > 0)
+                    if (objectiveChoices.Count > 0)
                     {
-                        chose = chories[UnityEngine.Random.Range(0, chories.Count)];
+                        chose = objectiveChoices[UnityEngine.Random.Range(0, objectiveChoices.Count)];
                     }
                 }
 
@@ -2310,20 +2310,20 @@ namespace ObviNorTwo
                 bool likelyForObjective = UnityEngine.Random.Range(0, 3) != 1;
                 if (likelyForObjective)
                 {
-                    List<int> chories = new List<int>();
+                    List<int> objectiveChoices = new List<int>();
                     for (int i = 0; i < countFound.Count; i++)
                     {
                         for (int j = 0; j < objectivesColors.Count; j++)
                         {
                             if (countFound[i] == objectivesColors[j])
                             {
-                                chories.Add(i);
+                                objectiveChoices.Add(i);
                             }
                         }
                     }
-                    if (chories.Count > 0)
+                    if (objectiveChoices.Count > 0)
                     {
-                        chose = chories[RandomManager.GetRandom(0, chories.Count)];
+                        chose = objectiveChoices[RandomManager.GetRandom(0, objectiveChoices.Count)];
                     }
                 }
 
@@ -2393,46 +2393,46 @@ namespace ObviNorTwo
             if (LevelNumber == 2 && MovesUsed == 1)
             {
                 tutorialFinger.SetActive(true);
-                Vector3 ps = Vector3.zero;
+                Vector3 fingerPosition = Vector3.zero;
                 List<Tile> allBoosts = Board.instance.GetTilesAllBoosts();
                 foreach (var item in allBoosts)
                 {
                     if (item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL ||
                          item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL)
                     {
-                        ps = item.GetPosition();
+                        fingerPosition = item.GetPosition();
                     }
                 }
-                tutorialFinger.transform.position = ps;
+                tutorialFinger.transform.position = fingerPosition;
             }
             if (LevelNumber == 3 && MovesUsed == 1)
             {
                 tutorialFinger.SetActive(true);
-                Vector3 ps = Vector3.zero;
+                Vector3 fingerPosition = Vector3.zero;
                 List<Tile> allBoosts = Board.instance.GetTilesAllBoosts();
                 foreach (var item in allBoosts)
                 {
                     if (item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.BOMB)
                     {
-                        ps = item.GetPosition();
+                        fingerPosition = item.GetPosition();
                     }
                 }
-                tutorialFinger.transform.position = ps;
+                tutorialFinger.transform.position = fingerPosition;
 
             }
             if (LevelNumber == 4 && MovesUsed == 1)
             {
                 tutorialFinger.SetActive(true);
-                Vector3 ps = Vector3.zero;
+                Vector3 fingerPosition = Vector3.zero;
                 List<Tile> allBoosts = Board.instance.GetTilesAllBoosts();
                 foreach (var item in allBoosts)
                 {
                     if (item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                     {
-                        ps = item.GetPosition();
+                        fingerPosition = item.GetPosition();
                     }
                 }
-                tutorialFinger.transform.position = ps;
+                tutorialFinger.transform.position = fingerPosition;
 
             }
 
