@@ -665,23 +665,23 @@ namespace ObviNorTwo
                 //add extra stars to add to event if achived
                 int stars = PlayerPrefs.GetInt("lsta" + Common.GetCurrentGameModePrefix() + LevelNumber);
                 int bestScore = PlayerPrefs.GetInt("lsco" + Common.GetCurrentGameModePrefix() + LevelNumber);
-                int starsToStretch = 0;
+                int starsGained = 0;
                 // Only stars gained over the stored best count toward events: a best of 1 and a
                 // result of 3 add 2.
                 if (stars < GetStarsCount())
                 {
-                    starsToStretch = GetStarsCount() - stars;
+                    starsGained = GetStarsCount() - stars;
                     PlayerPrefs.SetInt("lsta" + Common.GetCurrentGameModePrefix() + LevelNumber, GetStarsCount());
                 }
 
                 if (Common.GAME_MODE == Common.EGAME_MODE.HILL_EVENT)
                 {
-                    EventHillManager.LastWinStarsDelta = starsToStretch;
+                    EventHillManager.LastWinStarsDelta = starsGained;
                 }
 
                 if (Common.GAME_MODE == Common.EGAME_MODE.NORMAL)
                 {
-                    EventChestStars.LastWinStarsDelta = starsToStretch;
+                    EventChestStars.LastWinStarsDelta = starsGained;
                 }
                 
 
@@ -703,8 +703,8 @@ namespace ObviNorTwo
                     EventCompleteLevels.AddProgress(LevelNumber);
                 }
 
-                EventCollectStars.AddProgress(starsToStretch);
-                EventChestStars.AddProgress(starsToStretch);
+                EventCollectStars.AddProgress(starsGained);
+                EventChestStars.AddProgress(starsGained);
             }
             //callback
             if (OnGameOver != null)
@@ -1289,7 +1289,7 @@ namespace ObviNorTwo
         void StartMovment(CounterByReferance counter)
         {
             Dictionary<int, Tile> freestLookUp = new Dictionary<int, Tile>();
-            List<Tile> dataList = new List<Tile>();
+            List<Tile> lowestFreeTiles = new List<Tile>();
             List<Tile> movedTiles = new List<Tile>();
             List<PlayObjectBaseLogic> movedObjects = new List<PlayObjectBaseLogic>();
             Dictionary<int, int> playObjectsInLine = new Dictionary<int, int>();
@@ -1302,7 +1302,7 @@ namespace ObviNorTwo
             {
                 foundToMove = false;
                 freestLookUp.Clear();
-                dataList.Clear();
+                lowestFreeTiles.Clear();
 
                 //find free tiles with no object on him , get the the nearest free tiles to board
                 for (int i = 0; i < FreeTiles.Count; i++)
@@ -1324,17 +1324,17 @@ namespace ObviNorTwo
 
                 foreach (Tile item in freestLookUp.Values)
                 {
-                    dataList.Add(item);//data in list on top row
+                    lowestFreeTiles.Add(item);//lowest free tile of its column
                 }
 
-                for (int i = 0; i < dataList.Count; i++)
+                for (int i = 0; i < lowestFreeTiles.Count; i++)
                 {
                     //simuate fall down for the column
-                    int currentX = dataList[i].GetX();
+                    int currentX = lowestFreeTiles[i].GetX();
                     Tile currentTileToSpawn = null;
                     Tile previusTile = null;
 
-                    for (int j = dataList[i].GetY(); j < Board.instance.BoardTiles[currentX].Count; j++)
+                    for (int j = lowestFreeTiles[i].GetY(); j < Board.instance.BoardTiles[currentX].Count; j++)
                     {
                         //if below there is a object than current tile, this tile is found to move
 
@@ -1425,7 +1425,7 @@ namespace ObviNorTwo
                     }
                 }
             }
-            while (dataList.Count > 0 && foundToMove);
+            while (lowestFreeTiles.Count > 0 && foundToMove);
 
 
 
@@ -2603,9 +2603,9 @@ namespace ObviNorTwo
                                 createEffect.transform.position = MovesText.transform.position;
                                 createEffect.SetActive(true);
 
-                                GameObject trialEffect = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
-                                trialEffect.transform.position = MovesText.transform.position;
-                                CurveLerp curveLerp = trialEffect.GetComponent<CurveLerp>();
+                                GameObject trailEffect = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
+                                trailEffect.transform.position = MovesText.transform.position;
+                                CurveLerp curveLerp = trailEffect.GetComponent<CurveLerp>();
                                 curveLerp.bendMultiplyP = 0.5f;
                                 curveLerp.bendMultiplyN = -1f;
                                 curveLerp.duration = 0.9f;
@@ -2615,9 +2615,9 @@ namespace ObviNorTwo
                                     effectCounter.counter--;
                                 });
 
-                                trialEffect.SetActive(true);
-                                TrailRenderer mineTrial = trialEffect.GetComponent<TrailRenderer>();
-                                mineTrial.Clear();
+                                trailEffect.SetActive(true);
+                                TrailRenderer trail = trailEffect.GetComponent<TrailRenderer>();
+                                trail.Clear();
 
                                 MovesUsed++;
                                 UpdateMovesUI();
