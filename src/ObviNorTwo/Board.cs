@@ -406,7 +406,7 @@ namespace ObviNorTwo
 		/// A group whose types entry is not in splitTypes passes through whole. Tiles that fit no
 		/// shape are dropped from the result.
 		/// </summary>
-		private List<List<Tile>> SplitMultiTiles(List<List<Tile>> origin, List<PlayObjectBaseLogic.PlayObjectType> types)
+		private List<List<Tile>> SplitMultiTiles(List<List<Tile>> groups, List<PlayObjectBaseLogic.PlayObjectType> types)
 		{
 			List<PlayObjectBaseLogic.PlayObjectType> splitTypes = new List<PlayObjectBaseLogic.PlayObjectType>
 			{
@@ -477,9 +477,9 @@ namespace ObviNorTwo
 			{
 				new Vector2Int(2, 2)
 			});
-			for (int i = 0; i < origin.Count; i++)
+			for (int i = 0; i < groups.Count; i++)
 			{
-				List<Tile> tiles = origin[i];
+				List<Tile> tiles = groups[i];
 				PlayObjectBaseLogic.PlayObjectType type = types[i];
 				if (splitTypes.Contains(type))
 				{
