@@ -51,9 +51,9 @@ namespace ObviNorTwo
 			int maxX = -1;
 			int minY = 100;
 			int maxY = -1;
-			for (int i = 0; i < 9; i++)
+			for (int i = 0; i < Board.MaxBoardCells; i++)
 			{
-				for (int j = 0; j < 9; j++)
+				for (int j = 0; j < Board.MaxBoardCells; j++)
 				{
 					TileData tileData = this.GetTileData(i, j);
 					if (tileData.Exist)
@@ -77,9 +77,9 @@ namespace ObviNorTwo
 			this.boardNewPos = this.BoardParent.TransformPoint(offset) * -1f;
 			this.boardNewPos.z = this.BoardParent.position.z;
 			this.BoardParent.position = this.boardNewPos;
-			for (int k = 0; k < 9; k++)
+			for (int k = 0; k < Board.MaxBoardCells; k++)
 			{
-				for (int l = 0; l < 9; l++)
+				for (int l = 0; l < Board.MaxBoardCells; l++)
 				{
 					Board.GetTile(k, l, false).CachePosition();
 				}
@@ -98,9 +98,9 @@ namespace ObviNorTwo
 				{
 					GameHandler.instance.gameOverData.startedWithBooster = true;
 					List<TileData> boostCandidates = new List<TileData>();
-					for (int i = 0; i < 9; i++)
+					for (int i = 0; i < Board.MaxBoardCells; i++)
 					{
-						for (int j = 0; j < 9; j++)
+						for (int j = 0; j < Board.MaxBoardCells; j++)
 						{
 							TileData tileData = this.GetTileData(i, j);
 							if (tileData.MainPlayObject == 1)
@@ -140,13 +140,13 @@ namespace ObviNorTwo
 			// Existing Tile objects are reused across Create calls and new ones are instantiated
 			// only when a column is short. BoardTiles therefore keeps a 9×9 shape after the first
 			// build.
-			for (int x = 0; x < 9; x++)
+			for (int x = 0; x < Board.MaxBoardCells; x++)
 			{
 				if (this.BoardTiles.Count <= x)
 				{
 					this.BoardTiles.Add(new List<Tile>());
 				}
-				for (int y = 0; y < 9; y++)
+				for (int y = 0; y < Board.MaxBoardCells; y++)
 				{
 					TileData data = this.GetTileData(x, y);
 					bool exists = this.BoardTiles[x].Count > y;
@@ -167,9 +167,9 @@ namespace ObviNorTwo
 			// SearchRecursiveMultiTile reads neighbouring tiles' tileData.
 			List<List<Tile>> multiTileGroups = new List<List<Tile>>();
 			List<PlayObjectBaseLogic.PlayObjectType> types = new List<PlayObjectBaseLogic.PlayObjectType>();
-			for (int x = 0; x < 9; x++)
+			for (int x = 0; x < Board.MaxBoardCells; x++)
 			{
-				for (int y = 0; y < 9; y++)
+				for (int y = 0; y < Board.MaxBoardCells; y++)
 				{
 					Tile tile = this.BoardTiles[x][y];
 					TileData data = tile.tileData;
@@ -215,9 +215,9 @@ namespace ObviNorTwo
 				bool mainIsMulti = Board.IsMultiTileObject(mainType);
 				types.Add(mainIsMulti ? mainType : frontType);
 			}
-			for (int x = 0; x < 9; x++)
+			for (int x = 0; x < Board.MaxBoardCells; x++)
 			{
-				for (int y = 0; y < 9; y++)
+				for (int y = 0; y < Board.MaxBoardCells; y++)
 				{
 					Tile tile = this.BoardTiles[x][y];
 					TileData data = tile.tileData;
@@ -348,9 +348,9 @@ namespace ObviNorTwo
 			{
 				return;
 			}
-			for (int x = 0; x < 9; x++)
+			for (int x = 0; x < Board.MaxBoardCells; x++)
 			{
-				for (int y = 0; y < 9; y++)
+				for (int y = 0; y < Board.MaxBoardCells; y++)
 				{
 					Tile tile = this.BoardTiles[x][y];
 					bool inGroupMain = false;
@@ -734,9 +734,9 @@ namespace ObviNorTwo
 		/// </summary>
 		private bool ManipulateTileNoMatch(List<Tile> manipulateTiles, List<Tile> ignoreTiles)
 		{
-			for (int i = 0; i < 9; i++)
+			for (int i = 0; i < Board.MaxBoardCells; i++)
 			{
-				for (int j = 0; j < 9; j++)
+				for (int j = 0; j < Board.MaxBoardCells; j++)
 				{
 					Tile tile = this.BoardTiles[i][j];
 					if (!ignoreTiles.Contains(tile))
@@ -909,7 +909,7 @@ namespace ObviNorTwo
 
 		public float GetTileSize()
 		{
-			return this.BoardParent.sizeDelta.x / 9f;
+			return this.BoardParent.sizeDelta.x / Board.MaxBoardCells;
 		}
 
 		public float GetWorldTileSize()
@@ -917,7 +917,7 @@ namespace ObviNorTwo
 			Vector3[] corners = new Vector3[4];
 			this.BoardParent.GetWorldCorners(corners);
 			float width = corners[2].x - corners[0].x;
-			return width / 9f;
+			return width / Board.MaxBoardCells;
 		}
 
 		/// <summary>

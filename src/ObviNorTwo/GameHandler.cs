@@ -1746,9 +1746,9 @@ namespace ObviNorTwo
             List<Tile> allUsabelTiles = new List<Tile>();
 
             // The shuffle and hint scans assume a 9 by 9 board.
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.MaxBoardCells; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.MaxBoardCells; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
                     if (tile.CanUseForShuffle())
@@ -1875,9 +1875,9 @@ namespace ObviNorTwo
             }
 
             //group of cubes hint
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.MaxBoardCells; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.MaxBoardCells; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
 
