@@ -256,9 +256,8 @@ namespace ObviNorTwo
                 objectiveToCreate.Sub = (PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1);
             }
 
-            bool isSpecilay = objectiveToCreate.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE;
-            PlayObjectBaseLogic playObject = Board.instance.CommonCreateNewPlayObject(tile, objectiveToCreate.Main, objectiveToCreate.Sub, false, isSpecilay);
-            return playObject;
+            bool isSpecial = objectiveToCreate.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE;
+            return Board.instance.CommonCreateNewPlayObject(tile, objectiveToCreate.Main, objectiveToCreate.Sub, false, isSpecial);
         }
 
         public void OnTouchDownTile(Tile tile)
@@ -666,23 +665,23 @@ namespace ObviNorTwo
                 //add extra stars to add to event if achived
                 int stars = PlayerPrefs.GetInt("lsta" + Common.GetCurrentGameModePrefix() + LevelNumber);
                 int bestScore = PlayerPrefs.GetInt("lsco" + Common.GetCurrentGameModePrefix() + LevelNumber);
-                int starsToStretch = 0;
+                int starsGained = 0;
                 // Only stars gained over the stored best count toward events: a best of 1 and a
                 // result of 3 add 2.
                 if (stars < GetStarsCount())
                 {
-                    starsToStretch = GetStarsCount() - stars;
+                    starsGained = GetStarsCount() - stars;
                     PlayerPrefs.SetInt("lsta" + Common.GetCurrentGameModePrefix() + LevelNumber, GetStarsCount());
                 }
 
                 if (Common.GAME_MODE == Common.EGAME_MODE.HILL_EVENT)
                 {
-                    EventHillManager.LastWinStarsDelta = starsToStretch;
+                    EventHillManager.LastWinStarsDelta = starsGained;
                 }
 
                 if (Common.GAME_MODE == Common.EGAME_MODE.NORMAL)
                 {
-                    EventChestStars.LastWinStarsDelta = starsToStretch;
+                    EventChestStars.LastWinStarsDelta = starsGained;
                 }
                 
 
@@ -704,8 +703,8 @@ namespace ObviNorTwo
                     EventCompleteLevels.AddProgress(LevelNumber);
                 }
 
-                EventCollectStars.AddProgress(starsToStretch);
-                EventChestStars.AddProgress(starsToStretch);
+                EventCollectStars.AddProgress(starsGained);
+                EventChestStars.AddProgress(starsGained);
             }
             //callback
             if (OnGameOver != null)
@@ -728,14 +727,14 @@ namespace ObviNorTwo
             if (!BotActive)
             {
                 //set lose level to player to calculate difficulty
-                int lastlooslvl = PlayerPrefs.GetInt("looslvl" + Common.GetCurrentGameModePrefix());
-                int lastlooscou = PlayerPrefs.GetInt("looscou" + Common.GetCurrentGameModePrefix());
+                int lastLoseLevel = PlayerPrefs.GetInt("looslvl" + Common.GetCurrentGameModePrefix());
+                int lastLoseCount = PlayerPrefs.GetInt("looscou" + Common.GetCurrentGameModePrefix());
                 // Counts losses in a row on the same level. Losing a different level resets the
                 // count to 1, and CanEase reads this count.
-                lastlooscou = LevelNumber == lastlooslvl ? lastlooscou + 1 : 1;
+                lastLoseCount = LevelNumber == lastLoseLevel ? lastLoseCount + 1 : 1;
 
                 PlayerPrefs.SetInt("looslvl" + Common.GetCurrentGameModePrefix(), LevelNumber);
-                PlayerPrefs.SetInt("looscou" + Common.GetCurrentGameModePrefix(), lastlooscou);
+                PlayerPrefs.SetInt("looscou" + Common.GetCurrentGameModePrefix(), lastLoseCount);
             }
 
             //callback
@@ -856,10 +855,10 @@ namespace ObviNorTwo
                         //redirect made click location to disco destroy tile if he wasnt the clicked tile
                         if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                         {
-                            PlayObjectBaseLogic tt = tileClicked.GetMainObject();
-                            PlayObjectBaseLogic mm = colorDestroynonJail.GetMainObject();
-                            mm.SetTile(tileClicked);
-                            tt.SetTile(colorDestroynonJail);
+                            PlayObjectBaseLogic clickedObject = tileClicked.GetMainObject();
+                            PlayObjectBaseLogic colorDestroyObject = colorDestroynonJail.GetMainObject();
+                            colorDestroyObject.SetTile(tileClicked);
+                            clickedObject.SetTile(colorDestroynonJail);
                         }
 
 
@@ -877,10 +876,10 @@ namespace ObviNorTwo
                         //redirect made click location to disco destroy tile if he wasnt the clicked tile
                         if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                         {
-                            PlayObjectBaseLogic tt = tileClicked.GetMainObject();
-                            PlayObjectBaseLogic mm = colorDestroynonJail.GetMainObject();
-                            mm.SetTile(tileClicked);
-                            tt.SetTile(colorDestroynonJail);
+                            PlayObjectBaseLogic clickedObject = tileClicked.GetMainObject();
+                            PlayObjectBaseLogic colorDestroyObject = colorDestroynonJail.GetMainObject();
+                            colorDestroyObject.SetTile(tileClicked);
+                            clickedObject.SetTile(colorDestroynonJail);
                         }
                     }
                     else if (missleDiscoDestroy)
@@ -892,10 +891,10 @@ namespace ObviNorTwo
                         //redirect made click location to disco destroy tile if he wasnt the clicked tile
                         if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                         {
-                            PlayObjectBaseLogic tt = tileClicked.GetMainObject();
-                            PlayObjectBaseLogic mm = colorDestroynonJail.GetMainObject();
-                            mm.SetTile(tileClicked);
-                            tt.SetTile(colorDestroynonJail);
+                            PlayObjectBaseLogic clickedObject = tileClicked.GetMainObject();
+                            PlayObjectBaseLogic colorDestroyObject = colorDestroynonJail.GetMainObject();
+                            colorDestroyObject.SetTile(tileClicked);
+                            clickedObject.SetTile(colorDestroynonJail);
                         }
                     }
                     //order2- if bomb on bomb (or more)-> bigger boost that will destroy more
@@ -1290,7 +1289,7 @@ namespace ObviNorTwo
         void StartMovment(CounterByReferance counter)
         {
             Dictionary<int, Tile> freestLookUp = new Dictionary<int, Tile>();
-            List<Tile> dataList = new List<Tile>();
+            List<Tile> lowestFreeTiles = new List<Tile>();
             List<Tile> movedTiles = new List<Tile>();
             List<PlayObjectBaseLogic> movedObjects = new List<PlayObjectBaseLogic>();
             Dictionary<int, int> playObjectsInLine = new Dictionary<int, int>();
@@ -1303,7 +1302,7 @@ namespace ObviNorTwo
             {
                 foundToMove = false;
                 freestLookUp.Clear();
-                dataList.Clear();
+                lowestFreeTiles.Clear();
 
                 //find free tiles with no object on him , get the the nearest free tiles to board
                 for (int i = 0; i < FreeTiles.Count; i++)
@@ -1325,17 +1324,17 @@ namespace ObviNorTwo
 
                 foreach (Tile item in freestLookUp.Values)
                 {
-                    dataList.Add(item);//data in list on top row
+                    lowestFreeTiles.Add(item);//lowest free tile of its column
                 }
 
-                for (int i = 0; i < dataList.Count; i++)
+                for (int i = 0; i < lowestFreeTiles.Count; i++)
                 {
                     //simuate fall down for the column
-                    int currentX = dataList[i].GetX();
+                    int currentX = lowestFreeTiles[i].GetX();
                     Tile currentTileToSpawn = null;
                     Tile previusTile = null;
 
-                    for (int j = dataList[i].GetY(); j < Board.instance.BoardTiles[currentX].Count; j++)
+                    for (int j = lowestFreeTiles[i].GetY(); j < Board.instance.BoardTiles[currentX].Count; j++)
                     {
                         //if below there is a object than current tile, this tile is found to move
 
@@ -1426,7 +1425,7 @@ namespace ObviNorTwo
                     }
                 }
             }
-            while (dataList.Count > 0 && foundToMove);
+            while (lowestFreeTiles.Count > 0 && foundToMove);
 
 
 
@@ -1747,9 +1746,9 @@ namespace ObviNorTwo
             List<Tile> allUsabelTiles = new List<Tile>();
 
             // The shuffle and hint scans assume a 9 by 9 board.
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.MaxBoardCells; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.MaxBoardCells; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
                     if (tile.CanUseForShuffle())
@@ -1876,9 +1875,9 @@ namespace ObviNorTwo
             }
 
             //group of cubes hint
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.MaxBoardCells; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.MaxBoardCells; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
 
@@ -2249,8 +2248,8 @@ namespace ObviNorTwo
 
                         // Groups of 5–6 with a toy anywhere in the row of one of their tiles take
                         // priority.
-                        bool toisInFiveOfSix = nonJails.Count == 5 || nonJails.Count == 6;
-                        if (toisInFiveOfSix)
+                        bool isFiveOrSix = nonJails.Count == 5 || nonJails.Count == 6;
+                        if (isFiveOrSix)
                         {
                             for (int x = 0; x < nonJails.Count && !foundToy; x++)
                             {
@@ -2283,20 +2282,20 @@ namespace ObviNorTwo
                 bool likelyForObjective = UnityEngine.Random.Range(0, 3) != 1;
                 if (likelyForObjective)
                 {
-                    List<int> chories = new List<int>();
+                    List<int> objectiveChoices = new List<int>();
                     for (int i = 0; i < countFoundWithToy.Count; i++)
                     {
                         for (int j = 0; j < objectivesColors.Count; j++)
                         {
                             if (countFoundWithToy[i] == objectivesColors[j])
                             {
-                                chories.Add(i);
+                                objectiveChoices.Add(i);
                             }
                         }
                     }
-                    if (chories.Count > 0)
+                    if (objectiveChoices.Count > 0)
                     {
-                        chose = chories[UnityEngine.Random.Range(0, chories.Count)];
+                        chose = objectiveChoices[UnityEngine.Random.Range(0, objectiveChoices.Count)];
                     }
                 }
 
@@ -2311,20 +2310,20 @@ namespace ObviNorTwo
                 bool likelyForObjective = UnityEngine.Random.Range(0, 3) != 1;
                 if (likelyForObjective)
                 {
-                    List<int> chories = new List<int>();
+                    List<int> objectiveChoices = new List<int>();
                     for (int i = 0; i < countFound.Count; i++)
                     {
                         for (int j = 0; j < objectivesColors.Count; j++)
                         {
                             if (countFound[i] == objectivesColors[j])
                             {
-                                chories.Add(i);
+                                objectiveChoices.Add(i);
                             }
                         }
                     }
-                    if (chories.Count > 0)
+                    if (objectiveChoices.Count > 0)
                     {
-                        chose = chories[RandomManager.GetRandom(0, chories.Count)];
+                        chose = objectiveChoices[RandomManager.GetRandom(0, objectiveChoices.Count)];
                     }
                 }
 
@@ -2394,46 +2393,46 @@ namespace ObviNorTwo
             if (LevelNumber == 2 && MovesUsed == 1)
             {
                 tutorialFinger.SetActive(true);
-                Vector3 ps = Vector3.zero;
+                Vector3 fingerPosition = Vector3.zero;
                 List<Tile> allBoosts = Board.instance.GetTilesAllBoosts();
                 foreach (var item in allBoosts)
                 {
                     if (item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL ||
                          item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL)
                     {
-                        ps = item.GetPosition();
+                        fingerPosition = item.GetPosition();
                     }
                 }
-                tutorialFinger.transform.position = ps;
+                tutorialFinger.transform.position = fingerPosition;
             }
             if (LevelNumber == 3 && MovesUsed == 1)
             {
                 tutorialFinger.SetActive(true);
-                Vector3 ps = Vector3.zero;
+                Vector3 fingerPosition = Vector3.zero;
                 List<Tile> allBoosts = Board.instance.GetTilesAllBoosts();
                 foreach (var item in allBoosts)
                 {
                     if (item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.BOMB)
                     {
-                        ps = item.GetPosition();
+                        fingerPosition = item.GetPosition();
                     }
                 }
-                tutorialFinger.transform.position = ps;
+                tutorialFinger.transform.position = fingerPosition;
 
             }
             if (LevelNumber == 4 && MovesUsed == 1)
             {
                 tutorialFinger.SetActive(true);
-                Vector3 ps = Vector3.zero;
+                Vector3 fingerPosition = Vector3.zero;
                 List<Tile> allBoosts = Board.instance.GetTilesAllBoosts();
                 foreach (var item in allBoosts)
                 {
                     if (item.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                     {
-                        ps = item.GetPosition();
+                        fingerPosition = item.GetPosition();
                     }
                 }
-                tutorialFinger.transform.position = ps;
+                tutorialFinger.transform.position = fingerPosition;
 
             }
 
@@ -2604,9 +2603,9 @@ namespace ObviNorTwo
                                 createEffect.transform.position = MovesText.transform.position;
                                 createEffect.SetActive(true);
 
-                                GameObject trialEffect = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
-                                trialEffect.transform.position = MovesText.transform.position;
-                                CurveLerp curveLerp = trialEffect.GetComponent<CurveLerp>();
+                                GameObject trailEffect = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
+                                trailEffect.transform.position = MovesText.transform.position;
+                                CurveLerp curveLerp = trailEffect.GetComponent<CurveLerp>();
                                 curveLerp.bendMultiplyP = 0.5f;
                                 curveLerp.bendMultiplyN = -1f;
                                 curveLerp.duration = 0.9f;
@@ -2616,9 +2615,9 @@ namespace ObviNorTwo
                                     effectCounter.counter--;
                                 });
 
-                                trialEffect.SetActive(true);
-                                TrailRenderer mineTrial = trialEffect.GetComponent<TrailRenderer>();
-                                mineTrial.Clear();
+                                trailEffect.SetActive(true);
+                                TrailRenderer trail = trailEffect.GetComponent<TrailRenderer>();
+                                trail.Clear();
 
                                 MovesUsed++;
                                 UpdateMovesUI();
@@ -2732,7 +2731,7 @@ namespace ObviNorTwo
         {
             counter.counter++;
 
-            GameObject clone = Instantiate(prefab) as GameObject;
+            GameObject clone = Instantiate(prefab);
 
             clone.transform.localScale = prefab.transform.lossyScale;
             clone.SetActive(true);
